@@ -1,0 +1,84 @@
+using System;
+using UnityEngine;
+
+public abstract class Spell : MonoBehaviour
+{
+    /// <summary>
+    /// Number of upgrade levels; upgrade arrays hold SKILLS_COUNT entries per level and
+    /// SKILLS_COUNT + 1 per-level totals.
+    /// </summary>
+    public const int SKILLS_COUNT = 5;
+
+    [Serializable]
+    public class SharedSpellProfile
+    {
+        [SerializeField] private SoundClip castSFX;
+        public SoundClip CastSFX { get { return castSFX; } }
+    }
+
+
+    public abstract SpellType Type { get; }
+    public abstract bool IsNegativeEffect { get; }
+
+    [SerializeField] private Sprite icon;
+    [SerializeField, MultilineAttribute] private string buffDescription = "Buff description";
+
+    public Sprite Icon { get { return icon; } }
+    public string BuffDescription { get { return buffDescription; } }
+
+    public virtual void Cast(bool isSkill, int skillLevel = 0)
+    {
+        PlayCastSFX();
+        EventRelay.FireOnSpellEffectChanged(this, isSkill, SpellState.Started, null);
+    }
+
+    public virtual void GetSkillUpgradeDescriptions(out string[] descriptions, out string[] upgradedDescriptions, out string baseUpgradeDescription, string blockSeparator)
+    {
+        throw new NotImplementedException("GetSkillUpgradeDescriptions() for this spell is not implemented");
+    }
+
+    protected abstract void PlayCastSFX();
+
+    /// <summary>
+    /// Plural suffix, empty only for values about 1: 1 gives "second", 1.5 gives "seconds".
+    /// </summary>
+    protected static string SEnding(float value)
+    {
+        return Mathf.Approximately(value, 1f) ? string.Empty : "s";
+    }
+
+    /// <summary>
+    /// durationOnLevel must hold SKILLS_COUNT + 1 values with the base at index 0;
+    /// durationIncPerLevel must hold SKILLS_COUNT.
+    /// </summary>
+    protected static void GetSkillUpgradeDurationDescriptions(out string[] descriptions, out string[] upgradedDescriptions, out string baseUpgradeDescription, string blockSeparator, float[] durationIncPerLevel, float[] durationOnLevel,
+        string descriptionTemplate = "+{0:0.#} second{1}",
+        string upgradedDescriptionTemplate = "{0:0.#} second{1}")
+    {
+        descriptions = new string[SKILLS_COUNT];
+        upgradedDescriptions = new string[SKILLS_COUNT];
+
+        baseUpgradeDescription = string.Format(upgradedDescriptionTemplate,
+            durationOnLevel[0], SEnding(durationOnLevel[0]));
+
+        for (int i = 0; i < SKILLS_COUNT; i++)
+        {
+            descriptions[i] = string.Format(descriptionTemplate,
+                durationIncPerLevel[i], SEnding(durationIncPerLevel[i]));
+            upgradedDescriptions[i] = string.Format(upgradedDescriptionTemplate,
+                durationOnLevel[i + 1], SEnding(durationOnLevel[i + 1]));
+        }
+    }
+
+	// Returns if added
+	public static bool AddSpellToMask(SpellType type, ref int spellsMask)
+	{
+		// Type must be below 32 for the bit to fit in an int.
+		int typeMask = 1 << (int)type;
+
+		bool wasAdded = (typeMask & spellsMask) == 0;
+		spellsMask |= typeMask;
+
+		return wasAdded;
+	}
+}
