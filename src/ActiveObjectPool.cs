@@ -35,6 +35,21 @@ public class ActiveObjectPool<T> : ObjectPool<T> where T : Component
     }
 
     /// <summary>
+    /// Returns the item and removes it from the active items.
+    /// </summary>
+    public override void Push(T item)
+    {
+        int index = activeItems.IndexOf(item);
+        if(index < 0)
+        {
+            Logger.LogErrorFormat(null, "Pushed item {0} is not an active item of this pool", item.name);
+            return;
+        }
+
+        PushAt(index);
+    }
+
+    /// <summary>
     /// RemoveAt shifts later items down one index, so when returning several, go from the end.
     /// </summary>
     public void PushAt(int index)
@@ -57,8 +72,8 @@ public class ActiveObjectPool<T> : ObjectPool<T> where T : Component
             return;
         }
 
-        base.PushReparent(activeItems[index]);
-        activeItems.RemoveAt(index);
+        T item = activeItems[index];
+        PushReparent(item); // Push removes it from the active items
     }
 
     /// <summary>

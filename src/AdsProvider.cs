@@ -30,9 +30,13 @@ public class AdsProvider : Singleton<AdsProvider>, IPermissionGrantedListener, I
     
     public bool AdsEnabled {
         get {
-            return true;
+            return PlayerProfile.GetBool(ADS_ENABLED_KEY, true);
         }
         set {
+            if (value != AdsEnabled) {
+                PlayerProfile.SaveBool(ADS_ENABLED_KEY, value);
+                EventRelay.FireOnAdEnabledSettingChanged(value);
+            }
         }
     }
 

@@ -79,6 +79,7 @@ public class DifficultyManager : MonoBehaviour
 	private bool inited;
 
 	private SimpleDelay updateDelay;
+	private bool updateDelayStarted;
 	private double t;
 
 	int nextPlateauN;
@@ -113,7 +114,8 @@ public class DifficultyManager : MonoBehaviour
 			EventRelay.OnSpecialEventStateChange += OnSpecialEventStateChange;
 		}
 
-		if (updateDelay == null) {
+		if (!updateDelayStarted) {
+			updateDelayStarted = true;
 			updateDelay = new SimpleDelay(updateInterval);
 			updateDelay.Start();
 		}

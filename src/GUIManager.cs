@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
+using Velvofen;
 
 /// <summary>
 /// Central UI manager: finds every page and popup in the scene, wires them under the gameplay page

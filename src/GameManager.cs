@@ -155,8 +155,8 @@ public class GameManager : MonoBehaviour
         MaskGhosts = LayerMask.GetMask("Ghost");
         MaskHouses = LayerMask.GetMask("House");
 
-        // The default state equals Gameplay's enum value only if Gameplay is not the first member;
-        // if it is, this call returns early and input and multitouch keep their prior settings.
+        // The default state is None, not Gameplay, so this call always runs and restores time,
+        // input and multitouch.
         ChangeGameState(GameState.Gameplay);
 
         EventRelay.OnMissionStateChanged += OnMissionStateChanged;

@@ -100,7 +100,7 @@ public static class Logger {
         Crashlytics.RecordCustomException(sb.ToString(), "Warning", new System.Diagnostics.StackTrace(1, true));
     }
 
-    public static void LogError(string message, Object context) {
+    public static void LogError(string message, Object context = null) {
         Crashlytics.RecordCustomException(message, "Error", new System.Diagnostics.StackTrace(1, true));
     }
 

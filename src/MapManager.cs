@@ -165,7 +165,7 @@ public class MapManager : MonoBehaviour
         }
     }
 
-    public void SetShakingEnabled(bool on, bool immdiateCalmDown)
+    public void SetShakingEnabled(bool on, bool immdiateCalmDown = false)
     {
         shouldShake = on;
 

@@ -65,7 +65,7 @@ public abstract class Mission : MonoBehaviour {
     /// <summary>
     /// Slot must be created first
     /// </summary>
-    public virtual void AssignToSlot(int slotIdx, int persistentId, int orderIdx, bool isCompleted, bool isAchievement) {
+    public virtual void AssignToSlot(int slotIdx, int persistentId, int orderIdx, bool isCompleted, bool isAchievement = false) {
         SlotIdx = slotIdx;
         PersistentId = persistentId;
         // Profile key for saved progress, built once to avoid string building on each save.
@@ -118,7 +118,7 @@ public abstract class Mission : MonoBehaviour {
             Logger.LogErrorFormat(this, "Started tracking gameplay mission {0} while GameManager is not initialized", title);
         }
 
-        // A repeated start first runs the stop path, so persistent progress is saved and session
+        // A repeated start first runs the stop path, so persistent progress is saved and per-gameplay
         // progress may be cleared.
         if (IsTracking) {  // Auto handling (called in Tech)
             StopTracking(type);
@@ -131,9 +131,9 @@ public abstract class Mission : MonoBehaviour {
     /// Can be called when it's not needed, so check for duplicate itself.
     /// </summary>
     public virtual void StopTracking(MissionTrackingType type) {
-        if (Type == MissionType.Session) {
+        if (Type == MissionType.During1Gameplay) {
             if (!IsCompleted) {
-                // Session progress is dropped at every stop unless completed.
+                // Per-gameplay progress is dropped at every stop unless completed.
                 SimpleProgressClear();
             }
         }

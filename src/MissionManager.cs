@@ -238,7 +238,7 @@ public class MissionManager : Singleton<MissionManager> {
 	/// Prints the missions order to the logs.
 	/// </summary>
 	public void PrintCurrentMissionOrder() {
-		Logger.LogImportant(missionsOrder.ToString(), this);
+		Logger.LogImportant(false, missionsOrder.ToString(), this);
 	}
 
 	/// <summary>

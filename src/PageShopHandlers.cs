@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using Velvofen;
 
 /// <summary>
 /// Shop page with one tab page per TabId, each holding a ShopCategory.

@@ -68,7 +68,7 @@ public static class PlayerProfile {
 	/// The array must hold at least two entries. A duplicate non-empty choice is only logged and
 	/// still saved.
 	/// </summary>
-	public static void SetSelectedSkills(int[] selectedSkills) {
+	public static void SetSelectedSkills(params int[] selectedSkills) {
 		SelectedSkills = selectedSkills;
 
 		PreferredSkill1 = selectedSkills[0];
@@ -113,7 +113,7 @@ public static class PlayerProfile {
 		return string.IsNullOrEmpty(val) ? defaultValue : int.Parse(val);
 	}
 
-	public static long GetLong(string key, long defaultValue) {
+	public static long GetLong(string key, long defaultValue = 0) {
 		string val = KeyValueStorage.GetValue(key);
 		return string.IsNullOrEmpty(val) ? defaultValue : long.Parse(val);
 	}

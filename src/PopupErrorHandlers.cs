@@ -55,7 +55,7 @@ public class PopupErrorHandlers : UIPage
     /// <summary>
     /// Call before Open so the text and callback apply to that showing.
     /// </summary>
-    public void SetErrorMessage(string text, Action onCloseCallback)
+    public void SetErrorMessage(string text, Action onCloseCallback = null)
     {
         textError.text = text;
         this.onCloseCallback = onCloseCallback;

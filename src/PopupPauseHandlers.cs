@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using Velvofen;
 
 [AddComponentMenu("Pages/Popups/PopupPauseHandlers")]
 public class PopupPauseHandlers : UIPage

@@ -20,6 +20,7 @@ public class RateManager : MonoBehaviour
 	private const int IOS_APP_ID = 0;
 	
 	private const string URL_ANDROID = "market://details?id=com.talnenex.portals";
+	public static string PingAddress = "8.8.8.8";
 
 	private const string ALERT_TITLE = "Enjoying the game ?";
 	private const string ALERT_BODY_IOS = "If so, please rate this update on the App Store so we can keep updates coming";
@@ -133,7 +134,7 @@ public class RateManager : MonoBehaviour
 	private IEnumerator GetConnectivityCheckEnumerator()
 	{
 		while (true) {
-			Ping pingService = new Ping ("8.8.8.8");
+			Ping pingService = new Ping (PingAddress);
 			// Each ping gets up to 5 seconds, checked every half second; a ping that has not
 			// finished by then counts as no connection.
 			float checkEnd = Time.time + 5;

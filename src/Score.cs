@@ -5,7 +5,7 @@ public class Score
 	string keyLatestScore;
 	string keyRecordScore;
 
-	public Score(string id, bool higherBetter)
+	public Score(string id, bool higherBetter = true)
 	{
 		this.higherBetter = higherBetter;
 

@@ -9,7 +9,7 @@ public struct SimpleDelay {
     private float duration;
     private bool useScaledTime;
 
-    public SimpleDelay(float duration, bool useScaledTime, bool initiallyFinished = false) {
+    public SimpleDelay(float duration, bool useScaledTime = true, bool initiallyFinished = false) {
         this.duration = duration;
         this.useScaledTime = useScaledTime;
         this.startTimestamp = 0;

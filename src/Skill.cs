@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using Velvofen;
 
 [RequireComponent(typeof(Spell))]
 public class Skill : MonoBehaviour

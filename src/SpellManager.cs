@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using Velvofen;
 
 /// <summary>
 /// Owns buff spawning, buff pickup by tap, skill buttons and all spell effect collections; one per

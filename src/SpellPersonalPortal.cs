@@ -5,7 +5,7 @@ using System;
 using Holoville.HOTween;
 using Prime31.GoKitLite;
 using DG.Tweening;
-using UI;
+using Velvofen;
 
 /// <summary>
 /// Targeted spell: Cast only subscribes to pointer events; the effect is placed and the base cast

@@ -71,7 +71,7 @@ public class VirtualSkillItem : VirtualItem
             PlayerProfile.SaveInt(upgradeLevelKey, ++upgradeLevel);
 
             var priceDiscardResult = priceInfo.TryDiscardCurrency();
-            if (priceDiscardResult != EconomyItemGrantResult.Success)
+            if (priceDiscardResult != PurchaseStatus.Purchased)
             {
                 Logger.LogErrorFormat(null, "Error discarding currency for skill upgrade. Skill: {0}, Current level: {1}", ProductId, upgradeLevel);
             }

@@ -4,6 +4,7 @@ namespace Velvofen {
     using Prime31.GoKitLite;
     using UnityEngine;
     using UnityEngine.UI;
+    using Logger = global::Logger;
 
     [DisallowMultipleComponent]
     [AddComponentMenu("Pages/Popups/PopupSavemeHandlers")]

@@ -2,6 +2,7 @@ namespace Velvofen {
 
 	using UnityEngine;
     using UnityEngine.UI;
+    using Logger = global::Logger;
 
     [DisallowMultipleComponent]
     public class SpellEffectListItem : MonoBehaviour {

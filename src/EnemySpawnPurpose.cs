@@ -1,0 +1,8 @@
+/// <summary>
+/// Why an enemy was spawned.
+/// </summary>
+public enum EnemySpawnPurpose
+{
+    RegularSpawn,
+    SpecialEvent
+}

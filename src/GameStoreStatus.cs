@@ -1,0 +1,9 @@
+/// <summary>
+/// State of the IAP store initialization.
+/// </summary>
+public enum GameStoreStatus
+{
+    TryingToInitialize,
+    Initialized,
+    Error
+}

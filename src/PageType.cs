@@ -1,0 +1,9 @@
+/// <summary>
+/// Kind of UI page; chooses the fader settings.
+/// </summary>
+public enum PageType
+{
+    Window,
+    Tab,
+    Popup
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Stages of a special event.
+/// </summary>
+public enum SpecialEventState
+{
+    Preparing,
+    Started,
+    Finished,
+    Canceled
+}

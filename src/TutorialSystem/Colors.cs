@@ -1,0 +1,12 @@
+namespace TutorialSystem
+{
+	/// <summary>
+	/// Portal colours named in the tutorial texts.
+	/// </summary>
+	public enum Colors
+	{
+		Red,
+		Green,
+		Blue
+	}
+}

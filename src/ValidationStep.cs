@@ -1,0 +1,9 @@
+/// <summary>
+/// Receipt validation steps in the order they are checked.
+/// </summary>
+public enum ValidationStep
+{
+    Validator,
+    ProductId,
+    Transaction
+}

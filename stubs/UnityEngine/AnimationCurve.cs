@@ -1,0 +1,61 @@
+// Stand-in for UnityEngine.AnimationCurve and Keyframe: a curve through keys, evaluated as Unity does (Hermite with tangents).
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public struct Keyframe
+	{
+		[SerializeField] private float m_Time, m_Value, m_InTangent, m_OutTangent;
+
+		public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
+
+		public Keyframe(float time, float value, float inTangent, float outTangent)
+		{
+			m_Time = time; m_Value = value; m_InTangent = inTangent; m_OutTangent = outTangent;
+		}
+
+		public float time { get { return m_Time; } set { m_Time = value; } }
+		public float value { get { return m_Value; } set { m_Value = value; } }
+		public float inTangent { get { return m_InTangent; } set { m_InTangent = value; } }
+		public float outTangent { get { return m_OutTangent; } set { m_OutTangent = value; } }
+	}
+
+	[Serializable]
+	public class AnimationCurve
+	{
+		[SerializeField] private Keyframe[] m_Keys;
+
+		public AnimationCurve(params Keyframe[] keys) { m_Keys = keys ?? new Keyframe[0]; Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); }
+
+		public AnimationCurve() : this(new Keyframe[0]) { }
+
+		public Keyframe[] keys { get { return (Keyframe[])m_Keys.Clone(); } set { m_Keys = (Keyframe[])value.Clone(); Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); } }
+		public int length { get { return m_Keys.Length; } }
+		public Keyframe this[int index] { get { return m_Keys[index]; } }
+
+		/// <summary>Clamped outside the keys; between two keys a cubic Hermite segment with the out/in tangents (an infinite tangent holds the value: a step).</summary>
+		public float Evaluate(float time)
+		{
+			int n = m_Keys.Length;
+			if (n == 0)
+				return 0f;
+			if (time <= m_Keys[0].time)
+				return m_Keys[0].value;
+			if (time >= m_Keys[n - 1].time)
+				return m_Keys[n - 1].value;
+			int i = 0;
+			while (time > m_Keys[i + 1].time)
+				i++;
+			Keyframe k0 = m_Keys[i], k1 = m_Keys[i + 1];
+			float dt = k1.time - k0.time;
+			if (dt <= 0f)
+				return k1.value;
+			if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent))
+				return k0.value;
+			float t = (time - k0.time) / dt, t2 = t * t, t3 = t2 * t;
+			float h00 = 2 * t3 - 3 * t2 + 1, h10 = t3 - 2 * t2 + t, h01 = -2 * t3 + 3 * t2, h11 = t3 - t2;
+			return h00 * k0.value + h10 * dt * k0.outTangent + h01 * k1.value + h11 * dt * k1.inTangent;
+		}
+	}
+}

@@ -1,0 +1,77 @@
+// Stand-in for UnityEngine's attributes: editor and serialization markers (SerializeField, Header, Range, RequireComponent...).
+using System;
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class SerializeField : Attribute {}
+
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class HideInInspector : Attribute {}
+
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+	public abstract class PropertyAttribute : Attribute {}
+
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
+	public class HeaderAttribute : PropertyAttribute
+	{
+		public readonly string header;
+		public HeaderAttribute(string header) { this.header = header; }
+	}
+
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+	public class TooltipAttribute : PropertyAttribute
+	{
+		public readonly string tooltip;
+		public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
+	}
+
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+	public sealed class RangeAttribute : PropertyAttribute
+	{
+		public readonly float min;
+		public readonly float max;
+		public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+	}
+
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
+	public class SpaceAttribute : PropertyAttribute
+	{
+		public readonly float height;
+		public SpaceAttribute(float height) { this.height = height; }
+	}
+
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+	public sealed class MultilineAttribute : PropertyAttribute
+	{
+		public MultilineAttribute() {}
+	}
+
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+	public sealed class TextAreaAttribute : PropertyAttribute
+	{
+		public TextAreaAttribute() {}
+	}
+
+	/// <summary>AddComponent adds the required component types first when they are missing.</summary>
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
+	public sealed class RequireComponent : Attribute
+	{
+		public Type m_Type0, m_Type1, m_Type2;
+		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
+		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
+	}
+
+	[AttributeUsage(AttributeTargets.Class, Inherited = false, AllowMultiple = false)]
+	public sealed class DisallowMultipleComponent : Attribute {}
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ExecuteInEditMode : Attribute {}
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class AddComponentMenu : Attribute
+	{
+		public AddComponentMenu(string menuName) {}
+	}
+}

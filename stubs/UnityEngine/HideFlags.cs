@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine.HideFlags: how an object is kept out of the editor and of saving (data only here).
+using System;
+
+namespace UnityEngine
+{
+	[Flags]
+	public enum HideFlags
+	{
+		None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8,
+		DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61
+	}
+}
