@@ -1,4 +1,4 @@
-// The host's commands, one a line: frames, wait, click, tap, drag, key, answer, show (quit ends the loop in Program).
+// The host's commands, one a line: frames, wait, click, tap, drag, key, answer, show, quit.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -25,7 +25,7 @@ public static class Commands {
             case "tap": Tap(new Vector2(F(1), F(2))); break;
             case "drag": Drag(new Vector2(F(1), F(2)), new Vector2(F(3), F(4)), a.Length > 5 ? int.Parse(a[5]) : 10); break;
             case "key":
-                if (a[1] != "escape") { Console.WriteLine("unknown key " + a[1]); break; }
+                if (!a[1].Equals("escape", StringComparison.OrdinalIgnoreCase)) { Console.WriteLine("unknown key " + a[1]); break; }
                 EngineHost.PressKey(KeyCode.Escape);
                 EngineHost.Step(1);
                 Console.WriteLine("pressed escape, ran 1 frame");
@@ -35,6 +35,10 @@ public static class Commands {
                 Console.WriteLine(NPBinding.Answer(label) ? "answered " + label : "no open dialog with button " + label);
                 break;
             case "show": Show(); break;
+            case "quit":
+                EngineHost.Quit();
+                Console.WriteLine("quit: OnApplicationQuit sent, PlayerPrefs saved");
+                break;
             default: Console.WriteLine("unknown command " + a[0]); break;
         }
     }

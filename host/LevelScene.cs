@@ -40,7 +40,7 @@ public static class LevelScene {
 
         var events = Comp<SpecialEventManager>("SpecialEventManager");
         FillBlanks(events.gameObject); // the private event params, then their values
-        SetProbabilities(Get<ProbabilitiesDistribution>(events, "eventProbabilities"), 1f, 1f, 1f);
+        Set(Get<ProbabilitiesDistribution>(events, "eventProbabilities"), "probs", new[] { 1f, 1f, 1f }); // % a second each
         var circles = Get<Array>(Get<object>(events, "wildHuntParams"), "CircleParams");
         for (int i = 0; i < circles.Length; i++) {
             Set(circles.GetValue(i), "DemonsInCircle", 5);
@@ -98,13 +98,10 @@ public static class LevelScene {
     #region Enemies
     static EnemyManager BuildEnemyManager() {
         var enemies = Comp<EnemyManager>("EnemyManager");
-        Set(enemies, "humanPrefab", Enemy<HumanBehaviour>("Human", "Enemy", Red, go => { }));
-        Set(enemies, "demonPrefab", Enemy<DemonBehaviour>("Demon", "Enemy", Blue, go => {
-            go.AddComponent<FollowParametricCurve>();
-            go.AddComponent<Dash>();
-        }));
-        Set(enemies, "angelPrefab", Enemy<AngelBehaviour>("Angel", "Enemy", Green, go => { }));
-        var ghost = Enemy<GhostBehaviour>("Ghost", "Ghost", new Color(1f, 1f, 1f, 0.6f), go => go.AddComponent<Wander>());
+        Set(enemies, "humanPrefab", Enemy<HumanBehaviour>("Human", "Enemy", Red));
+        Set(enemies, "demonPrefab", Enemy<DemonBehaviour>("Demon", "Enemy", Blue)); // + Dash, FollowParametricCurve (required)
+        Set(enemies, "angelPrefab", Enemy<AngelBehaviour>("Angel", "Enemy", Green));
+        var ghost = Enemy<GhostBehaviour>("Ghost", "Ghost", new Color(1f, 1f, 1f, 0.6f));
         Set(ghost, "humanSprite", Spr(0.8f, 0.8f));
         Set(ghost, "demonSprite", Spr(0.8f, 0.8f));
         Set(ghost, "angelSprite", Spr(0.8f, 0.8f));
@@ -137,8 +134,8 @@ public static class LevelScene {
         return enemies;
     }
 
-    /// <summary>An alien prefab: sprite, body, collider, steering (Seek + Avoid of other aliens) on its layer.</summary>
-    static T Enemy<T>(string name, string layer, Color color, Action<GameObject> steering) where T : EnemyBehaviour {
+    /// <summary>An alien prefab on its layer: sprite, body, collider, steering (Seek + Avoid of other aliens; a ghost wanders).</summary>
+    static T Enemy<T>(string name, string layer, Color color) where T : EnemyBehaviour {
         return Prefab(null, () => {
             var go = Obj(name);
             go.layer = LayerMask.NameToLayer(layer);
@@ -146,11 +143,12 @@ public static class LevelScene {
             go.AddComponent<Rigidbody2D>();
             go.AddComponent<CircleCollider2D>().radius = 0.4f;
             Set(go.AddComponent<SteeringAgent>(), "maxVelocity", 1.5f);
-            if (typeof(T) != typeof(GhostBehaviour)) {
+            if (typeof(T) == typeof(GhostBehaviour))
+                go.AddComponent<Wander>();
+            else {
                 go.AddComponent<Seek>();
                 Set(go.AddComponent<Avoid>(), "collisionMask", (LayerMask)LayerMask.GetMask("Enemy", "Ghost"));
             }
-            steering(go);
             go.AddComponent<T>();
             return go;
         }).GetComponent<T>();
@@ -213,17 +211,17 @@ public static class LevelScene {
 
         // one object carries the six buff spells, in the order of the spawn probabilities
         var buffs = Obj("BuffSpells", spells.transform);
-        Buff<SpellSlowMotion>(buffs, "Every alien walks slower for a while.", s => Set(s, "durationIncPerLevel", five(1f)));
-        Buff<SpellSmartPortals>(buffs, "Every portal takes every alien for a while.", s => Set(s, "durationIncPerLevel", five(1f)));
-        Buff<SpellTimeCollapse>(buffs, "A wave sweeps every alien off the field.", s => {
+        BuffSpell<SpellSlowMotion>(buffs, "Every alien walks slower for a while.", s => Set(s, "durationIncPerLevel", five(1f)));
+        BuffSpell<SpellSmartPortals>(buffs, "Every portal takes every alien for a while.", s => Set(s, "durationIncPerLevel", five(1f)));
+        BuffSpell<SpellTimeCollapse>(buffs, "A wave sweeps every alien off the field.", s => {
             Set(s, "expansionTimeIncreasePerLevel", five(0.5f));
             var wave = new SpellTimeCollapse.SpellTimeCollapseWaveParams { AddsEnergy = true };
             Set(wave, "radiusExpansionEasing", GoEaseType.SineOut);
             Set(s, "waveParams", wave);
         });
-        Buff<SpellPortalScale>(buffs, "The portals get narrower for a while.", s => { });
-        Buff<SpellPortalInertia>(buffs, "The ring keeps turning after you let go.", s => { });
-        Buff<SpellColorblind>(buffs, "Colours fade away for a while.", s => { });
+        BuffSpell<SpellPortalScale>(buffs, "The portals get narrower for a while.", s => { });
+        BuffSpell<SpellPortalInertia>(buffs, "The ring keeps turning after you let go.", s => { });
+        BuffSpell<SpellColorblind>(buffs, "Colours fade away for a while.", s => { });
         Set(spells, "buffsSpellsParent", buffs.transform);
 
         Set(spells, "buffPrefab", Prefab(null, () => {
@@ -267,7 +265,7 @@ public static class LevelScene {
         return spells;
     }
 
-    static void Buff<T>(GameObject go, string description, Action<T> values) where T : Spell {
+    static void BuffSpell<T>(GameObject go, string description, Action<T> values) where T : Spell {
         var spell = go.AddComponent<T>();
         Set(spell, "buffDescription", description);
         values(spell);
@@ -446,10 +444,6 @@ public static class LevelScene {
         rt.anchorMax = Vector2.one;
         rt.offsetMin = Vector2.zero;
         rt.offsetMax = Vector2.zero;
-    }
-
-    static void SetProbabilities(ProbabilitiesDistribution distribution, params float[] percents) {
-        Set(distribution, "probs", percents);
     }
 
     /// <summary>A tutorial hand: a sprite with its helper, in world space.</summary>

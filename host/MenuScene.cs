@@ -48,7 +48,9 @@ public static class MenuScene {
         Set(getEnergy, "textEnergyAdded", Text("TextEnergyAdded", t, "Energy added!"));
         Set(getEnergy, "textError", Text("TextError", t, "Sorry, no video available :("));
         Set(getEnergy, "btnWatch", Button("BtnWatch", t, getEnergy.OnButtonWatchPressed));
-        Set(getEnergy, "animAlient", Comp<Animator>("Alien", t, true));
+        var alien = Comp<Animator>("Alien", t, true);
+        Controller(alien, State("Idle", null, 0f), State("EnergyAdded", "energyAdded", 1f));
+        Set(getEnergy, "animAlient", alien);
         Set(getEnergy, "frameRaycastBlocker", Comp<Selectable>("Frame", t, true));
         Button("BtnGetEnergyClose", t, getEnergy.OnButtonClosePressed);
 
@@ -121,8 +123,10 @@ public static class MenuScene {
         var aliens = Comp<CanvasGroup>("Aliens", t, true);
         Set(main, "aliensCanvas", aliens);
         for (int i = 0; i < 3; i++) {
-            var alien = Comp<Animator>("Alien" + (i + 1), aliens.transform, true).gameObject.AddComponent<UIAlienHandler>();
-            alien.gameObject.AddComponent<Image>();
+            var anim = Comp<Animator>("Alien" + (i + 1), aliens.transform, true);
+            Controller(anim, State("Idle", null, 0f), State("Anim1", "anim1", 1f), State("Anim2", "anim2", 1f), State("Anim3", "anim3", 1f));
+            anim.gameObject.AddComponent<Image>();
+            var alien = anim.gameObject.AddComponent<UIAlienHandler>();
             Set(alien, "triggersIdsStrings", new[] { "anim1", "anim2", "anim3" });
             Set(alien, "characterIdx", i);
             Set(alien, "useForAnimationsAchievement", true);

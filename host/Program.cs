@@ -18,15 +18,17 @@ public static class Program {
         EngineHost.LoadScene((int)SceneType.Menu);
         Console.WriteLine("scene Menu loaded");
 
+        // one command a line; # starts a comment; the end of the input quits too
         using (TextReader input = script != null ? new StreamReader(script) : Console.In) {
             string line;
             while ((line = input.ReadLine()) != null) {
                 line = line.Trim();
                 if (line.Length == 0 || line.StartsWith("#")) continue;
-                if (line == "quit") { Console.WriteLine("> quit"); break; }
+                if (line == "quit") break;
                 Commands.Run(line);
             }
         }
+        Commands.Run("quit");
         return 0;
     }
 }

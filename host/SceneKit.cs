@@ -121,7 +121,7 @@ public static class SceneKit {
     }
 
     static bool IsValueClass(Type t) {
-        if (!t.IsClass || t == typeof(string) || typeof(UnityEngine.Object).IsAssignableFrom(t) || t.IsAbstract) return false;
+        if (!t.IsClass || t.IsAbstract || typeof(UnityEngine.Object).IsAssignableFrom(t) || t.Assembly == typeof(object).Assembly) return false;
         return t.IsDefined(typeof(SerializableAttribute), false) || typeof(UnityEventBase).IsAssignableFrom(t) || t == typeof(AnimationCurve);
     }
 

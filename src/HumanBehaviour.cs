@@ -30,7 +30,7 @@ public class HumanBehaviour : EnemyBehaviour
 
         ReachedHouse = false;
 
-        steeringBehaviorsByState = new SteeringBehaviors[3];
+        steeringBehaviorsByState = new SteeringBehaviors[(int)EnemyState.Idle + 1];
         steeringBehaviorsByState[(int)EnemyState.Pooled] = SteeringBehaviors.Avoid;
         steeringBehaviorsByState[(int)EnemyState.Moving] = SteeringBehaviors.Seek | SteeringBehaviors.Avoid;
         steeringBehaviorsByState[(int)EnemyState.PerformingSpecialAction] = SteeringBehaviors.Seek | SteeringBehaviors.Avoid;

@@ -181,6 +181,8 @@ namespace UnityEngine
 					Rigidbody2D rb = b.attachedRigidbody;
 					if (ra == null && rb == null || (object)ra == rb && ra != null || a.gameObject == b.gameObject)
 						continue;
+					if (s_IgnoredLayers[a.gameObject.layer, b.gameObject.layer])
+						continue;
 					if (!Overlaps(a, b))
 						continue;
 					long key = PairKey(a, b);
@@ -210,7 +212,15 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void ResetContacts() { s_Touching.Clear(); }
+		internal static void ResetContacts() { s_Touching.Clear(); Array.Clear(s_IgnoredLayers, 0, s_IgnoredLayers.Length); }
+
+		private static readonly bool[,] s_IgnoredLayers = new bool[32, 32];
+
+		/// <summary>The layer collision matrix of the project's physics settings: such pairs never touch.</summary>
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+		{
+			s_IgnoredLayers[layer1, layer2] = s_IgnoredLayers[layer2, layer1] = ignore;
+		}
 
 		private static long PairKey(Collider2D a, Collider2D b)
 		{

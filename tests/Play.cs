@@ -1,0 +1,67 @@
+// Test helpers: start the game as the host does, step time, feed input, read what the player sees.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Play {
+    public static string Data { get; private set; }
+
+    /// <summary>A fresh data folder (or the given one), the host's setup, the Menu scene and its first frames.</summary>
+    public static void Start(int seed = 1, string data = null, bool tutorialDone = true) {
+        Data = data ?? Path.Combine(Path.GetTempPath(), "portals-test-" + Guid.NewGuid().ToString("N"));
+        Boot.Start(Data, seed);
+        if (tutorialDone && data == null) PlayerProfile.SaveInt("key_tutorialCompletionCount", 1);
+        EngineHost.LoadScene((int)SceneType.Menu);
+        EngineHost.Step(30);
+    }
+
+    /// <summary>Quits as the app does and starts again on the same data folder.</summary>
+    public static void Restart(int seed = 1) {
+        EngineHost.Quit();
+        Start(seed, Data);
+    }
+
+    /// <summary>From the main menu through the pre-game page (no skills) into a round.</summary>
+    public static void ToLevel() {
+        Click("BtnPlay");
+        Wait(1);
+        if (Open<PagePreGameHandlers>()) Click("BtnPreGamePlay");
+        Wait(3);
+        Assert.NotNull(Object.FindObjectOfType<GameManager>());
+    }
+
+    public static void Wait(float seconds) { EngineHost.RunSeconds(seconds); }
+
+    public static void Frames(int n) { EngineHost.Step(n); }
+
+    /// <summary>Clicks the active Selectable of that name; fails when there is none or nothing handled it.</summary>
+    public static void Click(string name) {
+        var target = Object.FindObjectsOfType<Selectable>().FirstOrDefault(s => s.name == name && s.gameObject.activeInHierarchy);
+        Assert.True(target != null, "no active " + name);
+        Assert.True(EngineHost.Click(target.gameObject), "nothing handled the click on " + name);
+        EngineHost.Step(1);
+    }
+
+    public static void Run(string command) { Commands.Run(command); }
+
+    public static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
+
+    /// <summary>The page of that type is opened (FindObjectOfType sees active pages only).</summary>
+    public static bool Open<T>() where T : UIPage {
+        var page = Object.FindObjectOfType<T>();
+        return page != null && page.IsOpened;
+    }
+
+    /// <summary>The text of the active Text of that object name.</summary>
+    public static string Text(string name) {
+        var text = Object.FindObjectsOfType<Text>().FirstOrDefault(t => t.name == name);
+        Assert.True(text != null, "no active text " + name);
+        return text.text;
+    }
+}
