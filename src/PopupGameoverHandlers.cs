@@ -200,9 +200,7 @@ public class PopupGameoverHandlers : UIPage
                 // Adding the current energy to itself doubles it; after this line
                 // GameManager.Energy already holds the doubled amount.
                 GameManager.AddEnergyImmidiately(GameManager.Energy, EnergyIncrementSource.DoubleEnergyWithVideo);
-                // Because Energy was doubled on the line above, this passes four times the
-                // pre-video energy, e.g. 300 becomes 600 and then 1200 here.
-                PlayerProfile.EnergyScore.SetTempScore(GameManager.Energy * 2);
+                PlayerProfile.EnergyScore.SetTempScore(GameManager.Energy);
                 PlayerProfile.EnergyScore.Reset(true);
             }
         }, textEnergyDoubled.text, string.Empty, "double_energy");

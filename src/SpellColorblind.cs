@@ -36,9 +36,7 @@ public class SpellColorblind : Spell
 				return;
 
 			GameManager.MapManager.SetGrayscaleFactor(isEffectActive ? 1f : 0f, false);
-			// Reapplies the slot scale on both switches; the boolean argument is assumed to select
-			// on or off.
-			SharedManager.SetVolumeScaleSlot(VOLUME_SCALE_SLOT, GameManager.SpellManager.SharedColorblindProfile.VolumeScale, true);
+			SharedManager.SetVolumeScaleSlot(VOLUME_SCALE_SLOT, isEffectActive ? GameManager.SpellManager.SharedColorblindProfile.VolumeScale : 1f, true);
 			wasActive = isEffectActive;
 		}
 	}

@@ -19,7 +19,7 @@ public class TextBestFitGroup : MonoBehaviour {
 
 
 
-	void OnAwake() {
+	void Awake() {
 		for (int i = 0; i < texts.Length; i++) {
 			if (texts[i].resizeTextForBestFit) {
 				Logger.LogErrorFormat(this, "{0}: Text {1} is using Best Fit!", name, texts[i].name);

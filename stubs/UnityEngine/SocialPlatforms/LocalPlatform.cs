@@ -1,4 +1,4 @@
-// Stand-in for Unity's local social platform: the signed-in state, best scores and achievement progress of one data folder, in memory.
+// Stand-in for Unity's local social platform: the sign-in of one launch, and the best scores and achievement progress of one data folder, in memory.
 using System;
 using System.Collections.Generic;
 
@@ -17,7 +17,12 @@ namespace UnityEngine.SocialPlatforms
 		static LocalSocialData s_Current;
 		static string s_Path;
 
-		internal bool authenticated;
+		/// <summary>The sign-in lasts while the app runs: a new launch (EngineHost.Reset destroys every object) starts signed out.</summary>
+		internal GameObject session;
+		internal bool authenticated
+		{
+			get { return session != null; }
+		}
 		internal string defaultLeaderboard;
 		internal readonly Dictionary<string, long> scores = new Dictionary<string, long>();
 		internal readonly Dictionary<string, LocalAchievementRecord> achievements = new Dictionary<string, LocalAchievementRecord>();
@@ -60,7 +65,8 @@ namespace UnityEngine.SocialPlatforms
 		/// <summary>The local user always signs in.</summary>
 		public void Authenticate(Action<bool> callback)
 		{
-			LocalSocialData.Current.authenticated = true;
+			LocalSocialData.Current.session = new GameObject("SocialSession");
+			Object.DontDestroyOnLoad(LocalSocialData.Current.session);
 			Console.WriteLine("[Social] local user signed in");
 			if (callback != null)
 				callback(true);

@@ -1,0 +1,227 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Velvofen;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class MetaTests {
+    [Fact]
+    public void AMissionCompletedInPlayIsRewardedAndReplacedByTheNext() {
+        Play.Start();
+        StoreFront.Instance.GrantPots(100); // pots for the revives
+        Play.ToLevel();
+        Play.Wait(2);
+        Play.Click("BtnPause");
+        var slot = Slot("Score");
+        Assert.Equal((500 - PlayerProfile.DefaultScoreLong) + " to go", TextIn(slot, "TextProgress"));
+        Play.Click("BtnResume");
+
+        for (float t = 0; t < 150 && !Shows("Mission \"Score\" completed"); t += 0.5f) {
+            if (Play.Open<PopupSavemeHandlers>()) Play.Click("BtnSaveWithPots");
+            Play.Wait(0.5f);
+        }
+        Assert.True(Shows("Mission \"Score\" completed"));
+        Assert.True(PlayerProfile.GetBool("missionState0", false));
+
+        Play.Click("BtnPause");
+        Assert.Equal("Completed", TextIn(Slot("Score"), "TextProgress"));
+        int energy = StoreFront.Instance.EnergyAmount, runEnergy = GameManager.Energy;
+        ClickIn(Slot("Score"), "BtnGetReward");
+        var choose = Play.Find<PopupChooseRewardHandlers>();
+        Assert.True(choose.IsOpened);
+        Assert.Equal("100 ENERGY", TextIn(choose, "TextEnergyAmount"));
+        Assert.False(Child(choose, "BtnRewardPots").activeSelf); // this mission gives no pots
+        Assert.Equal("Get your reward!", TextIn(choose, "TextTitle"));
+        Play.Click("BtnRewardEnergy");
+        Assert.Equal(energy + 100, StoreFront.Instance.EnergyAmount);
+        Assert.Equal(runEnergy + 100, GameManager.Energy);
+        // the next mission of the order takes the slot
+        Assert.NotNull(Slot("Buff pickup"));
+        Assert.Equal(3, PlayerProfile.GetInt("currentMissionIdx0", -1));
+        Assert.Equal(4, PlayerProfile.GetInt("nextMissionIdx", -1));
+        Assert.False(PlayerProfile.GetBool("missionState0", true));
+    }
+
+    [Fact]
+    public void SkippingByVideoMovesTheMissionLaterAndCancellingKeepsIt() {
+        Play.Start();
+        Play.ToLevel();
+        Play.Click("BtnPause");
+        ClickIn(Slot("Score"), "BtnSkipMission");
+        Assert.True(Play.Open<PopupConfirmPurchaseHandlers>());
+        Play.Click("BtnConfirmCancel");
+        Assert.NotNull(Slot("Score"));
+
+        ClickIn(Slot("Score"), "BtnSkipMission");
+        Assert.Contains("mission will appear later", TextIn(Play.Find<PopupConfirmPurchaseHandlers>(), "TextTitle"));
+        Play.Click("BtnConfirmOk");
+        Play.Wait(1.5f);
+        Assert.Equal("MISSION SKIPPED!", Play.Text("TextTitleSuccess"));
+        Play.Wait(2);
+        Assert.False(Play.Open<PopupConfirmPurchaseHandlers>());
+        // the first mission of another group from the next unused index takes its place; Score comes back later
+        Assert.Null(Slot("Score"));
+        Assert.NotNull(Slot("Buff pickup"));
+        Assert.Equal("3;1;2;4;5;6;7;0;8;9;10;11;12;13", PlayerProfile.GetString("missions_order", null));
+        Assert.Equal(0, PlayerProfile.GetInt("currentMissionIdx0", -1));
+    }
+
+    [Fact]
+    public void ThePotsRewardGrantsPotsAndWithNoMissionLeftTheSlotEmpties() {
+        Play.Start();
+        // a profile that has drawn every mission: the last three, the one giving pots completed
+        PlayerProfile.SaveInt("nextMissionIdx", 14);
+        for (int i = 0; i < 3; i++) PlayerProfile.SaveInt("currentMissionIdx" + i, 13 - i);
+        PlayerProfile.SaveBool("missionState1", true);
+        Play.ToLevel();
+        Play.Click("BtnPause");
+        var first = Slot("Personal Portal master");
+        Assert.False(Child(Slot("Curiosity"), "BtnSkipMission").activeSelf); // nothing later to swap with
+        int pots = StoreFront.Instance.PotsAmount, energy = StoreFront.Instance.EnergyAmount;
+        ClickIn(first, "BtnGetReward");
+        Play.Click("BtnRewardPots");
+        Assert.Equal(pots + 1, StoreFront.Instance.PotsAmount);
+        Assert.Equal(energy, StoreFront.Instance.EnergyAmount);
+        Assert.False(first.gameObject.activeSelf);
+        Assert.Equal(-1, PlayerProfile.GetInt("currentMissionIdx1", 0));
+        Assert.False(Child(Play.Find<PopupPauseHandlers>(), "TextNoMissions").activeSelf);
+    }
+
+    [Fact]
+    public void GameOverReportsTheScoreAndTheAchievementsAndTheButtonsShowThem() {
+        Play.Start(3);
+        Play.ToLevel();
+        int ghosts = 0;
+        EventRelay.OnEnemySpawned += type => { if (type == EnemyType.Ghost) ghosts++; };
+        ToGameover();
+        long score = PlayerProfile.DefaultScoreLatestLong;
+        Assert.True(score > 0 && ghosts > 0);
+        Assert.Equal(score, BestOnBoard());
+        Assert.Equal(score.ToString(), PlayerProfile.GetString("leaderB_pub_leaderboard_score", null));
+        Assert.Equal(ghosts, GooglePlayGames.PlayGamesPlatform.Instance.GetAchievement("achievement_NeedMoreGhosts").CurrentSteps);
+
+        Play.Click("BtnGameoverMenu");
+        Play.Wait(3);
+        Assert.Contains("leaderboard_score: " + score, Printed(() => Play.Click("BtnLeaderboards")));
+        Assert.Contains("achievement_NeedMoreGhosts: locked, 0%, " + ghosts + " steps", Printed(() => Play.Click("BtnAchievements")));
+    }
+
+    [Fact]
+    public void ARecordKeptLocallyIsPostedAtSignInAndALowerScoreLeavesIt() {
+        Play.Start();
+        PlayerProfile.SaveString("leaderB_leaderboard_score", "9000"); // a record the board has not had yet
+        Play.Restart();
+        Assert.Equal(9000, BestOnBoard());
+        Assert.Equal("9000", PlayerProfile.GetString("leaderB_pub_leaderboard_score", null));
+        Play.ToLevel();
+        ToGameover();
+        Assert.False(GameManager.IsLastScoreRecord);
+        Assert.Contains("9000", Play.Text("TextBestScoreValue"));
+        Assert.Equal(9000, BestOnBoard());
+    }
+
+    [Fact]
+    public void PushIsSetUpAndAPromoOfferGrantsEnergyAndPotsAndAlertsOnlyWithATitleAndMessage() {
+        string boot = Printed(() => Play.Start());
+        Assert.Contains("[Batch] push set up", boot);
+        Assert.Contains("[Batch] registered for remote notifications", boot);
+        int energy = StoreFront.Instance.EnergyAmount, pots = StoreFront.Instance.PotsAmount;
+        Assert.True(Batch.BatchPlugin.RaiseOfferForTest(new Dictionary<string, int> { { "ENERGY", 500 }, { "POTS", 3 }, { "GEMS", 7 } },
+            new Dictionary<string, string> { { "reward_title", "Gift" }, { "reward_message", "For you" } }));
+        Play.Frames(1);
+        Assert.Equal(energy + 500, StoreFront.Instance.EnergyAmount);
+        Assert.Equal(pots + 3, StoreFront.Instance.PotsAmount);
+        Assert.Equal((energy + 500).ToString(), Play.Text("TextEnergy"));
+        Assert.NotNull(PlayerProfile.GetString("PROMO_REWARD_DATE", null));
+        Assert.True(NPBinding.Answer("Ok"));
+
+        Batch.BatchPlugin.RaiseOfferForTest(new Dictionary<string, int> { { "POTS", 1 } }, new Dictionary<string, string> { { "reward_title", "Gift" } });
+        Assert.False(NPBinding.Answer("Ok"));
+    }
+
+    [Fact]
+    public void SharingShowsTheFacebookErrorAndTheUniversalShareGivesInputBack() {
+        Play.Start();
+        Play.ToLevel();
+        ToGameover();
+        Play.Click("BtnShareFacebook");
+        Assert.True(Play.Open<PopupErrorHandlers>());
+        Assert.Equal("Facebook service is not found!", Play.Text("TextError"));
+        Play.Click("BtnErrorClose");
+        Play.Wait(1);
+
+        var share = Child(Play.Find<PopupGameoverHandlers>(), "BtnShareUniversal");
+        string printed = Printed(() => Assert.True(EngineHost.Click(share)));
+        Assert.Contains("I just scored " + PlayerProfile.DefaultScoreLatestLong + " in ", printed);
+        Assert.False(InputManager.GetGlobalInputEnabled());
+        Play.Frames(1);
+        Assert.True(InputManager.GetGlobalInputEnabled());
+        Play.Click("BtnGameoverMenu");
+        Play.Wait(3);
+        Assert.True(Play.Open<PageMainHandlers>());
+    }
+
+    [Fact]
+    public void TextBestFitGroupReportsATextUsingBestFit() {
+        Play.Start();
+        var go = new GameObject("Group", typeof(RectTransform));
+        go.SetActive(false);
+        var text = SceneKit.Text("Label", go.transform, "Hi");
+        text.resizeTextForBestFit = true;
+        SceneKit.Set(go.AddComponent<TextBestFitGroup>(), "texts", new[] { text });
+        Assert.Contains("Group: Text Label is using Best Fit!", Printed(() => go.SetActive(true)));
+    }
+
+    #region Helpers
+    static void ToGameover() {
+        for (int i = 0; i < 60 && !Play.Open<PopupSavemeHandlers>(); i++) Play.Wait(0.5f);
+        Play.Click("BtnSavemeClose");
+        Play.Wait(1);
+        Assert.True(Play.Open<PopupGameoverHandlers>());
+    }
+
+    /// <summary>The local user's best score on the Score board, as the sign-in stand-in answers it.</summary>
+    static long BestOnBoard() {
+        var board = Social.CreateLeaderboard();
+        board.id = "leaderboard_score";
+        board.LoadScores(ok => Assert.True(ok));
+        return board.localUserScore.value;
+    }
+
+    static bool Shows(string part) {
+        return Object.FindObjectsOfType<Text>().Any(t => t.text.Contains(part));
+    }
+
+    /// <summary>The active mission slot showing that title (null when none does).</summary>
+    static MissionSlot Slot(string title) {
+        return Object.FindObjectsOfType<MissionSlot>().FirstOrDefault(s => TextIn(s, "TextTitle") == title);
+    }
+
+    static string TextIn(Component parent, string name) {
+        return parent.GetComponentsInChildren<Text>(true).First(t => t.name == name).text;
+    }
+
+    /// <summary>The object of that name under parent, active or not.</summary>
+    static GameObject Child(Component parent, string name) {
+        return parent.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
+    }
+
+    static void ClickIn(Component parent, string name) {
+        Assert.True(EngineHost.Click(Child(parent, name)), "nothing handled the click on " + name);
+        Play.Frames(1);
+    }
+
+    /// <summary>What the stand-ins print while the action runs.</summary>
+    static string Printed(Action action) {
+        var before = Console.Out;
+        var writer = new StringWriter();
+        Console.SetOut(writer);
+        try { action(); } finally { Console.SetOut(before); }
+        return writer.ToString();
+    }
+    #endregion
+}
