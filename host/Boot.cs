@@ -1,5 +1,4 @@
 // The host's setup: engine state, screen, layers, seed, data folder, scenes and Singletons prefabs.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

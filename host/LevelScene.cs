@@ -56,7 +56,7 @@ public static class LevelScene {
         ((RectTransform)canvas.transform).sizeDelta = new Vector2(1920, 1080);
         roots.Add(canvas.gameObject);
         var inputPanel = Image("InputPanel", canvas.transform); // full-screen, under the pages
-        Stretch(inputPanel.rectTransform);
+        Utility.ScretchToParent(inputPanel.rectTransform);
         var gui = BuildPages(canvas.transform);
 
         roots.Add(BuildSpellManager(gui).gameObject);
@@ -425,7 +425,7 @@ public static class LevelScene {
     /// <summary>A page object, inactive as in the scene file: GUIManager activates the pages for its lookups.</summary>
     static T Page<T>(string name, Transform canvas) where T : UIPage {
         var page = Comp<T>(name, canvas, true);
-        Stretch((RectTransform)page.transform);
+        Utility.ScretchToParent((RectTransform)page.transform);
         page.gameObject.SetActive(false);
         return page;
     }
@@ -439,13 +439,6 @@ public static class LevelScene {
     #endregion
 
     #region Pieces
-    static void Stretch(RectTransform rt) {
-        rt.anchorMin = Vector2.zero;
-        rt.anchorMax = Vector2.one;
-        rt.offsetMin = Vector2.zero;
-        rt.offsetMax = Vector2.zero;
-    }
-
     /// <summary>A tutorial hand: a sprite with its helper, in world space.</summary>
     static T Hand<T>(string name, Transform parent) where T : HandHelper {
         var go = Obj(name, parent);
@@ -462,15 +455,6 @@ public static class LevelScene {
     /// <summary>A material for a shader the art would hold (materials have no blank form).</summary>
     static Material Mat(string name) {
         return new Material(Shader.Find(name)) { name = name };
-    }
-
-    static EngineHost.AnimState State(string name, string trigger, float length, string speed = null, Type[] behaviours = null, string end = null) {
-        return new EngineHost.AnimState { name = name, trigger = trigger, length = length, speedParameter = speed, behaviours = behaviours, endMessage = end };
-    }
-
-    /// <summary>The plainest controller: the first state is the default one, the others run their length and return.</summary>
-    static void Controller(Animator animator, params EngineHost.AnimState[] states) {
-        animator.runtimeAnimatorController = EngineHost.AnimatorController(states);
     }
 
     static SpriteRenderer Sprite(GameObject go, float width, float height, Color color) {

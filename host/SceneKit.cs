@@ -1,7 +1,5 @@
 // Scene-building helpers for the host: objects, UI pieces, private fields by reflection, blank placeholders.
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
@@ -93,13 +91,9 @@ public static class SceneKit {
     }
 
     /// <summary>A state entered by trigger (null: only Play/CrossFade) lasting length seconds; speed: a float parameter scaling it;
-    /// behaviours: samples of its StateMachineBehaviours (each Animator gets its own); end: the message sent at its end.</summary>
-    public static EngineHost.AnimState State(string name, string trigger, float length, string speed = null,
-            StateMachineBehaviour[] behaviours = null, string end = null) {
-        return new EngineHost.AnimState {
-            name = name, trigger = trigger, length = length, speedParameter = speed, endMessage = end,
-            behaviours = behaviours == null ? null : Array.ConvertAll(behaviours, b => b.GetType()),
-        };
+    /// behaviours: the types of its StateMachineBehaviours (each Animator gets its own); end: the message sent at its end.</summary>
+    public static EngineHost.AnimState State(string name, string trigger, float length, string speed = null, Type[] behaviours = null, string end = null) {
+        return new EngineHost.AnimState { name = name, trigger = trigger, length = length, speedParameter = speed, behaviours = behaviours, endMessage = end };
     }
 
     public static GameObject Prefab(string resourcePath, Func<GameObject> build) {
@@ -107,7 +101,7 @@ public static class SceneKit {
     }
 
     #region Blank placeholders
-    /// <summary>Does what Unity's serializer did silently: no serialized reference, [Serializable] value, array or List stays null.</summary>
+    /// <summary>Does what Unity's serializer did silently: no serialized reference, [Serializable] value or array stays null.</summary>
     public static void FillBlanks(GameObject root) {
         foreach (var mb in root.GetComponentsInChildren<MonoBehaviour>(true))
             FillObject(mb, mb.gameObject, 0);
@@ -137,7 +131,7 @@ public static class SceneKit {
                     if (v != null) f.SetValue(target, v);
                 }
                 if (v == null) continue;
-                if (IsValueClass(f.FieldType) || IsValueClass(v.GetType())) FillObject(v, owner, depth + 1);
+                if (IsValueClass(f.FieldType)) FillObject(v, owner, depth + 1);
                 else if (v is Array arr && IsValueClass(f.FieldType.GetElementType())) {
                     for (int i = 0; i < arr.Length; i++) {
                         var e = arr.GetValue(i) ?? Activator.CreateInstance(f.FieldType.GetElementType(), true);
@@ -145,25 +139,13 @@ public static class SceneKit {
                         FillObject(e, owner, depth + 1);
                     }
                 }
-                else if (v is IList list && f.FieldType.IsGenericType && IsValueClass(f.FieldType.GetGenericArguments()[0])) {
-                    for (int i = 0; i < list.Count; i++) {
-                        if (list[i] == null) list[i] = Activator.CreateInstance(f.FieldType.GetGenericArguments()[0], true);
-                        FillObject(list[i], owner, depth + 1);
-                    }
-                }
-                else if (f.FieldType.IsValueType && !f.FieldType.IsPrimitive && !f.FieldType.IsEnum && f.FieldType.Assembly != Engine
-                         && f.FieldType.IsDefined(typeof(SerializableAttribute), false)) {
-                    FillObject(v, owner, depth + 1); // boxed struct: filled, then written back
-                    f.SetValue(target, v);
-                }
             }
         }
     }
 
     static object Blank(Type type, string name, GameObject owner, int depth) {
         if (type == typeof(string)) return "";
-        if (type.IsArray) return type.GetArrayRank() == 1 ? Array.CreateInstance(type.GetElementType(), 0) : null;
-        if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+        if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
         if (IsValueClass(type)) return Activator.CreateInstance(type, true);
         if (type.IsAbstract || type.IsInterface || !typeof(UnityEngine.Object).IsAssignableFrom(type)) return null;
         bool ui = owner.GetComponent<RectTransform>() != null;
@@ -183,7 +165,6 @@ public static class SceneKit {
             if (asset) EngineHost.Prefab(null, make); else make();
             return c;
         }
-        if (typeof(ScriptableObject).IsAssignableFrom(type)) return ScriptableObject.CreateInstance(type);
         return type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
             ? Activator.CreateInstance(type, true) : null;
     }

@@ -17,32 +17,23 @@ public class ButtonBehaviour : MonoBehaviour, IPointerDownHandler, IPointerUpHan
     [SerializeField]
     private SoundClip releasedSoundDisabled;
 
-    public SoundClip PressedSound { get { return pressedSound; } set { pressedSound = value; } }
-    public SoundClip ReleasedSound { get { return releasedSound; } set { releasedSound = value; } }
-    public SoundClip PressedSoundDisabled { get { return pressedSoundDisabled; } set { pressedSoundDisabled = value; } }
-    public SoundClip ReleasedSoundDisabled { get { return releasedSoundDisabled; } set { releasedSoundDisabled = value; } }
+    public SoundClip PressedSound { set { pressedSound = value; } }
+    public SoundClip ReleasedSound { set { releasedSound = value; } }
+    public SoundClip PressedSoundDisabled { set { pressedSoundDisabled = value; } }
+    public SoundClip ReleasedSoundDisabled { set { releasedSoundDisabled = value; } }
 
     public void OnPointerDown(PointerEventData eventData)
     {
-        Play(IsInteractable() ? pressedSound : pressedSoundDisabled);
+        (IsInteractable() ? pressedSound : pressedSoundDisabled).Play();
     }
 
     public void OnPointerUp(PointerEventData eventData)
     {
-        Play(IsInteractable() ? releasedSound : releasedSoundDisabled);
+        (IsInteractable() ? releasedSound : releasedSoundDisabled).Play();
     }
 
     private bool IsInteractable()
     {
-        Selectable selectable = GetComponent<Selectable>();
-        return selectable == null || selectable.interactable;
-    }
-
-    private static void Play(SoundClip sound)
-    {
-        if (sound != null)
-        {
-            sound.Play();
-        }
+        return GetComponent<Selectable>().interactable;
     }
 }

@@ -11,7 +11,7 @@ public static class PostProcessCustomCallback
     private static Action<RenderTexture, RenderTexture> listeners;
 
     /// <summary> High quality post-processing (the collapse effect then uses a white background) </summary>
-    public static bool HD { get; set; }
+    public static bool HD { get; }
 
 
     public static void AddListener(Action<RenderTexture, RenderTexture> listener)

@@ -96,7 +96,7 @@ public class ScreenFader
         if (duration <= 0f)
         {
             Apply(to);
-            Finish();
+            onFinished();
             return;
         }
 
@@ -128,16 +128,6 @@ public class ScreenFader
             Apply(to);
         }
 
-        Finish();
-    }
-
-    private void Finish()
-    {
-        Action finished = onFinished;
-        onFinished = null;
-        if (finished != null)
-        {
-            finished();
-        }
+        onFinished();
     }
 }

@@ -71,7 +71,7 @@ namespace AppodealAds.Unity.Api
 
 		internal static AdNetwork Existing
 		{
-			get { return s_Current != null ? s_Current : null; }
+			get { return s_Current; }
 		}
 
 		internal static AdNetwork Current

@@ -9,18 +9,9 @@ namespace Batch
 	{
 		static BatchPlugin s_Started;
 
-		readonly UnlockModule m_Unlock = new UnlockModule();
-		readonly PushModule m_Push = new PushModule();
+		public UnlockModule Unlock { get; } = new UnlockModule();
 
-		public UnlockModule Unlock
-		{
-			get { return m_Unlock; }
-		}
-
-		public PushModule Push
-		{
-			get { return m_Push; }
-		}
+		public PushModule Push { get; } = new PushModule();
 
 		public void StartPlugin(Config config)
 		{
@@ -39,7 +30,7 @@ namespace Batch
 			var list = new List<Resource>();
 			foreach (var pair in resources)
 				list.Add(new Resource(pair.Key, pair.Value));
-			s_Started.m_Unlock.redeem(new Offer(list, new Dictionary<string, string>(additionalParameters)));
+			s_Started.Unlock.redeem(new Offer(list, additionalParameters));
 			return true;
 		}
 	}

@@ -7,20 +7,10 @@ namespace GooglePlayGames
 {
 	public class PlayGamesPlatform
 	{
-		static PlayGamesPlatform s_Instance;
-
 		/// <summary>When true the platform prints what it is asked to do.</summary>
 		public static bool DebugLogEnabled { get; set; }
 
-		public static PlayGamesPlatform Instance
-		{
-			get
-			{
-				if (s_Instance == null)
-					s_Instance = new PlayGamesPlatform();
-				return s_Instance;
-			}
-		}
+		public static PlayGamesPlatform Instance { get; } = new PlayGamesPlatform();
 
 		PlayGamesPlatform()
 		{

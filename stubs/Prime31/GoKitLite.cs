@@ -172,8 +172,6 @@ namespace Prime31.GoKitLite
 
 		void Update()
 		{
-			removeDeadTweens();
-
 			float dt = Time.deltaTime;
 			float unscaledDt = Time.unscaledDeltaTime;
 			// tweens started by callbacks during this pass wait for the next frame
@@ -191,11 +189,6 @@ namespace Prime31.GoKitLite
 				}
 			}
 
-			removeDeadTweens();
-		}
-
-		void removeDeadTweens()
-		{
 			_tweens.RemoveAll(t => t.dead);
 		}
 
@@ -239,29 +232,21 @@ namespace Prime31.GoKitLite
 
 				tween.dead = true;
 				if (bringToCompletion)
-					bringTweenToCompletion(tween);
+				{
+					tween.complete();
+					if (tween.onComplete != null)
+						tween.onComplete(tween.transform);
+				}
 				return true;
 			}
 			return false;
 		}
 
+		/// <summary>The game only stops all tweens without completing them (bringToCompletion false).</summary>
 		public void stopAllTweens(bool bringToCompletion)
 		{
-			List<Tween> stopped = _tweens.FindAll(t => !t.dead);
-			foreach (Tween tween in stopped)
+			foreach (Tween tween in _tweens)
 				tween.dead = true;
-			if (bringToCompletion)
-			{
-				foreach (Tween tween in stopped)
-					bringTweenToCompletion(tween);
-			}
-		}
-
-		static void bringTweenToCompletion(Tween tween)
-		{
-			tween.complete();
-			if (tween.onComplete != null)
-				tween.onComplete(tween.transform);
 		}
 	}
 }

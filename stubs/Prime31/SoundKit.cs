@@ -1,6 +1,5 @@
 // Stand-in for Prime31's SoundKit: sound effects and background music on AudioSources, with volume and pitch fades over unscaled time.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class SoundKit : MonoBehaviour
@@ -39,24 +38,21 @@ public class SoundKit : MonoBehaviour
 				Fade f = volumeFade;
 				audioSource.volume = f.advance(dt);
 				if (f.done)
-					finish(ref volumeFade, f);
+				{
+					volumeFade = null;
+					f.finish();
+				}
 			}
 			if (pitchFade != null)
 			{
 				Fade f = pitchFade;
 				audioSource.pitch = f.advance(dt);
 				if (f.done)
-					finish(ref pitchFade, f);
+				{
+					pitchFade = null;
+					f.finish();
+				}
 			}
-		}
-
-		static void finish(ref Fade slot, Fade f)
-		{
-			// a fade started by the handler takes the slot
-			if (slot == f)
-				slot = null;
-			if (f.onComplete != null)
-				f.onComplete();
 		}
 	}
 
@@ -66,7 +62,7 @@ public class SoundKit : MonoBehaviour
 		readonly float to;
 		readonly float duration;
 		readonly Func<float, float, float> ease;
-		internal readonly Action onComplete;
+		readonly Action onComplete;
 		float elapsed;
 		internal bool done;
 
@@ -87,8 +83,13 @@ public class SoundKit : MonoBehaviour
 				done = true;
 				return to;
 			}
-			float p = ease != null ? ease(elapsed, duration) : elapsed / duration;
-			return from + (to - from) * p;
+			return from + (to - from) * ease(elapsed, duration);
+		}
+
+		internal void finish()
+		{
+			if (onComplete != null)
+				onComplete();
 		}
 	}
 
@@ -107,14 +108,9 @@ public class SoundKit : MonoBehaviour
 		}
 	}
 
-	float _soundEffectVolume = 1f;
 	AudioSource _oneShotSource;
 
-	public float soundEffectVolume
-	{
-		get { return _soundEffectVolume; }
-		set { _soundEffectVolume = value; }
-	}
+	public float soundEffectVolume { get; set; } = 1f;
 
 	/// <summary>Null until the first playBackgroundMusic; set at once by it.</summary>
 	public SKSound backgroundSound { get; private set; }
@@ -124,7 +120,7 @@ public class SoundKit : MonoBehaviour
 	{
 		if (_oneShotSource == null)
 			_oneShotSource = gameObject.AddComponent<AudioSource>();
-		_oneShotSource.PlayOneShot(clip, volumeScale * _soundEffectVolume);
+		_oneShotSource.PlayOneShot(clip, volumeScale * soundEffectVolume);
 	}
 
 	/// <summary>Plays clip as the background music at volume and normal pitch; fades already running on it go on.</summary>

@@ -56,15 +56,11 @@ namespace Soomla
 
 		static string Escape(string s)
 		{
-			if (s == null)
-				return "\\0";
 			return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
 		}
 
 		static string Unescape(string s)
 		{
-			if (s == "\\0")
-				return null;
 			var sb = new StringBuilder(s.Length);
 			for (int i = 0; i < s.Length; i++)
 			{

@@ -5,8 +5,6 @@ namespace UnityEngine
 {
 	public class AndroidJavaObject : IDisposable
 	{
-		public AndroidJavaObject(string className, params object[] args) { throw NotAndroid(); }
-
 		internal AndroidJavaObject() { }
 
 		internal static Exception NotAndroid() { return new Exception("JNI: Unable to find the Java runtime: AndroidJavaObject is only available on Android."); }

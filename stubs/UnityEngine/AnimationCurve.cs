@@ -6,31 +6,18 @@ namespace UnityEngine
 	[Serializable]
 	public struct Keyframe
 	{
-		[SerializeField] private float m_Time, m_Value, m_InTangent, m_OutTangent;
-
-		public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-
-		public Keyframe(float time, float value, float inTangent, float outTangent)
-		{
-			m_Time = time; m_Value = value; m_InTangent = inTangent; m_OutTangent = outTangent;
-		}
-
-		public float time { get { return m_Time; } set { m_Time = value; } }
-		public float value { get { return m_Value; } set { m_Value = value; } }
-		public float inTangent { get { return m_InTangent; } set { m_InTangent = value; } }
-		public float outTangent { get { return m_OutTangent; } set { m_OutTangent = value; } }
+		/// <summary>Keys come only from serialized data, which no caller gives here.</summary>
+		public float time { get; }
+		public float value { get; }
+		public float inTangent { get; }
+		public float outTangent { get; }
 	}
 
 	[Serializable]
 	public class AnimationCurve
 	{
-		[SerializeField] private Keyframe[] m_Keys;
+		[SerializeField] private Keyframe[] m_Keys = new Keyframe[0];
 
-		public AnimationCurve(params Keyframe[] keys) { m_Keys = keys ?? new Keyframe[0]; Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); }
-
-		public AnimationCurve() : this(new Keyframe[0]) { }
-
-		public Keyframe[] keys { get { return (Keyframe[])m_Keys.Clone(); } set { m_Keys = (Keyframe[])value.Clone(); Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); } }
 		public int length { get { return m_Keys.Length; } }
 		public Keyframe this[int index] { get { return m_Keys[index]; } }
 

@@ -12,12 +12,6 @@ namespace UnityEngine
 
 	public struct AnimatorStateInfo
 	{
-		internal int m_Name;
-		internal float m_Length, m_NormalizedTime;
-
-		public int shortNameHash { get { return m_Name; } }
-		public float length { get { return m_Length; } }
-		public float normalizedTime { get { return m_NormalizedTime; } }
 	}
 
 	public abstract class StateMachineBehaviour : ScriptableObject
@@ -28,13 +22,12 @@ namespace UnityEngine
 
 	/// <summary>
 	/// Plays the controller's states: a trigger or Play/CrossFade enters a state, which runs its length (scaled by its speed
-	/// parameter and speed), then exits (OnStateExit, its end message) and the default state is entered again.
+	/// parameter), then exits (OnStateExit, its end message) and the default state is entered again.
 	/// Advanced once a frame by EngineHost while the object is active and the Animator enabled.
 	/// </summary>
 	public class Animator : Behaviour
 	{
 		[SerializeField] private RuntimeAnimatorController m_Controller;
-		[SerializeField] private float m_Speed = 1f;
 
 		[NonSerialized] private Dictionary<int, float> m_Floats;
 		[NonSerialized] private Dictionary<int, bool> m_Bools;
@@ -51,8 +44,6 @@ namespace UnityEngine
 			get { return m_Controller; }
 			set { m_Controller = value; }
 		}
-
-		public float speed { get { return m_Speed; } set { m_Speed = value; } }
 
 		private Dictionary<int, float> Floats { get { return m_Floats ?? (m_Floats = new Dictionary<int, float>()); } }
 		private Dictionary<int, bool> Bools { get { return m_Bools ?? (m_Bools = new Dictionary<int, bool>()); } }
@@ -76,16 +67,16 @@ namespace UnityEngine
 		public void SetFloat(int id, float value) { Floats[id] = value; }
 
 		/// <summary>Enters the state (by short or "Base Layer." name hash) at the next update.</summary>
-		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		public void Play(int stateNameHash, int layer, float normalizedTime)
 		{
 			m_PlayHash = stateNameHash;
-			m_PlayTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
+			m_PlayTime = normalizedTime;
 		}
 
-		/// <summary>No blending here: the state is entered as with Play.</summary>
-		public void CrossFade(int stateNameHash, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		/// <summary>No blending here: the state is entered from its start as with Play.</summary>
+		public void CrossFade(int stateNameHash, float transitionDuration)
 		{
-			Play(stateNameHash, layer, normalizedTime);
+			Play(stateNameHash, -1, 0f);
 		}
 
 		/// <summary>This Animator's own instance of the first state behaviour of type T.</summary>
@@ -121,32 +112,20 @@ namespace UnityEngine
 			return true;
 		}
 
-		private AnimatorStateInfo Info(int state)
-		{
-			EngineHost.AnimState s = m_Controller.m_States[state];
-			return new AnimatorStateInfo
-			{
-				m_Name = StringToHash(s.name),
-				m_Length = s.length,
-				m_NormalizedTime = s.length > 0 ? m_Time / s.length : 0,
-			};
-		}
-
 		private void Enter(int state, float normalizedTime)
 		{
 			m_State = state;
 			m_Time = normalizedTime * m_Controller.m_States[state].length;
 			foreach (StateMachineBehaviour b in m_Behaviours[state])
-				b.OnStateEnter(this, Info(state), 0);
+				b.OnStateEnter(this, new AnimatorStateInfo(), 0);
 		}
 
 		private void Exit()
 		{
 			if (m_State < 0)
 				return;
-			int state = m_State;
-			foreach (StateMachineBehaviour b in m_Behaviours[state])
-				b.OnStateExit(this, Info(state), 0);
+			foreach (StateMachineBehaviour b in m_Behaviours[m_State])
+				b.OnStateExit(this, new AnimatorStateInfo(), 0);
 			m_State = -1;
 		}
 
@@ -193,7 +172,7 @@ namespace UnityEngine
 			float paramSpeed = 1f, p;
 			if (cur.speedParameter != null && Floats.TryGetValue(StringToHash(cur.speedParameter), out p))
 				paramSpeed = p;
-			m_Time += deltaTime * m_Speed * paramSpeed;
+			m_Time += deltaTime * paramSpeed;
 			if (m_Time < cur.length)
 				return;
 			Exit();
@@ -207,11 +186,8 @@ namespace UnityEngine
 	/// <summary>A legacy animation clip's playback state (speed and normalized time).</summary>
 	public sealed class AnimationState
 	{
-		internal float m_Length = 1f;
-
 		public float speed { get; set; } = 1f;
 		public float normalizedTime { get; set; }
-		public float length { get { return m_Length; } }
 	}
 
 	/// <summary>Legacy animation: named states created on first use; Play runs them until their normalized time leaves 0..1 (clip length 1 s: no clip data here).</summary>
@@ -244,7 +220,7 @@ namespace UnityEngine
 			bool any = false;
 			foreach (AnimationState s in States.Values)
 			{
-				s.normalizedTime += s.speed * deltaTime / s.length;
+				s.normalizedTime += s.speed * deltaTime;
 				if (s.normalizedTime >= 0f && s.normalizedTime <= 1f)
 					any = true;
 				else

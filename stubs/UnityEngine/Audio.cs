@@ -3,18 +3,12 @@ using System;
 
 namespace UnityEngine
 {
-	public enum FFTWindow { Rectangular, Triangle, Hamming, Hanning, Blackman, BlackmanHarris }
+	public enum FFTWindow { BlackmanHarris = 5 }
 
 	public sealed class AudioClip : Object
 	{
-		[SerializeField] private float m_Length;
-
-		public float length { get { return m_Length; } }
-
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-		{
-			return new AudioClip { name = name, m_Length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
-		}
+		/// <summary>Seconds; clips carry no sample data here.</summary>
+		public float length { get; }
 	}
 
 	public sealed class AudioSource : Behaviour
@@ -30,12 +24,9 @@ namespace UnityEngine
 		public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
 		public float pitch { get { return m_Pitch; } set { m_Pitch = value; } }
 		public bool loop { get { return m_Loop; } set { m_Loop = value; } }
-		public float time { get { return m_Time; } set { m_Time = value; } }
-		public bool isPlaying { get { return m_Playing; } }
+		public float time { get { return m_Time; } }
 
 		public void Play() { m_Time = 0f; m_Playing = m_Clip != null; }
-		public void Stop() { m_Time = 0f; m_Playing = false; }
-		public void PlayOneShot(AudioClip clip) { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 
 		/// <summary>Silence: the spectrum is all zeros.</summary>
@@ -55,7 +46,10 @@ namespace UnityEngine
 				if (m_Loop)
 					m_Time %= len;
 				else
-					Stop();
+				{
+					m_Time = 0f;
+					m_Playing = false;
+				}
 			}
 		}
 	}

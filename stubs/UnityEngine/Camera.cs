@@ -5,8 +5,6 @@ namespace UnityEngine
 	{
 		[SerializeField] private bool m_Orthographic;
 		[SerializeField] private float m_OrthographicSize = 5f;
-		[SerializeField] private Color m_BackgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-		[System.NonSerialized] private float? m_Aspect;
 
 		/// <summary>The first enabled camera of an active object tagged MainCamera.</summary>
 		public static Camera main
@@ -23,14 +21,9 @@ namespace UnityEngine
 		/// <summary>Data only: the conversions below are those of an orthographic camera.</summary>
 		public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
 		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-		public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
 
-		/// <summary>Screen width / height unless set.</summary>
-		public float aspect
-		{
-			get { return m_Aspect ?? (float)Screen.width / Screen.height; }
-			set { m_Aspect = value; }
-		}
+		/// <summary>Screen width / height.</summary>
+		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
 		/// <summary>Screen pixels (z: distance in front of the camera) to world, through the camera's position and rotation.</summary>
 		public Vector3 ScreenToWorldPoint(Vector3 position)

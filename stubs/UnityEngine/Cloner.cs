@@ -49,19 +49,11 @@ namespace UnityEngine
 			return s_PlainStructs[t] = plain;
 		}
 
-		internal static Object Instantiate(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
+		internal static Object Instantiate(Object original, Vector3? position, Quaternion? rotation)
 		{
 			if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
 			var map = new Dictionary<Object, Object>(new RefComparer());
-			var srcGo = original as GameObject ?? (original as Component)?.m_GameObject;
-			if (srcGo == null)
-			{
-				var copy = (Object)Create(original.GetType());
-				copy.m_Name = original.name + "(Clone)";
-				CopyFields(original, copy, original.GetType(), map, 0);
-				return copy;
-			}
-
+			var srcGo = original as GameObject ?? ((Component)original).m_GameObject;
 			var root = CreateTree(srcGo, map);
 			foreach (var pair in new List<KeyValuePair<Object, Object>>(map))
 				if (pair.Key is Component) CopyComponent((Component)pair.Key, (Component)pair.Value, map);
@@ -69,17 +61,12 @@ namespace UnityEngine
 
 			var src = srcGo.m_Transform;
 			var t = root.m_Transform;
-			if ((object)parent != null)
-			{
-				t.m_Parent = parent;
-				parent.m_Children.Add(t);
-			}
 			if (position.HasValue)
 			{
 				t.position = position.Value;
 				t.rotation = rotation.Value;
 			}
-			else if (worldSpace || ((object)parent == null && !(src is RectTransform)))
+			else if (!(src is RectTransform))
 			{
 				// A plain object keeps its world pose; a UI object keeps its local layout (anchored position,
 				// size), so SetParent(parent, false) puts the copy where the original is, as the code expects.
@@ -177,8 +164,6 @@ namespace UnityEngine
 			}
 			var type = value.GetType();
 			if (IsPlainStruct(type) || value is string || depth > MaxDepth) return value;
-			var del = value as Delegate;
-			if (del != null) return Repoint(del, map);
 			var array = value as Array;
 			if (array != null)
 			{
@@ -196,20 +181,6 @@ namespace UnityEngine
 			var clone = existing != null && existing.GetType() == type ? existing : Create(type);
 			CopyFields(value, clone, type, map, depth + 1);
 			return clone;
-		}
-
-		/// <summary>A delegate bound to an object of the cloned tree is bound to that object's clone.</summary>
-		static Delegate Repoint(Delegate del, Dictionary<Object, Object> map)
-		{
-			Delegate result = null;
-			foreach (var d in del.GetInvocationList())
-			{
-				var target = d.Target as Object;
-				Object copy;
-				var bound = target != null && map.TryGetValue(target, out copy) ? Delegate.CreateDelegate(d.GetType(), copy, d.Method) : d;
-				result = Delegate.Combine(result, bound);
-			}
-			return result;
 		}
 	}
 }

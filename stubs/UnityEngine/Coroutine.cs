@@ -1,20 +1,18 @@
-// Stand-in for UnityEngine.YieldInstruction, WaitForSeconds and Coroutine: the coroutine scheduler's pieces.
+// Stand-in for UnityEngine.WaitForSeconds and Coroutine: the coroutine scheduler's pieces.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class YieldInstruction {}
-
 	/// <summary>Waits in scaled time; holds only its length, so one instance can be yielded again and again.</summary>
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal readonly float m_Seconds;
 		public WaitForSeconds(float seconds) { m_Seconds = seconds; }
 	}
 
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal readonly MonoBehaviour m_Owner;
 		internal readonly IEnumerator m_Routine;

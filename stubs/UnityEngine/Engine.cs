@@ -77,13 +77,7 @@ namespace UnityEngine
 		internal static Component AddComponent(GameObject go, Type type)
 		{
 			if (go.m_Destroyed) throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
-			if (type == typeof(Transform)) return go.m_Transform;
 			if (type == typeof(RectTransform)) return ToRectTransform(go);
-			if (type.IsAbstract || !typeof(Component).IsAssignableFrom(type))
-			{
-				Debug.LogError("Cannot add component of type " + type.Name);
-				return null;
-			}
 			if (type.IsDefined(typeof(DisallowMultipleComponent), false) && go.GetComponent(type) != null)
 			{
 				Debug.LogError("Can't add component '" + type.Name + "' to " + go.name + " because such a component is already added to the game object!");
@@ -249,11 +243,6 @@ namespace UnityEngine
 			var c = obj as Component;
 			if (c is Transform) { Debug.LogError("Can't destroy Transform component of '" + obj.name + "'."); return; }
 			if (c != null) { DestroyComponent(c); return; }
-			if (obj is ScriptableObject)
-			{
-				Send(obj, "OnDisable");
-				Send(obj, "OnDestroy");
-			}
 			obj.m_Destroyed = true;
 		}
 

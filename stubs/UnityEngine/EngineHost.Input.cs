@@ -31,7 +31,7 @@ namespace UnityEngine
 				return;
 			var ped = s_Pointer = new PointerEventData(EventSystem.current)
 			{
-				position = screenPos, pressPosition = screenPos, delta = Vector2.zero, eligibleForClick = true,
+				position = screenPos, delta = Vector2.zero, eligibleForClick = true,
 				button = PointerEventData.InputButton.Left,
 			};
 			SetHovered(ped, target);
@@ -85,7 +85,7 @@ namespace UnityEngine
 			PointerEventData ped = s_Pointer;
 			if (ped == null)
 			{
-				ped = s_Pointer = new PointerEventData(EventSystem.current) { pressPosition = screenPos, position = screenPos, button = PointerEventData.InputButton.Left };
+				ped = s_Pointer = new PointerEventData(EventSystem.current) { position = screenPos, button = PointerEventData.InputButton.Left };
 				SetHovered(ped, target);
 			}
 			if (ped.pointerDrag == null)

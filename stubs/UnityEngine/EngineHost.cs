@@ -82,9 +82,6 @@ namespace UnityEngine
 			Step((int)Math.Ceiling(seconds / Time.FrameStep - 1e-6));
 		}
 
-		/// <summary>OnApplicationPause(paused) to every script of the active scene objects.</summary>
-		public static void Pause(bool paused) { Engine.SendToAll("OnApplicationPause", paused); }
-
 		/// <summary>OnApplicationQuit to every script of the active scene objects; PlayerPrefs are saved, as Unity does on quit.</summary>
 		public static void Quit()
 		{

@@ -14,17 +14,10 @@ namespace UnityEngine
 		internal int m_Layer;
 		internal string m_Tag = "Untagged";
 
-		public GameObject(string name) : this(name, null) {}
+		public GameObject(string name) : this(name, false) {}
 
-		public GameObject(string name, params Type[] components)
-		{
-			m_Name = name;
-			bool rect = components != null && Array.IndexOf(components, typeof(RectTransform)) >= 0;
-			Engine.Register(this, rect);
-			if (components != null)
-				foreach (var t in components)
-					if (t != typeof(RectTransform) && t != typeof(Transform)) AddComponent(t);
-		}
+		/// <summary>Callers pass typeof(RectTransform) only: the object gets a RectTransform.</summary>
+		public GameObject(string name, params Type[] components) : this(name, Array.IndexOf(components, typeof(RectTransform)) >= 0) {}
 
 		internal GameObject(string name, bool rect)
 		{
@@ -33,7 +26,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return m_Transform; } }
-		public GameObject gameObject { get { return this; } }
 
 		public int layer { get { return m_Layer; } set { m_Layer = value; } }
 		public string tag { get { return m_Tag; } set { m_Tag = value; } }

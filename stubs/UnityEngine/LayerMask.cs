@@ -18,8 +18,6 @@ namespace UnityEngine
 		/// <summary>-1 when no layer has that name.</summary>
 		public static int NameToLayer(string layerName) { return Array.IndexOf(s_Names, layerName); }
 
-		public static string LayerToName(int layer) { return layer >= 0 && layer < s_Names.Length ? s_Names[layer] ?? "" : ""; }
-
 		public static int GetMask(params string[] layerNames)
 		{
 			int mask = 0;

@@ -36,17 +36,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null && routine.m_Owner == this) routine.Stop();
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (var c in m_Coroutines.ToArray())
-				if (c.m_Routine == routine) c.Stop();
-		}
-
 		public void StopAllCoroutines()
 		{
 			foreach (var c in m_Coroutines.ToArray()) c.Stop();
@@ -64,11 +53,5 @@ namespace UnityEngine
 		}
 
 		public void CancelInvoke() { m_Invokes.Clear(); }
-
-		public void CancelInvoke(string methodName) { m_Invokes.RemoveAll(i => i.method == methodName); }
-
-		public bool IsInvoking() { return m_Invokes.Count > 0; }
-
-		public bool IsInvoking(string methodName) { return m_Invokes.Exists(i => i.method == methodName); }
 	}
 }

@@ -42,10 +42,8 @@ namespace UnityEngine
 	public class Collider2D : Behaviour
 	{
 		[SerializeField] private bool m_IsTrigger;
-		[SerializeField] private Vector2 m_Offset;
 
 		public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
-		public Vector2 offset { get { return m_Offset; } set { m_Offset = value; } }
 
 		/// <summary>The Rigidbody2D on this object or the nearest parent.</summary>
 		internal Rigidbody2D attachedRigidbody
@@ -76,7 +74,7 @@ namespace UnityEngine
 		/// <summary>Centre through the transform; radius scaled by the larger of the world scale's x and y, as Unity does.</summary>
 		internal override bool WorldCircle(out Vector2 centre, out float radius)
 		{
-			centre = WorldPoint(offset);
+			centre = WorldPoint(Vector2.zero);
 			Vector3 s = transform.lossyScale;
 			radius = m_Radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y));
 			return true;
@@ -93,22 +91,19 @@ namespace UnityEngine
 		internal override Vector2[] WorldPolygon()
 		{
 			float hx = m_Size.x * 0.5f, hy = m_Size.y * 0.5f;
-			Vector2 o = offset;
 			return new[]
 			{
-				WorldPoint(new Vector2(o.x - hx, o.y - hy)), WorldPoint(new Vector2(o.x + hx, o.y - hy)),
-				WorldPoint(new Vector2(o.x + hx, o.y + hy)), WorldPoint(new Vector2(o.x - hx, o.y + hy)),
+				WorldPoint(new Vector2(-hx, -hy)), WorldPoint(new Vector2(hx, -hy)),
+				WorldPoint(new Vector2(hx, hy)), WorldPoint(new Vector2(-hx, hy)),
 			};
 		}
 	}
 
-	/// <summary>What OnCollisionEnter2D receives: the other object and its collider.</summary>
+	/// <summary>What OnCollisionEnter2D receives: the other object.</summary>
 	public class Collision2D
 	{
-		internal Collider2D m_Collider, m_OtherCollider;
+		internal Collider2D m_Collider;
 
-		public Collider2D collider { get { return m_Collider; } }
-		public Collider2D otherCollider { get { return m_OtherCollider; } }
 		public GameObject gameObject { get { return m_Collider != null ? m_Collider.gameObject : null; } }
 	}
 
@@ -206,8 +201,8 @@ namespace UnityEngine
 				}
 				else
 				{
-					EngineHost.SendToScripts(a.gameObject, "OnCollisionEnter2D", new Collision2D { m_Collider = b, m_OtherCollider = a });
-					EngineHost.SendToScripts(b.gameObject, "OnCollisionEnter2D", new Collision2D { m_Collider = a, m_OtherCollider = b });
+					EngineHost.SendToScripts(a.gameObject, "OnCollisionEnter2D", new Collision2D { m_Collider = b });
+					EngineHost.SendToScripts(b.gameObject, "OnCollisionEnter2D", new Collision2D { m_Collider = a });
 				}
 			}
 		}

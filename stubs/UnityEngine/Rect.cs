@@ -9,7 +9,6 @@ namespace UnityEngine
 		float m_XMin, m_YMin, m_Width, m_Height;
 
 		public Rect(float x, float y, float width, float height) { m_XMin = x; m_YMin = y; m_Width = width; m_Height = height; }
-		public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) {}
 
 		public float x { get { return m_XMin; } set { m_XMin = value; } }
 		public float y { get { return m_YMin; } set { m_YMin = value; } }
@@ -21,9 +20,7 @@ namespace UnityEngine
 		public float xMax { get { return m_XMin + m_Width; } }
 		public float yMax { get { return m_YMin + m_Height; } }
 
-		public Vector2 position { get { return new Vector2(m_XMin, m_YMin); } set { m_XMin = value.x; m_YMin = value.y; } }
 		public Vector2 min { get { return new Vector2(xMin, yMin); } }
-		public Vector2 max { get { return new Vector2(xMax, yMax); } }
 
 		/// <summary>Setting keeps the min corner.</summary>
 		public Vector2 size { get { return new Vector2(m_Width, m_Height); } set { m_Width = value.x; m_Height = value.y; } }

@@ -14,53 +14,39 @@ namespace UnityEngine
 
 	public sealed class Texture2D : Texture
 	{
-		[NonSerialized] private Color[] m_Pixels;
-
 		public Texture2D(int width, int height)
 		{
 			m_Width = width;
 			m_Height = height;
-			m_Pixels = new Color[width * height];
 		}
 
-		public void SetPixel(int x, int y, Color color)
-		{
-			if (m_Pixels != null && x >= 0 && y >= 0 && x < m_Width && y < m_Height)
-				m_Pixels[y * m_Width + x] = color;
-		}
+		/// <summary>Nothing reads pixels here.</summary>
+		public void SetPixel(int x, int y, Color color) { }
 	}
 
 	public sealed class RenderTexture : Texture
 	{
 	}
 
-	/// <summary>A sprite: a rectangle of a texture in pixels, its pivot and pixels per unit, which give its world bounds.</summary>
+	/// <summary>A sprite: a rectangle of a texture in pixels and pixels per unit, which give its world size.</summary>
 	public sealed class Sprite : Object
 	{
 		[SerializeField] private Texture2D m_Texture;
 		[SerializeField] private Rect m_Rect;
-		[SerializeField] private Vector2 m_Pivot;
 		[SerializeField] private float m_PixelsPerUnit = 100f;
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
 		{
-			return new Sprite { m_Texture = texture, m_Rect = rect, m_Pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), m_PixelsPerUnit = pixelsPerUnit };
+			return new Sprite { m_Texture = texture, m_Rect = rect, m_PixelsPerUnit = pixelsPerUnit };
 		}
 
 		public Texture2D texture { get { return m_Texture; } }
-		public Rect rect { get { return m_Rect; } }
 		public Rect textureRect { get { return m_Rect; } }
-		public Vector2 pivot { get { return m_Pivot; } }
 
-		/// <summary>World size at scale 1 is rect size / pixels per unit, centred so the pivot is at the origin.</summary>
+		/// <summary>World size at scale 1 is rect size / pixels per unit (the code reads only the size).</summary>
 		public Bounds bounds
 		{
-			get
-			{
-				var size = new Vector3(m_Rect.width / m_PixelsPerUnit, m_Rect.height / m_PixelsPerUnit, 0f);
-				var centre = new Vector3((m_Rect.width * 0.5f - m_Pivot.x) / m_PixelsPerUnit, (m_Rect.height * 0.5f - m_Pivot.y) / m_PixelsPerUnit, 0f);
-				return new Bounds(centre, size);
-			}
+			get { return new Bounds(Vector3.zero, new Vector3(m_Rect.width / m_PixelsPerUnit, m_Rect.height / m_PixelsPerUnit, 0f)); }
 		}
 	}
 
@@ -85,19 +71,17 @@ namespace UnityEngine
 	/// <summary>Keeps the values set on it (floats, vectors, colours, keywords, main texture).</summary>
 	public class Material : Object
 	{
-		[SerializeField] private Shader m_Shader;
 		[SerializeField] private Texture m_MainTexture;
 		[NonSerialized] private Dictionary<int, float> m_Floats = new Dictionary<int, float>();
 		[NonSerialized] private Dictionary<int, Vector4> m_Vectors = new Dictionary<int, Vector4>();
 		[NonSerialized] private Dictionary<int, Color> m_Colors = new Dictionary<int, Color>();
 		[NonSerialized] private HashSet<string> m_Keywords = new HashSet<string>();
 
-		public Material(Shader shader) { m_Shader = shader; }
+		public Material(Shader shader) { }
 
 		public Material(Material source)
 		{
 			name = source.name;
-			m_Shader = source.m_Shader;
 			m_MainTexture = source.m_MainTexture;
 			m_Floats = new Dictionary<int, float>(source.m_Floats ?? m_Floats);
 			m_Vectors = new Dictionary<int, Vector4>(source.m_Vectors ?? m_Vectors);
@@ -105,7 +89,6 @@ namespace UnityEngine
 			m_Keywords = new HashSet<string>(source.m_Keywords ?? m_Keywords);
 		}
 
-		public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
 		public Texture mainTexture { get { return m_MainTexture; } set { m_MainTexture = value; } }
 
 		public void SetFloat(int nameID, float value) { m_Floats[nameID] = value; }
@@ -117,13 +100,9 @@ namespace UnityEngine
 
 	public sealed class Mesh : Object
 	{
-		[SerializeField] private Vector3[] m_Vertices = new Vector3[0];
-		[SerializeField] private int[] m_Triangles = new int[0];
-		[SerializeField] private Vector2[] m_UV = new Vector2[0];
-
-		public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = (Vector3[])value.Clone(); } }
-		public int[] triangles { get { return (int[])m_Triangles.Clone(); } set { m_Triangles = (int[])value.Clone(); } }
-		public Vector2[] uv { get { return (Vector2[])m_UV.Clone(); } set { m_UV = (Vector2[])value.Clone(); } }
+		public Vector3[] vertices { get; set; }
+		public int[] triangles { get; set; }
+		public Vector2[] uv { get; set; }
 	}
 
 	public sealed class MeshFilter : Component
@@ -195,13 +174,8 @@ namespace UnityEngine
 	public sealed class ParticleSystem : Component
 	{
 		[SerializeField] private float m_StartSize = 1f;
-		[NonSerialized] private bool m_Playing;
 
 		public float startSize { get { return m_StartSize; } set { m_StartSize = value; } }
-		public bool isPlaying { get { return m_Playing; } }
-
-		public void Play() { m_Playing = true; }
-		public void Stop() { m_Playing = false; }
 	}
 
 	public static class Graphics

@@ -9,12 +9,9 @@ namespace UnityEngine
 	{
 		readonly string m_Text;
 
-		public TextAsset() : this("") {}
 		internal TextAsset(string text) { m_Text = text; }
 
 		public string text { get { return m_Text; } }
-
-		public override string ToString() { return m_Text; }
 	}
 
 	public static class Resources

@@ -6,8 +6,6 @@ namespace UnityEngine
 	public class ScriptableObject : Object
 	{
 		/// <summary>Creates the instance and sends it Awake and OnEnable, as Unity does.</summary>
-		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			var so = (ScriptableObject)Activator.CreateInstance(type, true);

@@ -4,16 +4,12 @@ using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextAnchor { UpperLeft = 0, MiddleCenter = 4 }
 
 	public struct TextGenerationSettings
 	{
 		public int fontSize;
 		public bool richText;
-		public bool resizeTextForBestFit;
-		public TextAnchor textAnchor;
-		public Vector2 generationExtents;
-		public float scaleFactor;
 	}
 
 	public sealed class TextGenerator

@@ -1,5 +1,4 @@
 // Stand-in for VoxelBusters' NPBinding: the native UI (alert dialogs) and sharing services, printed to the console.
-using System;
 using UnityEngine;
 using VoxelBusters.NativePlugins;
 

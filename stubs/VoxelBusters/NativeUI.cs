@@ -27,7 +27,7 @@ namespace VoxelBusters.NativePlugins
 
 		public void ShowAlertDialogWithMultipleButtons(string title, string message, string[] buttons, AlertDialogCompletion onCompletion)
 		{
-			show(title, message, (string[])buttons.Clone(), onCompletion);
+			show(title, message, buttons, onCompletion);
 		}
 
 		void show(string title, string message, string[] buttons, AlertDialogCompletion onCompletion)

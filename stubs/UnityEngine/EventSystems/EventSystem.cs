@@ -6,11 +6,8 @@ namespace UnityEngine.EventSystems
 {
 	public abstract class UIBehaviour : MonoBehaviour
 	{
-		protected virtual void Awake() { }
 		protected virtual void OnEnable() { }
-		protected virtual void Start() { }
 		protected virtual void OnDisable() { }
-		protected virtual void OnDestroy() { }
 		public virtual bool IsActive() { return enabled && gameObject.activeInHierarchy; }
 	}
 
@@ -32,25 +29,18 @@ namespace UnityEngine.EventSystems
 		protected override void OnDisable() { s_EventSystems.Remove(this); base.OnDisable(); }
 	}
 
-	public class BaseEventData
+	public class PointerEventData
 	{
-		public BaseEventData(EventSystem eventSystem) { }
-	}
+		public enum InputButton { Left = 0 }
 
-	public class PointerEventData : BaseEventData
-	{
-		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-
-		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+		public PointerEventData(EventSystem eventSystem) { }
 
 		public List<GameObject> hovered = new List<GameObject>();
 		public GameObject pointerPress { get; set; }
 		public GameObject pointerDrag { get; set; }
 		public bool eligibleForClick { get; set; }
-		public int pointerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
 		public bool dragging { get; set; }
 		public InputButton button { get; set; }
 	}

@@ -46,9 +46,6 @@ namespace UnityEngine.Events
 		private List<Delegate> Calls { get { return m_Calls ?? (m_Calls = new List<Delegate>()); } }
 
 		internal void AddCall(Delegate call) { Calls.Add(call); }
-		internal void RemoveCall(Delegate call) { Calls.Remove(call); }
-
-		public void RemoveAllListeners() { Calls.Clear(); }
 
 		internal void AddPersistent(Object target, string methodName)
 		{
@@ -72,7 +69,6 @@ namespace UnityEngine.Events
 	{
 		public UnityEvent() { }
 		public void AddListener(UnityAction call) { AddCall(call); }
-		public void RemoveListener(UnityAction call) { RemoveCall(call); }
 		public void Invoke() { foreach (Delegate d in InvokePersistent(new object[0])) ((UnityAction)d)(); }
 	}
 
@@ -81,7 +77,6 @@ namespace UnityEngine.Events
 	{
 		public UnityEvent() { }
 		public void AddListener(UnityAction<T0> call) { AddCall(call); }
-		public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
 		public void Invoke(T0 arg0) { foreach (Delegate d in InvokePersistent(new object[] { arg0 })) ((UnityAction<T0>)d)(arg0); }
 	}
 }

@@ -8,7 +8,6 @@ namespace UnityEngine.Purchasing
 
 	public enum InitializationFailureReason
 	{
-		NoProductsAvailable
 	}
 
 	public enum PurchaseFailureReason

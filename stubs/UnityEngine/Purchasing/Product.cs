@@ -52,10 +52,10 @@ namespace UnityEngine.Purchasing
 			this.all = all;
 		}
 
-		/// <summary>The product with that id (or store-specific id), or null.</summary>
+		/// <summary>The product with that id, or null.</summary>
 		public Product WithID(string id)
 		{
-			return Array.Find(all, p => p.definition.id == id || p.definition.storeSpecificId == id);
+			return Array.Find(all, p => p.definition.id == id);
 		}
 	}
 }

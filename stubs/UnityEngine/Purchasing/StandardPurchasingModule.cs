@@ -5,7 +5,7 @@ namespace UnityEngine.Purchasing
 {
 	public class StandardPurchasingModule : IPurchasingModule
 	{
-		static StandardPurchasingModule s_Instance;
+		static readonly StandardPurchasingModule s_Instance = new StandardPurchasingModule();
 
 		StandardPurchasingModule()
 		{
@@ -13,8 +13,6 @@ namespace UnityEngine.Purchasing
 
 		public static StandardPurchasingModule Instance()
 		{
-			if (s_Instance == null)
-				s_Instance = new StandardPurchasingModule();
 			return s_Instance;
 		}
 	}

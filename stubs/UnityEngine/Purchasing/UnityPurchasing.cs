@@ -6,7 +6,7 @@ namespace UnityEngine.Purchasing
 {
 	public static class UnityPurchasing
 	{
-		/// <summary>The listener hears OnInitialized (or OnInitializeFailed with no products) at the next frame.</summary>
+		/// <summary>The listener hears OnInitialized at the next frame.</summary>
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
 			LocalStore.Open(listener, builder.products);
@@ -14,8 +14,7 @@ namespace UnityEngine.Purchasing
 
 		/// <summary>
 		/// Test only: the store takes the payment for productId and hands the purchase to the
-		/// listener's ProcessPurchase now, with a receipt; a purchase of it that was waiting for
-		/// its answer gets this one instead of the decline.
+		/// listener's ProcessPurchase now, with a receipt.
 		/// </summary>
 		public static PurchaseProcessingResult TestDeliverPaidPurchase(string productId)
 		{
@@ -33,7 +32,6 @@ namespace UnityEngine.Purchasing
 
 		IStoreListener m_Listener;
 		ProductCollection m_Products;
-		Product m_Pending;
 		List<Action> m_Queue = new List<Action>();
 
 		public ProductCollection products { get { return m_Products; } }
@@ -47,48 +45,22 @@ namespace UnityEngine.Purchasing
 			}
 			LocalStore store = s_Current;
 			store.m_Listener = listener;
-			store.m_Pending = null;
 			store.m_Products = new ProductCollection(definitions.ConvertAll(d =>
 				new Product(d, new ProductMetadata("$0.01", "Fake title for " + d.id), true)).ToArray());
 			Console.WriteLine("[UnityPurchasing] local store: " + definitions.Count + " products");
-			store.m_Queue.Add(() =>
-			{
-				if (store.m_Products.all.Length == 0)
-					listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
-				else
-					listener.OnInitialized(store, store);
-			});
+			store.m_Queue.Add(() => listener.OnInitialized(store, store));
 		}
 
 		public void InitiatePurchase(Product product)
 		{
-			if (m_Pending != null)
-			{
-				m_Queue.Add(() => m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.ExistingPurchasePending));
-				return;
-			}
-			m_Pending = product;
 			Console.WriteLine("[UnityPurchasing] purchase of " + product.definition.id + ": no billing here, the payment is declined");
-			m_Queue.Add(() =>
-			{
-				// a test's paid delivery may have answered this purchase already
-				if (m_Pending != product)
-					return;
-				m_Pending = null;
-				m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
-			});
+			m_Queue.Add(() => m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
 		}
 
 		internal static PurchaseProcessingResult DeliverPaidPurchase(string productId)
 		{
 			LocalStore store = s_Current;
-			if (store == null || store.m_Products == null)
-				throw new InvalidOperationException("UnityPurchasing is not initialized");
 			Product product = store.m_Products.WithID(productId);
-			if (product == null)
-				throw new ArgumentException("no product " + productId);
-			if (store.m_Pending == product)
-				store.m_Pending = null;
 			string transactionId = Guid.NewGuid().ToString("N");
 			product.receipt = "{\"Store\":\"LocalStore\",\"TransactionID\":\"" + transactionId + "\",\"Payload\":\"\"}";
 			Console.WriteLine("[UnityPurchasing] test delivers a paid purchase of " + productId + ", transaction " + transactionId);

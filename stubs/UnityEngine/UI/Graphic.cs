@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI graphics: Graphic, MaskableGraphic, Text, Image (state holders; nothing is drawn).
+// Stand-in for UnityEngine.UI graphics: Graphic, Text, Image (state holders; nothing is drawn).
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -55,11 +55,7 @@ namespace UnityEngine.UI
 		public void UnregisterDirtyLayoutCallback(UnityAction action) { m_OnDirtyLayoutCallback -= action; }
 	}
 
-	public abstract class MaskableGraphic : Graphic
-	{
-	}
-
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		[SerializeField] private string m_Text = String.Empty;
 		[SerializeField] private int m_FontSize = 14;
@@ -113,15 +109,11 @@ namespace UnityEngine.UI
 			{
 				fontSize = m_FontSize,
 				richText = m_RichText,
-				resizeTextForBestFit = m_BestFit,
-				textAnchor = m_Alignment,
-				generationExtents = extents,
-				scaleFactor = 1f,
 			};
 		}
 	}
 
-	public class Image : MaskableGraphic
+	public class Image : Graphic
 	{
 		[SerializeField] private Sprite m_Sprite;
 

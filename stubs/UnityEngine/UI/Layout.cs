@@ -1,22 +1,15 @@
-// Stand-in for UnityEngine.UI layout components (LayoutGroup, HorizontalLayoutGroup, GridLayoutGroup, AspectRatioFitter) as data; no layout is computed.
+// Stand-in for UnityEngine.UI layout components (HorizontalLayoutGroup, GridLayoutGroup, AspectRatioFitter) as data; no layout is computed.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
 	[RequireComponent(typeof(RectTransform))]
-	public abstract class LayoutGroup : UIBehaviour
+	public class HorizontalLayoutGroup : UIBehaviour
 	{
 	}
 
-	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
-	{
-	}
-
-	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
-	{
-	}
-
-	public class GridLayoutGroup : LayoutGroup
+	[RequireComponent(typeof(RectTransform))]
+	public class GridLayoutGroup : UIBehaviour
 	{
 		[SerializeField] private Vector2 m_Spacing = Vector2.zero;
 		[SerializeField] private int m_ConstraintCount = 2;

@@ -35,19 +35,19 @@ namespace UnityEngine.UI
 
 	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
 	{
-		public enum Transition { None, ColorTint, SpriteSwap, Animation }
+		public enum Transition { ColorTint }
 		protected enum SelectionState { Normal, Highlighted, Pressed, Disabled }
 
-		[SerializeField] private Transition m_Transition = Transition.ColorTint;
 		[SerializeField] private ColorBlock m_Colors = ColorBlock.defaultColorBlock;
 		[SerializeField] private bool m_Interactable = true;
 		[SerializeField] private Graphic m_TargetGraphic;
 		[NonSerialized] private bool isPointerDown;
 
-		public Transition transition { get { return m_Transition; } set { m_Transition = value; } }
-		public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; } }
+		/// <summary>Only the colour tint transition is used here.</summary>
+		public Transition transition { get { return Transition.ColorTint; } }
+		public ColorBlock colors { get { return m_Colors; } }
 		public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
-		public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
+		public Image image { get { return m_TargetGraphic as Image; } }
 
 		public bool interactable
 		{
@@ -84,7 +84,7 @@ namespace UnityEngine.UI
 		protected override void OnDisable()
 		{
 			isPointerDown = false;
-			if (m_Transition == Transition.ColorTint && m_TargetGraphic != null)
+			if (m_TargetGraphic != null)
 				m_TargetGraphic.CrossFadeColor(Color.white, 0f, true, true);
 			base.OnDisable();
 		}
@@ -94,7 +94,7 @@ namespace UnityEngine.UI
 		/// <summary>Tints the target graphic for the ColorTint transition, as Unity's Selectable does.</summary>
 		protected virtual void DoStateTransition(SelectionState state, bool instant)
 		{
-			if (!gameObject.activeInHierarchy || m_Transition != Transition.ColorTint || m_TargetGraphic == null)
+			if (!gameObject.activeInHierarchy || m_TargetGraphic == null)
 				return;
 			Color c = state == SelectionState.Pressed ? m_Colors.pressedColor
 				: state == SelectionState.Disabled ? m_Colors.disabledColor
@@ -194,7 +194,7 @@ namespace UnityEngine.UI
 			m_IsOn = value;
 			if (m_Group != null && IsActive())
 			{
-				if (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff))
+				if (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.m_AllowSwitchOff))
 				{
 					m_IsOn = true;
 					m_Group.NotifyToggleOn(this);
@@ -216,12 +216,10 @@ namespace UnityEngine.UI
 
 	public class ToggleGroup : UIBehaviour
 	{
-		[SerializeField] private bool m_AllowSwitchOff;
+		[SerializeField] internal bool m_AllowSwitchOff;
 		[NonSerialized] private List<Toggle> m_Toggles;
 
 		private List<Toggle> toggles { get { return m_Toggles ?? (m_Toggles = new List<Toggle>()); } }
-
-		public bool allowSwitchOff { get { return m_AllowSwitchOff; } set { m_AllowSwitchOff = value; } }
 
 		internal void RegisterToggle(Toggle toggle) { if (!toggles.Contains(toggle)) toggles.Add(toggle); }
 		internal void UnregisterToggle(Toggle toggle) { toggles.Remove(toggle); }
@@ -245,40 +243,12 @@ namespace UnityEngine.UI
 		}
 	}
 
+	/// <summary>The code sets only normalizedValue (min 0, max 1 here).</summary>
 	public class Slider : Selectable
 	{
-		[Serializable]
-		public class SliderEvent : UnityEvent<float> { }
+		[SerializeField] private float m_Value;
 
-		[SerializeField] private float m_MinValue;
-		[SerializeField] private float m_MaxValue = 1f;
-		[SerializeField] protected float m_Value;
-		[SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
-
-		public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value); } }
-		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value); } }
-		public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-
-		public virtual float value
-		{
-			get { return m_Value; }
-			set { Set(value); }
-		}
-
-		public float normalizedValue
-		{
-			get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0 : Mathf.InverseLerp(m_MinValue, m_MaxValue, value); }
-			set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
-		}
-
-		private void Set(float input)
-		{
-			float newValue = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-			if (m_Value == newValue)
-				return;
-			m_Value = newValue;
-			m_OnValueChanged.Invoke(newValue);
-		}
+		public float normalizedValue { get { return m_Value; } set { m_Value = Mathf.Clamp01(value); } }
 	}
 
 	public class Scrollbar : Selectable
