@@ -32,8 +32,6 @@ public class MenuJobsTests {
 
     static int Level(SpellType type) { return StoreFront.Instance.GetSkillItemByType(type).GetUpgradeLevel(); }
 
-    static float Music() { return SoundKit.instance.backgroundSound.audioSource.volume; }
-
     static void Escape() { Play.Run("key escape"); Play.Wait(0.3f); }
 
     /// <summary>From the main menu through the pre-game page (taking that skill, if any) into a round, paused at once.</summary>
@@ -195,15 +193,15 @@ public class MenuJobsTests {
         Play.Click("ToggleMusicSettings");
         Assert.False(PlayerProfile.BackgroundMusicOn);
         Play.Wait(1);
-        Assert.Equal(0f, Music());
+        Assert.Equal(0f, Play.Music());
         Play.Restart();
         var toggle = Object.FindObjectsOfType<SimpleToggle>().First(t => t.name == "ToggleMusic");
         Assert.False(toggle.IsOn);
-        Assert.Equal(0f, Music());
+        Assert.Equal(0f, Play.Music());
         Play.Click("ToggleMusic");
         Assert.True(toggle.IsOn);
         Play.Wait(1);
-        Assert.Equal(1f, Music());
+        Assert.Equal(1f, Play.Music());
         Play.Restart();
         Assert.True(PlayerProfile.BackgroundMusicOn);
         Play.Click("BtnSettings");

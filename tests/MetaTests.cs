@@ -106,8 +106,8 @@ public class MetaTests {
 
         Play.Click("BtnGameoverMenu");
         Play.Wait(3);
-        Assert.Contains("leaderboard_score: " + score, Printed(() => Play.Click("BtnLeaderboards")));
-        Assert.Contains("achievement_NeedMoreGhosts: locked, 0%, " + ghosts + " steps", Printed(() => Play.Click("BtnAchievements")));
+        Assert.Contains("leaderboard_score: " + score, Play.Printed(() => Play.Click("BtnLeaderboards")));
+        Assert.Contains("achievement_NeedMoreGhosts: locked, 0%, " + ghosts + " steps", Play.Printed(() => Play.Click("BtnAchievements")));
     }
 
     [Fact]
@@ -126,7 +126,7 @@ public class MetaTests {
 
     [Fact]
     public void PushIsSetUpAndAPromoOfferGrantsEnergyAndPotsAndAlertsOnlyWithATitleAndMessage() {
-        string boot = Printed(() => Play.Start());
+        string boot = Play.Printed(() => Play.Start());
         Assert.Contains("[Batch] push set up", boot);
         Assert.Contains("[Batch] registered for remote notifications", boot);
         int energy = StoreFront.Instance.EnergyAmount, pots = StoreFront.Instance.PotsAmount;
@@ -155,7 +155,7 @@ public class MetaTests {
         Play.Wait(1);
 
         var share = Child(Play.Find<PopupGameoverHandlers>(), "BtnShareUniversal");
-        string printed = Printed(() => Assert.True(EngineHost.Click(share)));
+        string printed = Play.Printed(() => Assert.True(EngineHost.Click(share)));
         Assert.Contains("I just scored " + PlayerProfile.DefaultScoreLatestLong + " in ", printed);
         Assert.False(InputManager.GetGlobalInputEnabled());
         Play.Frames(1);
@@ -173,7 +173,7 @@ public class MetaTests {
         var text = SceneKit.Text("Label", go.transform, "Hi");
         text.resizeTextForBestFit = true;
         SceneKit.Set(go.AddComponent<TextBestFitGroup>(), "texts", new[] { text });
-        Assert.Contains("Group: Text Label is using Best Fit!", Printed(() => go.SetActive(true)));
+        Assert.Contains("Group: Text Label is using Best Fit!", Play.Printed(() => go.SetActive(true)));
     }
 
     #region Helpers
@@ -213,15 +213,6 @@ public class MetaTests {
     static void ClickIn(Component parent, string name) {
         Assert.True(EngineHost.Click(Child(parent, name)), "nothing handled the click on " + name);
         Play.Frames(1);
-    }
-
-    /// <summary>What the stand-ins print while the action runs.</summary>
-    static string Printed(Action action) {
-        var before = Console.Out;
-        var writer = new StringWriter();
-        Console.SetOut(writer);
-        try { action(); } finally { Console.SetOut(before); }
-        return writer.ToString();
     }
     #endregion
 }

@@ -64,4 +64,21 @@ public static class Play {
         Assert.True(text != null, "no active text " + name);
         return text.text;
     }
+
+    /// <summary>The text of the Text of that name (or of the button of that name) in the page of that type, active or not.</summary>
+    public static string TextIn<T>(string name) where T : UIPage {
+        return Object.FindObjectOfType<T>().GetComponentsInChildren<Text>(true).First(t => t.name == name || t.transform.parent.name == name).text;
+    }
+
+    /// <summary>The background music's volume.</summary>
+    public static float Music() { return SoundKit.instance.backgroundSound.audioSource.volume; }
+
+    /// <summary>What the game and the stand-ins print while the action runs.</summary>
+    public static string Printed(Action action) {
+        var before = Console.Out;
+        var writer = new StringWriter();
+        Console.SetOut(writer);
+        try { action(); } finally { Console.SetOut(before); }
+        return writer.ToString();
+    }
 }

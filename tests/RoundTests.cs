@@ -15,16 +15,16 @@ public class RoundTests {
         Play.Start();
         Play.ToLevel();
         var alien = NextAlien();
-        Assert.True(long.Parse(TextIn<PageGameplayHandlers>("TextScore")) > 0);
+        Assert.True(long.Parse(Play.TextIn<PageGameplayHandlers>("TextScore")) > 0);
         TurnTo(alien, 0f);
         Assert.True(WaitFor(() => GameManager.Energy > 0, 8), "not collected: " + GameManager.GameState);
-        Assert.Equal("10", TextIn<PageGameplayHandlers>("TextEnergy"));
+        Assert.Equal("10", Play.TextIn<PageGameplayHandlers>("TextEnergy"));
         alien = NextAlien();
         TurnTo(alien, Mathf.PI / 3); // the gap after its portal faces it: it reaches the centre circle
         Assert.True(WaitFor(() => GameManager.EnemyManager.ActiveGhostsCount > 0, 8), "no ghost: " + GameManager.GameState);
-        var frozen = TextIn<PageGameplayHandlers>("TextScore");
+        var frozen = Play.TextIn<PageGameplayHandlers>("TextScore");
         Play.Wait(1);
-        Assert.Equal(frozen, TextIn<PageGameplayHandlers>("TextScore"));
+        Assert.Equal(frozen, Play.TextIn<PageGameplayHandlers>("TextScore"));
         Assert.Equal(GameState.Gameplay, GameManager.GameState);
     }
 
@@ -33,8 +33,8 @@ public class RoundTests {
         Play.Start();
         StoreFront.Instance.GrantPots(3);
         ToSaveme();
-        Assert.Equal("3", TextIn<PopupSavemeHandlers>("TextPotsCount"));
-        Assert.Equal("Save for 1 pots", TextIn<PopupSavemeHandlers>("BtnSaveWithPots"));
+        Assert.Equal("3", Play.TextIn<PopupSavemeHandlers>("TextPotsCount"));
+        Assert.Equal("Save for 1 pots", Play.TextIn<PopupSavemeHandlers>("BtnSaveWithPots"));
         Play.Click("BtnSaveWithPots");
         Play.Wait(0.5f);
         Assert.False(Play.Open<PopupSavemeHandlers>());
@@ -44,7 +44,7 @@ public class RoundTests {
         Play.Wait(3); // time eases back
         Assert.Equal(1f, Time.timeScale);
         Assert.True(WaitFor(() => GameManager.GameState == GameState.Saveme, 30), "no second collapse");
-        Assert.Equal("Save for 2 pots", TextIn<PopupSavemeHandlers>("BtnSaveWithPots"));
+        Assert.Equal("Save for 2 pots", Play.TextIn<PopupSavemeHandlers>("BtnSaveWithPots"));
         Play.Click("BtnSaveWithPots");
         Assert.Equal(0, StoreFront.Instance.PotsAmount);
         Assert.Equal(GameState.Gameplay, GameManager.GameState);
@@ -61,7 +61,7 @@ public class RoundTests {
         ToSaveme(false);
         Play.Click("BtnSaveWithPots");
         Assert.True(Play.Open<PopupPurchasePotsHandlers>());
-        Assert.Equal("You need 1 more pots", TextIn<PopupPurchasePotsHandlers>("TextTitle"));
+        Assert.Equal("You need 1 more pots", Play.TextIn<PopupPurchasePotsHandlers>("TextTitle"));
         Play.Wait(7);
         Assert.True(Play.Open<PopupSavemeHandlers>());
         Play.Click("BtnPurchasePotsClose");
@@ -72,7 +72,7 @@ public class RoundTests {
         Assert.True(Play.Open<PopupGameoverHandlers>());
         Assert.Equal(GameState.Gameover, GameManager.GameState);
         Assert.False(Button<PopupGameoverHandlers>("BtnDoubleEnergy").interactable); // no energy this round: nothing to double
-        Assert.Equal("NO\nSIGNAL", TextIn<PopupGameoverHandlers>("BtnDoubleEnergy"));
+        Assert.Equal("NO\nSIGNAL", Play.TextIn<PopupGameoverHandlers>("BtnDoubleEnergy"));
     }
 
     [Fact]
@@ -85,7 +85,7 @@ public class RoundTests {
         Assert.Equal(GameState.Gameplay, GameManager.GameState);
         Assert.True(WaitFor(() => GameManager.GameState == GameState.Saveme, 30), "no second collapse");
         Assert.False(Button<PopupSavemeHandlers>("BtnWatchVideo").interactable);
-        Assert.Equal("Save for 1 pots", TextIn<PopupSavemeHandlers>("BtnSaveWithPots"));
+        Assert.Equal("Save for 1 pots", Play.TextIn<PopupSavemeHandlers>("BtnSaveWithPots"));
         Play.Click("BtnSavemeClose");
         Play.Wait(1);
         Assert.True(Play.Open<PopupGameoverHandlers>());
@@ -102,9 +102,9 @@ public class RoundTests {
         Play.Click("BtnSavemeClose");
         Play.Wait(1);
         Assert.True(Play.Open<PopupGameoverHandlers>());
-        Assert.Equal(score, Number(TextIn<PopupGameoverHandlers>("TextScore")));
+        Assert.Equal(score, Number(Play.TextIn<PopupGameoverHandlers>("TextScore")));
         Assert.Contains(Object.FindObjectOfType<PopupGameoverHandlers>().GetComponentsInChildren<Text>(), t => t.name == "TextNewRecord");
-        Assert.Equal(10, Number(TextIn<PopupGameoverHandlers>("TextEnergy")));
+        Assert.Equal(10, Number(Play.TextIn<PopupGameoverHandlers>("TextEnergy")));
         Assert.Equal(stored + 10, StoreFront.Instance.EnergyAmount);
         Assert.Equal(score, (long)PlayerProfile.GetDouble("KEY_LATEST_SCORE_score_default", 0));
         Assert.Equal(score, (long)PlayerProfile.GetDouble("KEY_RECORD_SCORE_score_default", 0));
@@ -112,7 +112,7 @@ public class RoundTests {
         Play.Click("BtnDoubleEnergy");
         Play.Click("BtnConfirmOk");
         Play.Wait(3);
-        Assert.Equal(20, Number(TextIn<PopupGameoverHandlers>("TextEnergy")));
+        Assert.Equal(20, Number(Play.TextIn<PopupGameoverHandlers>("TextEnergy")));
         Assert.Equal(stored + 20, StoreFront.Instance.EnergyAmount);
         Assert.Equal(20, PlayerProfile.GetDouble("KEY_LATEST_SCORE_score_energy", 0));
     }
@@ -133,7 +133,7 @@ public class RoundTests {
         Play.Click("BtnSavemeClose");
         Play.Wait(1);
         Assert.True(PlayerProfile.DefaultScoreLatestLong < best);
-        Assert.Equal(best, Number(TextIn<PopupGameoverHandlers>("TextBestScoreValue")));
+        Assert.Equal(best, Number(Play.TextIn<PopupGameoverHandlers>("TextBestScoreValue")));
         Assert.DoesNotContain(Object.FindObjectOfType<PopupGameoverHandlers>().GetComponentsInChildren<Text>(), t => t.name == "TextNewRecord");
         Play.Click("BtnGameoverShop");
         Play.Wait(3);
@@ -246,9 +246,5 @@ public class RoundTests {
 
     static Button Button<T>(string name) where T : UIPage {
         return Object.FindObjectOfType<T>().GetComponentsInChildren<Button>(true).First(b => b.name == name);
-    }
-
-    static string TextIn<T>(string name) where T : UIPage {
-        return Object.FindObjectOfType<T>().GetComponentsInChildren<Text>(true).First(t => t.name == name || t.transform.parent.name == name).text;
     }
 }

@@ -17,16 +17,16 @@ public class RulesTests {
         SharedManager.SetVolumeScaleSlot(1, 0.5f, true);
         SharedManager.SetVolumeScaleSlot(2, 0.6f, true);
         Play.Wait(1);
-        Assert.Equal(0.3, Music(), 3);
+        Assert.Equal(0.3, Play.Music(), 3);
         SharedManager.SetVolumeScaleSlot(2, 4f, true);      // 0.5 * 4 = 2, clamped to 1
         Play.Wait(1);
-        Assert.Equal(1, Music(), 3);
+        Assert.Equal(1, Play.Music(), 3);
         SharedManager.SetVolumeScaleSlot(1, -1f, true);     // clamped to 0
         Play.Wait(1);
-        Assert.Equal(0, Music(), 3);
+        Assert.Equal(0, Play.Music(), 3);
         SharedManager.ResetVolumeScaleSlots(true);
         Play.Wait(1);
-        Assert.Equal(1, Music(), 3);
+        Assert.Equal(1, Play.Music(), 3);
 
         // the other aggregations, a slot reset and the clamp of a sum
         var slots = new[] { AggregationType.Min, AggregationType.Max, AggregationType.Sum }.Select(a => new FloatSlots(0, 1, 0.2f, 3, a)).ToArray();
@@ -43,15 +43,15 @@ public class RulesTests {
         Play.Start(seed: 5);
         var dice = Dice(50, 0, 20);
         var counts = new int[4];
-        Assert.DoesNotContain("validation failed", Printed(() => { for (int i = 0; i < 2000; i++) counts[dice.DiceRoll() + 1]++; }));
+        Assert.DoesNotContain("validation failed", Play.Printed(() => { for (int i = 0; i < 2000; i++) counts[dice.DiceRoll() + 1]++; }));
         Assert.InRange(counts[0], 500, 700);                // -1: the 30 % dead zone
         Assert.InRange(counts[1], 900, 1100);
         Assert.Equal(0, counts[2]);
         Assert.InRange(counts[3], 320, 480);
         var even = new ProbabilitiesDistribution(4);        // the equal split covers every roll
         Assert.DoesNotContain(-1, Enumerable.Range(0, 500).Select(i => even.DiceRoll()));
-        Assert.Contains("Probability validation failed. Validating count: 2. Got probability: 120", Printed(() => Dice(80, 40).DiceRoll()));
-        Assert.Contains("Probability validation failed", Printed(() => Dice(-10, 50).DiceRoll()));
+        Assert.Contains("Probability validation failed. Validating count: 2. Got probability: 120", Play.Printed(() => Dice(80, 40).DiceRoll()));
+        Assert.Contains("Probability validation failed", Play.Printed(() => Dice(-10, 50).DiceRoll()));
     }
 
     [Fact]
@@ -138,25 +138,25 @@ public class RulesTests {
         GameManager.SavesCountPots = 2;                     // the third save costs 4
         for (int i = 0; i < 60 && !Play.Open<PopupSavemeHandlers>(); i++) Play.Wait(0.5f);
         Play.Frames(30);
-        Assert.Equal("Save for 4 pots", TextIn<PopupSavemeHandlers>("BtnSaveWithPots"));
+        Assert.Equal("Save for 4 pots", Play.TextIn<PopupSavemeHandlers>("BtnSaveWithPots"));
         Play.Click("BtnSaveWithPots");
         Assert.True(Play.Open<PopupPurchasePotsHandlers>());
-        Assert.Equal("You need 3 more pots", TextIn<PopupPurchasePotsHandlers>("TextTitle"));
-        Assert.Equal("15 pots pack", TextIn<PopupPurchasePotsHandlers>("TextPotTitle"));
+        Assert.Equal("You need 3 more pots", Play.TextIn<PopupPurchasePotsHandlers>("TextTitle"));
+        Assert.Equal("15 pots pack", Play.TextIn<PopupPurchasePotsHandlers>("TextPotTitle"));
         Play.Click("BtnPurchasePotsClose");
         Play.Wait(0.5f);
 
         StoreFront.Instance.GrantPots(9);
         GameManager.SavesCountPots = 9;                     // costs 25: 15 short, just what the first pack holds
         Play.Click("BtnSaveWithPots");
-        Assert.Equal("You need 15 more pots", TextIn<PopupPurchasePotsHandlers>("TextTitle"));
-        Assert.Equal("15 pots pack", TextIn<PopupPurchasePotsHandlers>("TextPotTitle"));
+        Assert.Equal("You need 15 more pots", Play.TextIn<PopupPurchasePotsHandlers>("TextTitle"));
+        Assert.Equal("15 pots pack", Play.TextIn<PopupPurchasePotsHandlers>("TextPotTitle"));
         Play.Click("BtnPurchasePotsClose");
         Play.Wait(0.5f);
         GameManager.SavesCountPots = 11;                    // costs 32: 22 short
         Play.Click("BtnSaveWithPots");
-        Assert.Equal("You need 22 more pots", TextIn<PopupPurchasePotsHandlers>("TextTitle"));
-        Assert.Equal("50 pots pack", TextIn<PopupPurchasePotsHandlers>("TextPotTitle"));
+        Assert.Equal("You need 22 more pots", Play.TextIn<PopupPurchasePotsHandlers>("TextTitle"));
+        Assert.Equal("50 pots pack", Play.TextIn<PopupPurchasePotsHandlers>("TextPotTitle"));
         Play.Click("BtnPurchasePotsClose");
         Play.Wait(0.5f);
 
@@ -256,26 +256,11 @@ public class RulesTests {
     #region Helpers
     static float Speed() { return SteeringAgent.GlobalVelocityScaleSlot2; }
 
-    static double Music() { return SoundKit.instance.backgroundSound.audioSource.volume; }
-
     /// <summary>A distribution with those chances in percent, as a scene sets them.</summary>
     static ProbabilitiesDistribution Dice(params float[] percents) {
         var dice = new ProbabilitiesDistribution(percents.Length);
         SceneKit.Set(dice, "probs", percents);
         return dice;
-    }
-
-    static string TextIn<T>(string name) where T : UIPage {
-        return Object.FindObjectOfType<T>().GetComponentsInChildren<Text>(true).First(t => t.name == name || t.transform.parent.name == name).text;
-    }
-
-    /// <summary>What the game prints (through the Crashlytics stand-in) while the action runs.</summary>
-    static string Printed(Action action) {
-        var before = Console.Out;
-        var writer = new StringWriter();
-        Console.SetOut(writer);
-        try { action(); } finally { Console.SetOut(before); }
-        return writer.ToString();
     }
     #endregion
 }
