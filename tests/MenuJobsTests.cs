@@ -56,10 +56,13 @@ public class MenuJobsTests {
         Assert.True(Play.Open<PageMainHandlers>());
     }
 
-    /// <summary>Lets the rate manager's loopback ping answer (a real one, on another thread).</summary>
+    /// <summary>Lets the rate manager's loopback ping answer (a real one, on another thread) within its 5 s of game time.</summary>
     static void Online() {
-        Thread.Sleep(300);
-        Play.Wait(1);
+        for (int i = 0; i < 200 && !SceneKit.Get<bool>(PlayerProfile.RateManager, "lastConnectionStatusOk"); i++) {
+            Thread.Sleep(20);
+            Play.Frames(1);
+        }
+        Play.Wait(0.5f);
     }
 
     [Fact]
