@@ -32,6 +32,8 @@ public class MenuJobsTests {
 
     static int Level(SpellType type) { return StoreFront.Instance.GetSkillItemByType(type).GetUpgradeLevel(); }
 
+    static GameObject Alien(int n) { return Object.FindObjectsOfType<UIAlienHandler>().First(a => a.name == "Alien" + n).gameObject; }
+
     static void Escape() { Play.Run("key escape"); Play.Wait(0.3f); }
 
     /// <summary>From the main menu through the pre-game page (taking that skill, if any) into a round, paused at once.</summary>
@@ -390,5 +392,20 @@ public class MenuJobsTests {
         Play.Click("BtnShopPlay");
         Play.Wait(0.3f);
         Assert.Equal("Slow Motion", Text(Object.FindObjectsOfType<SkillSlot>().First(s => s.name == "Slot1"), "TextName"));
+    }
+
+    [Fact]
+    public void TappingTheMenuAliensPlaysTheirAnimationsAndAllNineUnlockCuriosity() {
+        Play.Start();
+        var curiosity = "achievement_Curiosity";
+        for (int i = 0; i < 30; i++) Assert.True(EngineHost.Click(Alien(1)));
+        Play.Frames(1);
+        Assert.False(GooglePlayGames.PlayGamesPlatform.Instance.GetAchievement(curiosity).IsUnlocked); // one alien's three are not all nine
+        for (int i = 0; i < 30; i++) {
+            EngineHost.Click(Alien(2));
+            EngineHost.Click(Alien(3));
+        }
+        Play.Frames(1);
+        Assert.True(GooglePlayGames.PlayGamesPlatform.Instance.GetAchievement(curiosity).IsUnlocked);
     }
 }
