@@ -130,16 +130,14 @@ public class MetaTests {
         Assert.Contains("[Batch] push set up", boot);
         Assert.Contains("[Batch] registered for remote notifications", boot);
         int energy = StoreFront.Instance.EnergyAmount, pots = StoreFront.Instance.PotsAmount;
-        Assert.True(Batch.BatchPlugin.RaiseOfferForTest(new Dictionary<string, int> { { "ENERGY", 500 }, { "POTS", 3 }, { "GEMS", 7 } },
-            new Dictionary<string, string> { { "reward_title", "Gift" }, { "reward_message", "For you" } }));
-        Play.Frames(1);
+        Assert.Contains("offer delivered", Play.Printed(() => Play.Run("offer ENERGY=500 POTS=3 GEMS=7 reward_title=Gift reward_message=For you")));
         Assert.Equal(energy + 500, StoreFront.Instance.EnergyAmount);
         Assert.Equal(pots + 3, StoreFront.Instance.PotsAmount);
         Assert.Equal((energy + 500).ToString(), Play.Text("TextEnergy"));
         Assert.NotNull(PlayerProfile.GetString("PROMO_REWARD_DATE", null));
         Assert.True(NPBinding.Answer("Ok"));
 
-        Batch.BatchPlugin.RaiseOfferForTest(new Dictionary<string, int> { { "POTS", 1 } }, new Dictionary<string, string> { { "reward_title", "Gift" } });
+        Play.Run("offer POTS=1 reward_title=Gift");
         Assert.False(NPBinding.Answer("Ok"));
     }
 

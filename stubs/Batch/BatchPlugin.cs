@@ -1,4 +1,4 @@
-// Stand-in for Batch's Unity plugin: prints the push setup and start; an offer arrives only when a test raises one.
+// Stand-in for Batch's Unity plugin: prints the push setup and start; an offer arrives only when the host (or a test) delivers one.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -20,10 +20,10 @@ namespace Batch
 		}
 
 		/// <summary>
-		/// Tests only: the started plugin redeems an offer of these resources (reference, quantity)
-		/// and parameters through Unlock.RedeemAutomaticOffer. False when no plugin has started.
+		/// The service delivers a promo offer: the started plugin redeems these resources (reference,
+		/// quantity) and parameters through Unlock.RedeemAutomaticOffer. False when no plugin has started.
 		/// </summary>
-		public static bool RaiseOfferForTest(IDictionary<string, int> resources, IDictionary<string, string> additionalParameters)
+		public static bool DeliverOffer(IDictionary<string, int> resources, IDictionary<string, string> additionalParameters)
 		{
 			if (s_Started == null)
 				return false;

@@ -82,10 +82,14 @@ namespace UnityEngine
 			Step((int)Math.Ceiling(seconds / Time.FrameStep - 1e-6));
 		}
 
-		/// <summary>OnApplicationQuit to every script of the active scene objects; PlayerPrefs are saved, as Unity does on quit.</summary>
+		/// <summary>As Unity closes the app: OnApplicationQuit to every script of the active scene objects, then every object
+		/// (DontDestroyOnLoad ones too) is destroyed (OnDisable, OnDestroy), then PlayerPrefs are saved.</summary>
 		public static void Quit()
 		{
 			Engine.SendToAll("OnApplicationQuit");
+			foreach (var root in Engine.Roots(false))
+				Engine.DestroyNow(root.m_GameObject);
+			Engine.FlushDestroys();
 			PlayerPrefs.Save();
 		}
 
