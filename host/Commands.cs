@@ -34,6 +34,10 @@ public static class Commands {
                 var label = line.Substring(line.IndexOf(' ') + 1).Trim();
                 Console.WriteLine(NPBinding.Answer(label) ? "answered " + label : "no open dialog with button " + label);
                 break;
+            case "background": case "foreground":
+                EngineHost.Pause(a[0] == "background");
+                Console.WriteLine(a[0] == "background" ? "the app left the screen: OnApplicationPause(true) sent" : "the app is back: OnApplicationPause(false) sent");
+                break;
             case "show": Show(); break;
             case "quit":
                 EngineHost.Quit();

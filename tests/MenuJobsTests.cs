@@ -270,7 +270,8 @@ public class MenuJobsTests {
         Assert.True(NPBinding.Answer("No"));
         Assert.False(NPBinding.Answer("No"));
         Escape();
-        Assert.True(NPBinding.Answer("Yes"));
+        Assert.Contains("[Analytics] Exit {gameplays=", Play.Printed(() => Assert.True(NPBinding.Answer("Yes")))); // the app went to the background
+        Play.Run("foreground");
 
         // in a round: back on the pause popup resumes, back in play pauses
         ToPause();
@@ -324,7 +325,7 @@ public class MenuJobsTests {
         // the settings button asks at any time
         Play.Click("BtnSettings");
         Play.Click("BtnRate");
-        Assert.True(NPBinding.Answer("Yes, rate it!"));
+        Assert.Contains("the store page of", Play.Printed(() => Assert.True(NPBinding.Answer("Yes, rate it!"))));
         Assert.Equal(Application.version, PlayerPrefs.GetString("rate_lastRateBundleVersion", null));
         Play.Click("BtnRate");
         Assert.True(NPBinding.Answer("Don't ask again"));

@@ -173,6 +173,18 @@ public class RoundTests {
     }
 
     [Fact]
+    public void GoingToTheBackgroundSavesTheRunsEnergyForAnAppKilledThere() {
+        Play.Start();
+        int stored = StoreFront.Instance.EnergyAmount;
+        Play.ToLevel();
+        TurnTo(NextAlien(), 0f);
+        Assert.True(WaitFor(() => GameManager.Energy > 0, 8));
+        Play.Run("background");
+        Play.Start(1, Play.Data); // killed in the background: no quit, started again on the same data
+        Assert.Equal((stored + 10).ToString(), Play.Text("TextEnergy"));
+    }
+
+    [Fact]
     public void DifficultyRisesOverTimeAndRollsBackWhenASpecialEventEnds() {
         Play.Start(3);
         Play.ToLevel();

@@ -89,6 +89,9 @@ namespace UnityEngine
 			PlayerPrefs.Save();
 		}
 
+		/// <summary>OnApplicationPause(paused) to every script of the active scene objects, as when the app leaves the screen (true) or comes back (false).</summary>
+		public static void Pause(bool paused) { Engine.SendToAll("OnApplicationPause", paused); }
+
 		static void RunFixedStepHook() { FixedStepHook(); }
 		static void RunFrameHook() { FrameHook(); }
 	}
