@@ -1,4 +1,4 @@
-// The host's commands, one a line: frames, wait, click, tap, drag, key, answer, screen, offer, show, quit.
+// The host's commands, one a line: frames, wait, click, tap, drag, key, answer, screen, offer, background, foreground, show, quit.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -46,6 +46,10 @@ public static class Commands {
                 Console.WriteLine("screen " + a[1] + "x" + a[2] + ", ran 1 frame");
                 break;
             case "offer": Offer(a.Skip(1)); break;
+            case "background": case "foreground":
+                EngineHost.Pause(a[0] == "background");
+                Console.WriteLine(a[0] == "background" ? "the app left the screen: OnApplicationPause(true) sent" : "the app is back: OnApplicationPause(false) sent");
+                break;
             case "show": Show(); break;
             case "quit":
                 EngineHost.Quit();
