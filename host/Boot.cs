@@ -9,7 +9,6 @@ public static class Boot {
     public static void Start(string dataDir, int seed) {
         EngineHost.Reset();
         FreshStatics();
-        EngineHost.SetScreen(1920, 1080);
         // Unity's builtin layers 0..5, then the game's own from the first user layer (8)
         EngineHost.SetLayers("Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
             "Enemy", "Ghost", "Buffs", "House", "SacrificeCircle");

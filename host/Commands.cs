@@ -72,12 +72,11 @@ public static class Commands {
         var last = from;
         for (int i = 1; i <= steps; i++) {
             var p = Vector2.Lerp(from, to, (float)i / steps);
-            EngineHost.Drag(panel, p, p - last);
+            EngineHost.Drag(p, p - last);
             last = p;
             EngineHost.Step(1);
         }
         EngineHost.EndDrag(panel, to);
-        EngineHost.PointerUp(panel, to);
         Console.WriteLine("dragged " + from.x + " " + from.y + " to " + to.x + " " + to.y + " over " + steps + " frames");
     }
 

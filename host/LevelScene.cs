@@ -207,14 +207,13 @@ public static class LevelScene {
     #region Spells
     static SpellManager BuildSpellManager(Gui gui) {
         var spells = Comp<SpellManager>("SpellManager");
-        float[] five(float v) => new[] { v, v, v, v, v };
 
         // one object carries the six buff spells, in the order of the spawn probabilities
         var buffs = Obj("BuffSpells", spells.transform);
-        BuffSpell<SpellSlowMotion>(buffs, "Every alien walks slower for a while.", s => Set(s, "durationIncPerLevel", five(1f)));
-        BuffSpell<SpellSmartPortals>(buffs, "Every portal takes every alien for a while.", s => Set(s, "durationIncPerLevel", five(1f)));
+        BuffSpell(buffs, "Every alien walks slower for a while.", Skills.SlowMotion);
+        BuffSpell(buffs, "Every portal takes every alien for a while.", Skills.SmartPortals);
         BuffSpell<SpellTimeCollapse>(buffs, "A wave sweeps every alien off the field.", s => {
-            Set(s, "expansionTimeIncreasePerLevel", five(0.5f));
+            Skills.TimeCollapse(s);
             var wave = new SpellTimeCollapse.SpellTimeCollapseWaveParams { AddsEnergy = true };
             Set(wave, "radiusExpansionEasing", GoEaseType.SineOut);
             Set(s, "waveParams", wave);
@@ -420,14 +419,6 @@ public static class LevelScene {
         Set(error, "textError", Text("TextError", error.transform));
         Button("BtnErrorClose", error.transform, error.OnButtonClosePressed);
         return gui;
-    }
-
-    /// <summary>A page object, inactive as in the scene file: GUIManager activates the pages for its lookups.</summary>
-    static T Page<T>(string name, Transform canvas) where T : UIPage {
-        var page = Comp<T>(name, canvas, true);
-        Utility.ScretchToParent((RectTransform)page.transform);
-        page.gameObject.SetActive(false);
-        return page;
     }
 
     static TextSwitcher Switcher(Text text, bool twoTextMode) {

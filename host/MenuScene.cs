@@ -88,13 +88,6 @@ public static class MenuScene {
             FillBlanks(go);
     }
 
-    /// <summary>A page object, inactive as in the scene file: MainMenuManager activates the pages for its lookups.</summary>
-    static T Page<T>(string name, Transform parent) where T : UIPage {
-        var page = Comp<T>(name, parent, true);
-        page.gameObject.SetActive(false);
-        return page;
-    }
-
     /// <summary>A SimpleToggle (on a Button) whose change goes to the settings popup's music handler.</summary>
     static SimpleToggle MusicToggle(string name, Transform parent, PopupSettingsHandlers settings) {
         var toggle = Button(name, parent).gameObject.AddComponent<SimpleToggle>();

@@ -24,6 +24,14 @@ public static class SceneKit {
         return (ui ? UI(name, parent) : Obj(name, parent)).AddComponent<T>();
     }
 
+    /// <summary>A page object stretched over its parent, inactive as in the scene file: the scene's manager activates the pages for its lookups.</summary>
+    public static T Page<T>(string name, Transform parent) where T : UIPage {
+        var page = Comp<T>(name, parent, true);
+        Utility.ScretchToParent((RectTransform)page.transform);
+        page.gameObject.SetActive(false);
+        return page;
+    }
+
     static FieldInfo Field(Type type, string field) {
         for (var t = type; t != null; t = t.BaseType) {
             var f = t.GetField(field, Inst);

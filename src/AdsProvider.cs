@@ -33,10 +33,8 @@ public class AdsProvider : Singleton<AdsProvider>, IPermissionGrantedListener, I
             return PlayerProfile.GetBool(ADS_ENABLED_KEY, true);
         }
         set {
-            if (value != AdsEnabled) {
-                PlayerProfile.SaveBool(ADS_ENABLED_KEY, value);
-                EventRelay.FireOnAdEnabledSettingChanged(value);
-            }
+            PlayerProfile.SaveBool(ADS_ENABLED_KEY, value);
+            EventRelay.FireOnAdEnabledSettingChanged(value);
         }
     }
 

@@ -14,21 +14,13 @@ public class MenuJobsTests {
         return Object.FindObjectsOfType<ShopItem>().OrderBy(s => s.transform.GetSiblingIndex()).ElementAt(i);
     }
 
-    /// <summary>The text of the active Text of that name under c.</summary>
-    static string Text(Component c, string name) {
-        return c.GetComponentsInChildren<Text>().First(t => t.name == name).text;
-    }
-
     /// <summary>Whether an active object of that name sits under c.</summary>
     static bool Shown(Component c, string name) {
         return c.GetComponentsInChildren<Transform>().Any(t => t.name == name);
     }
 
-    /// <summary>Clicks the buy button of the i-th item of the open shop tab (then runs a frame unless told not to).</summary>
-    static void Buy(int i, bool frame = true) {
-        Assert.True(EngineHost.Click(Item(i).GetComponentsInChildren<Button>().First(b => b.name == "BtnBuy").gameObject));
-        if (frame) Play.Frames(1);
-    }
+    /// <summary>Clicks the buy button of the i-th item of the open shop tab.</summary>
+    static void Buy(int i) { Play.ClickIn(Item(i), "BtnBuy"); }
 
     static int Level(SpellType type) { return StoreFront.Instance.GetSkillItemByType(type).GetUpgradeLevel(); }
 
@@ -40,10 +32,7 @@ public class MenuJobsTests {
     static void ToPause(int skill = -1) {
         Play.Click("BtnPlay");
         Play.Wait(0.3f);
-        if (skill >= 0) {
-            var row = Object.FindObjectsOfType<SkillInfo>().First(s => s.Idx == skill);
-            Assert.True(EngineHost.Click(row.GetComponentsInChildren<Button>().First(b => b.name == "BtnSelectSkill").gameObject));
-        }
+        if (skill >= 0) Play.ClickIn(Object.FindObjectsOfType<SkillInfo>().First(s => s.Idx == skill), "BtnSelectSkill");
         Play.Click("BtnPreGamePlay");
         Play.Wait(0.8f);
         Assert.True(Play.Open<PageGameplayHandlers>());
@@ -60,10 +49,7 @@ public class MenuJobsTests {
 
     /// <summary>Lets the rate manager's loopback ping answer (a real one, on another thread) within its 5 s of game time.</summary>
     static void Online() {
-        for (int i = 0; i < 200 && !SceneKit.Get<bool>(PlayerProfile.RateManager, "lastConnectionStatusOk"); i++) {
-            Thread.Sleep(20);
-            Play.Frames(1);
-        }
+        Play.WaitFor(() => { Thread.Sleep(20); return SceneKit.Get<bool>(PlayerProfile.RateManager, "lastConnectionStatusOk"); }, 4);
         Play.Wait(0.5f);
     }
 
@@ -77,20 +63,20 @@ public class MenuJobsTests {
 
         Play.Click("TabSkills");
         Play.Wait(0.3f);
-        Assert.Equal("Slow Motion", Text(Item(0), "TextTitle"));
-        Assert.Equal("200", Text(Item(0), "TextPrice"));
+        Assert.Equal("Slow Motion", Play.TextIn(Item(0), "TextTitle"));
+        Assert.Equal("200", Play.TextIn(Item(0), "TextPrice"));
         Buy(0);
-        Assert.Equal("x1", Text(Item(0), "TextCurrentAmount"));
+        Assert.Equal("x1", Play.TextIn(Item(0), "TextCurrentAmount"));
         Assert.EndsWith("</color>1100", Play.Text("TextEnergyAmount"));
 
         Play.Click("TabUpgrades");
         Play.Wait(0.3f);
-        Assert.Equal("1000", Text(Item(0), "TextPrice"));
-        string before = Text(Item(0), "TextDescription");
+        Assert.Equal("1000", Play.TextIn(Item(0), "TextPrice"));
+        string before = Play.TextIn(Item(0), "TextDescription");
         Buy(0);
         Assert.Equal(1, Level(SpellType.SlowMotion));
-        Assert.Equal("2500", Text(Item(0), "TextPrice"));
-        Assert.NotEqual(before, Text(Item(0), "TextDescription"));
+        Assert.Equal("2500", Play.TextIn(Item(0), "TextPrice"));
+        Assert.NotEqual(before, Play.TextIn(Item(0), "TextDescription"));
         Assert.Equal(100, StoreFront.Instance.EnergyAmount);
 
         // refused: 100 energy buys neither a 1000 upgrade nor a 350 charge
@@ -99,7 +85,7 @@ public class MenuJobsTests {
         Play.Click("TabSkills");
         Play.Wait(0.3f);
         Buy(4);
-        Assert.Equal("x0", Text(Item(4), "TextCurrentAmount"));
+        Assert.Equal("x0", Play.TextIn(Item(4), "TextCurrentAmount"));
         Assert.EndsWith("</color>100", Play.Text("TextEnergyAmount"));
 
         Play.Click("BtnShopBack");
@@ -122,7 +108,7 @@ public class MenuJobsTests {
         Assert.True(Shown(item, "TextMax"));
         Assert.False(Shown(item, "TextPrice"));
         Assert.False(Shown(item, "BtnBuy"));
-        Assert.EndsWith("</color>Max", Text(item, "TextDescription"));
+        Assert.EndsWith("</color>Max", Play.TextIn(item, "TextDescription"));
         Assert.True(Shown(Item(1), "BtnBuy"));
     }
 
@@ -150,8 +136,8 @@ public class MenuJobsTests {
         Play.Start();
         Play.Click("BtnShop");
         Play.Wait(0.3f);
-        Assert.Equal("$0.01", Text(Item(0), "TextPrice"));
-        Buy(0, false);
+        Assert.Equal("$0.01", Play.TextIn(Item(0), "TextPrice"));
+        Assert.True(EngineHost.Click(Play.Child(Item(0), "BtnBuy")));
         Assert.True(MainMenuManager.Instance.PopupPurchaseUIBlocker.IsOpened);
         Play.Wait(0.3f);
         Assert.False(MainMenuManager.Instance.PopupPurchaseUIBlocker.IsOpened);
@@ -165,8 +151,9 @@ public class MenuJobsTests {
     }
 
     [Fact]
-    public void GetEnergyByVideoOnTheMainMenu() {
+    public void BootOpensTheMainMenuWhereAVideoGetsEnergy() {
         Play.Start();
+        Assert.True(Play.Open<PageMainHandlers>());
         Play.Click("BtnGetEnergy");
         Play.Wait(0.3f);
         Assert.True(Play.Open<PopupGetEnergyHandlers>());
@@ -388,14 +375,14 @@ public class MenuJobsTests {
         Play.Wait(0.3f);
         Play.Click("TabSkills");
         Play.Wait(0.2f);
-        Assert.Equal("x1", Text(Item(0), "TextCurrentAmount"));
+        Assert.Equal("x1", Play.TextIn(Item(0), "TextCurrentAmount"));
         Play.Click("BtnShopPlay");
         Play.Wait(0.3f);
-        Assert.Equal("Slow Motion", Text(Object.FindObjectsOfType<SkillSlot>().First(s => s.name == "Slot1"), "TextName"));
+        Assert.Equal("Slow Motion", Play.TextIn(Object.FindObjectsOfType<SkillSlot>().First(s => s.name == "Slot1"), "TextName"));
     }
 
     [Fact]
-    public void TappingTheMenuAliensPlaysTheirAnimationsAndAllNineUnlockCuriosity() {
+    public void TappingTheThreeMenuAliensUnlocksCuriosityAndOneAlienAloneDoesNot() {
         Play.Start();
         var curiosity = "achievement_Curiosity";
         for (int i = 0; i < 30; i++) Assert.True(EngineHost.Click(Alien(1)));

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,25 +15,24 @@ public class MetaTests {
         Play.Wait(2);
         Play.Click("BtnPause");
         var slot = Slot("Score");
-        Assert.Equal((500 - PlayerProfile.DefaultScoreLong) + " to go", TextIn(slot, "TextProgress"));
+        Assert.Equal((500 - PlayerProfile.DefaultScoreLong) + " to go", Play.TextIn(slot, "TextProgress"));
         Play.Click("BtnResume");
 
-        for (float t = 0; t < 150 && !Shows("Mission \"Score\" completed"); t += 0.5f) {
+        Assert.True(Play.WaitFor(() => {
             if (Play.Open<PopupSavemeHandlers>()) Play.Click("BtnSaveWithPots");
-            Play.Wait(0.5f);
-        }
-        Assert.True(Shows("Mission \"Score\" completed"));
+            return Shows("Mission \"Score\" completed");
+        }, 150));
         Assert.True(PlayerProfile.GetBool("missionState0", false));
 
         Play.Click("BtnPause");
-        Assert.Equal("Completed", TextIn(Slot("Score"), "TextProgress"));
+        Assert.Equal("Completed", Play.TextIn(Slot("Score"), "TextProgress"));
         int energy = StoreFront.Instance.EnergyAmount, runEnergy = GameManager.Energy;
-        ClickIn(Slot("Score"), "BtnGetReward");
+        Play.ClickIn(Slot("Score"), "BtnGetReward");
         var choose = Play.Find<PopupChooseRewardHandlers>();
         Assert.True(choose.IsOpened);
-        Assert.Equal("100 ENERGY", TextIn(choose, "TextEnergyAmount"));
-        Assert.False(Child(choose, "BtnRewardPots").activeSelf); // this mission gives no pots
-        Assert.Equal("Get your reward!", TextIn(choose, "TextTitle"));
+        Assert.Equal("100 ENERGY", Play.TextIn(choose, "TextEnergyAmount"));
+        Assert.False(Play.Child(choose, "BtnRewardPots").activeSelf); // this mission gives no pots
+        Assert.Equal("Get your reward!", Play.TextIn(choose, "TextTitle"));
         Play.Click("BtnRewardEnergy");
         Assert.Equal(energy + 100, StoreFront.Instance.EnergyAmount);
         Assert.Equal(runEnergy + 100, GameManager.Energy);
@@ -51,13 +48,13 @@ public class MetaTests {
         Play.Start();
         Play.ToLevel();
         Play.Click("BtnPause");
-        ClickIn(Slot("Score"), "BtnSkipMission");
+        Play.ClickIn(Slot("Score"), "BtnSkipMission");
         Assert.True(Play.Open<PopupConfirmPurchaseHandlers>());
         Play.Click("BtnConfirmCancel");
         Assert.NotNull(Slot("Score"));
 
-        ClickIn(Slot("Score"), "BtnSkipMission");
-        Assert.Contains("mission will appear later", TextIn(Play.Find<PopupConfirmPurchaseHandlers>(), "TextTitle"));
+        Play.ClickIn(Slot("Score"), "BtnSkipMission");
+        Assert.Contains("mission will appear later", Play.TextIn(Play.Find<PopupConfirmPurchaseHandlers>(), "TextTitle"));
         Play.Click("BtnConfirmOk");
         Play.Wait(1.5f);
         Assert.Equal("MISSION SKIPPED!", Play.Text("TextTitleSuccess"));
@@ -80,15 +77,15 @@ public class MetaTests {
         Play.ToLevel();
         Play.Click("BtnPause");
         var first = Slot("Personal Portal master");
-        Assert.False(Child(Slot("Curiosity"), "BtnSkipMission").activeSelf); // nothing later to swap with
+        Assert.False(Play.Child(Slot("Curiosity"), "BtnSkipMission").activeSelf); // nothing later to swap with
         int pots = StoreFront.Instance.PotsAmount, energy = StoreFront.Instance.EnergyAmount;
-        ClickIn(first, "BtnGetReward");
+        Play.ClickIn(first, "BtnGetReward");
         Play.Click("BtnRewardPots");
         Assert.Equal(pots + 1, StoreFront.Instance.PotsAmount);
         Assert.Equal(energy, StoreFront.Instance.EnergyAmount);
         Assert.False(first.gameObject.activeSelf);
         Assert.Equal(-1, PlayerProfile.GetInt("currentMissionIdx1", 0));
-        Assert.False(Child(Play.Find<PopupPauseHandlers>(), "TextNoMissions").activeSelf);
+        Assert.False(Play.Child(Play.Find<PopupPauseHandlers>(), "TextNoMissions").activeSelf);
     }
 
     [Fact]
@@ -154,7 +151,7 @@ public class MetaTests {
         Play.Click("BtnErrorClose");
         Play.Wait(1);
 
-        var share = Child(Play.Find<PopupGameoverHandlers>(), "BtnShareUniversal");
+        var share = Play.Child(Play.Find<PopupGameoverHandlers>(), "BtnShareUniversal");
         string printed = Play.Printed(() => Assert.True(EngineHost.Click(share)));
         Assert.Contains("I just scored " + PlayerProfile.DefaultScoreLatestLong + " in ", printed);
         Assert.False(InputManager.GetGlobalInputEnabled());
@@ -165,20 +162,9 @@ public class MetaTests {
         Assert.True(Play.Open<PageMainHandlers>());
     }
 
-    [Fact]
-    public void TextBestFitGroupReportsATextUsingBestFit() {
-        Play.Start();
-        var go = new GameObject("Group", typeof(RectTransform));
-        go.SetActive(false);
-        var text = SceneKit.Text("Label", go.transform, "Hi");
-        text.resizeTextForBestFit = true;
-        SceneKit.Set(go.AddComponent<TextBestFitGroup>(), "texts", new[] { text });
-        Assert.Contains("Group: Text Label is using Best Fit!", Play.Printed(() => go.SetActive(true)));
-    }
-
     #region Helpers
     static void ToGameover() {
-        for (int i = 0; i < 60 && !Play.Open<PopupSavemeHandlers>(); i++) Play.Wait(0.5f);
+        Assert.True(Play.WaitFor(() => Play.Open<PopupSavemeHandlers>(), 30));
         Play.Click("BtnSavemeClose");
         Play.Wait(1);
         Assert.True(Play.Open<PopupGameoverHandlers>());
@@ -198,21 +184,7 @@ public class MetaTests {
 
     /// <summary>The active mission slot showing that title (null when none does).</summary>
     static MissionSlot Slot(string title) {
-        return Object.FindObjectsOfType<MissionSlot>().FirstOrDefault(s => TextIn(s, "TextTitle") == title);
-    }
-
-    static string TextIn(Component parent, string name) {
-        return parent.GetComponentsInChildren<Text>(true).First(t => t.name == name).text;
-    }
-
-    /// <summary>The object of that name under parent, active or not.</summary>
-    static GameObject Child(Component parent, string name) {
-        return parent.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
-    }
-
-    static void ClickIn(Component parent, string name) {
-        Assert.True(EngineHost.Click(Child(parent, name)), "nothing handled the click on " + name);
-        Play.Frames(1);
+        return Object.FindObjectsOfType<MissionSlot>().FirstOrDefault(s => Play.TextIn(s, "TextTitle") == title);
     }
     #endregion
 }

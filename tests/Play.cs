@@ -66,8 +66,31 @@ public static class Play {
     }
 
     /// <summary>The text of the Text of that name (or of the button of that name) in the page of that type, active or not.</summary>
-    public static string TextIn<T>(string name) where T : UIPage {
-        return Object.FindObjectOfType<T>().GetComponentsInChildren<Text>(true).First(t => t.name == name || t.transform.parent.name == name).text;
+    public static string TextIn<T>(string name) where T : UIPage { return TextIn(Object.FindObjectOfType<T>(), name); }
+
+    /// <summary>The text of the Text of that name (or of the button of that name) under parent, active or not.</summary>
+    public static string TextIn(Component parent, string name) {
+        return parent.GetComponentsInChildren<Text>(true).First(t => t.name == name || t.transform.parent.name == name).text;
+    }
+
+    /// <summary>The object of that name under parent, active or not.</summary>
+    public static GameObject Child(Component parent, string name) {
+        return parent.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
+    }
+
+    /// <summary>Clicks the object of that name under parent; fails when nothing handled the click.</summary>
+    public static void ClickIn(Component parent, string name) {
+        Assert.True(EngineHost.Click(Child(parent, name)), "nothing handled the click on " + name);
+        Frames(1);
+    }
+
+    /// <summary>Runs frames until done (true) or the seconds of game time have passed (done's last answer).</summary>
+    public static bool WaitFor(Func<bool> done, float seconds) {
+        for (float t = 0; t < seconds; t += 1 / 60f) {
+            if (done()) return true;
+            Frames(1);
+        }
+        return done();
     }
 
     /// <summary>The background music's volume.</summary>

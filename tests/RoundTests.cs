@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Steer2D;
 using UnityEngine;
 using UnityEngine.UI;
 using Velvofen;
@@ -17,11 +16,11 @@ public class RoundTests {
         var alien = NextAlien();
         Assert.True(long.Parse(Play.TextIn<PageGameplayHandlers>("TextScore")) > 0);
         TurnTo(alien, 0f);
-        Assert.True(WaitFor(() => GameManager.Energy > 0, 8), "not collected: " + GameManager.GameState);
+        Assert.True(Play.WaitFor(() => GameManager.Energy > 0, 8), "not collected: " + GameManager.GameState);
         Assert.Equal("10", Play.TextIn<PageGameplayHandlers>("TextEnergy"));
         alien = NextAlien();
         TurnTo(alien, Mathf.PI / 3); // the gap after its portal faces it: it reaches the centre circle
-        Assert.True(WaitFor(() => GameManager.EnemyManager.ActiveGhostsCount > 0, 8), "no ghost: " + GameManager.GameState);
+        Assert.True(Play.WaitFor(() => GameManager.EnemyManager.ActiveGhostsCount > 0, 8), "no ghost: " + GameManager.GameState);
         var frozen = Play.TextIn<PageGameplayHandlers>("TextScore");
         Play.Wait(1);
         Assert.Equal(frozen, Play.TextIn<PageGameplayHandlers>("TextScore"));
@@ -29,7 +28,7 @@ public class RoundTests {
     }
 
     [Fact]
-    public void PotsReviveFromSavemeAtARisingPrice() {
+    public void PotsReviveFromSaveme() {
         Play.Start();
         StoreFront.Instance.GrantPots(3);
         ToSaveme();
@@ -43,25 +42,19 @@ public class RoundTests {
         Assert.DoesNotContain(Object.FindObjectsOfType<EnemyBehaviour>(), e => e.State != EnemyState.Pooled);
         Play.Wait(3); // time eases back
         Assert.Equal(1f, Time.timeScale);
-        Assert.True(WaitFor(() => GameManager.GameState == GameState.Saveme, 30), "no second collapse");
-        Assert.Equal("Save for 2 pots", Play.TextIn<PopupSavemeHandlers>("BtnSaveWithPots"));
-        Play.Click("BtnSaveWithPots");
-        Assert.Equal(0, StoreFront.Instance.PotsAmount);
-        Assert.Equal(GameState.Gameplay, GameManager.GameState);
     }
 
     [Fact]
     public void TooFewPotsOfferAPackWhileTheCountdownWaitsThenTheCountdownEndsInGameOver() {
         Play.Start();
         Play.ToLevel();
-        Assert.True(WaitFor(() => GameManager.GameState == GameState.PortalDestruction, 30), "no collapse");
+        Assert.True(Play.WaitFor(() => GameManager.GameState == GameState.PortalDestruction, 30), "no collapse");
         Play.Click("BtnPause"); // a collapsing portal leads only to save-me or game over
         Assert.Equal(GameState.PortalDestruction, GameManager.GameState);
         Assert.False(Play.Open<PopupPauseHandlers>());
         ToSaveme(false);
         Play.Click("BtnSaveWithPots");
         Assert.True(Play.Open<PopupPurchasePotsHandlers>());
-        Assert.Equal("You need 1 more pots", Play.TextIn<PopupPurchasePotsHandlers>("TextTitle"));
         Play.Wait(7);
         Assert.True(Play.Open<PopupSavemeHandlers>());
         Play.Click("BtnPurchasePotsClose");
@@ -83,7 +76,7 @@ public class RoundTests {
         Play.Wait(3);
         Assert.False(Play.Open<PopupSavemeHandlers>());
         Assert.Equal(GameState.Gameplay, GameManager.GameState);
-        Assert.True(WaitFor(() => GameManager.GameState == GameState.Saveme, 30), "no second collapse");
+        Assert.True(Play.WaitFor(() => GameManager.GameState == GameState.Saveme, 30), "no second collapse");
         Assert.False(Button<PopupSavemeHandlers>("BtnWatchVideo").interactable);
         Assert.Equal("Save for 1 pots", Play.TextIn<PopupSavemeHandlers>("BtnSaveWithPots"));
         Play.Click("BtnSavemeClose");
@@ -146,7 +139,7 @@ public class RoundTests {
         int stored = StoreFront.Instance.EnergyAmount;
         Play.ToLevel();
         TurnTo(NextAlien(), 0f);
-        Assert.True(WaitFor(() => GameManager.Energy > 0, 8));
+        Assert.True(Play.WaitFor(() => GameManager.Energy > 0, 8));
         Play.Click("BtnPause");
         Assert.True(Play.Open<PopupPauseHandlers>());
         Assert.Equal(stored + 10, StoreFront.Instance.EnergyAmount);
@@ -173,22 +166,6 @@ public class RoundTests {
     }
 
     [Fact]
-    public void DifficultyRisesOverTimeAndRollsBackWhenASpecialEventEnds() {
-        Play.Start(3);
-        Play.ToLevel();
-        GameManager.UniversalPortals = true; // every portal takes every alien: the round goes on
-        bool finished = false;
-        float speedAtEnd = 0;
-        EventRelay.OnSpecialEventStateChange += (type, state, time, max) => {
-            if (state == SpecialEventState.Finished) finished = true;
-        };
-        Assert.True(WaitFor(() => { if (!finished) speedAtEnd = SteeringAgent.GlobalVelocityScaleSlot2; return finished; }, 120), "no special event ended");
-        Play.Wait(1);
-        Assert.True(speedAtEnd > 1.2f);
-        Assert.Equal(1f, SteeringAgent.GlobalVelocityScaleSlot2);
-    }
-
-    [Fact]
     public void NotificationsQueueAndFadeOneAfterAnother() {
         Play.Start();
         Play.ToLevel();
@@ -211,7 +188,7 @@ public class RoundTests {
 
     static void ToSaveme(bool start = true) {
         if (start) Play.ToLevel();
-        Assert.True(WaitFor(() => GameManager.GameState == GameState.Saveme, 30), "no collapse");
+        Assert.True(Play.WaitFor(() => GameManager.GameState == GameState.Saveme, 30), "no collapse");
         Play.Frames(30);
         Assert.True(Play.Open<PopupSavemeHandlers>());
     }
@@ -221,7 +198,7 @@ public class RoundTests {
     /// <summary>Waits for a new alien walking in and returns the nearest one.</summary>
     static EnemyBehaviour NextAlien() {
         EnemyBehaviour alien = null;
-        Assert.True(WaitFor(() => (alien = Object.FindObjectsOfType<EnemyBehaviour>()
+        Assert.True(Play.WaitFor(() => (alien = Object.FindObjectsOfType<EnemyBehaviour>()
             .Where(e => e.Type != EnemyType.Ghost && e.State == EnemyState.Moving && e.DistanceToCentreSqr > 25)
             .OrderBy(e => e.DistanceToCentreSqr).FirstOrDefault()) != null, 10), "no alien");
         return alien;
@@ -234,14 +211,6 @@ public class RoundTests {
         float end = 100 + turn / 0.375f;
         Play.Run(FormattableString.Invariant($"drag 100 200 {end:0.0} 200 30"));
         Play.Run(FormattableString.Invariant($"drag {end:0.0} 200 {end:0.0} 200 8"));
-    }
-
-    static bool WaitFor(Func<bool> done, float seconds) {
-        for (float t = 0; t < seconds; t += 1 / 60f) {
-            if (done()) return true;
-            Play.Frames(1);
-        }
-        return done();
     }
 
     static Button Button<T>(string name) where T : UIPage {

@@ -1,7 +1,7 @@
 // Spells group: buffs and debuffs, skills, special events, tutorial, orientation change.
 using System;
+using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Steer2D;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,8 +15,7 @@ public class SpellsTests {
         Play.ToLevel();
         Quiet();
         Buff buff = null;
-        for (int i = 0; i < 40 && buff == null; i++) { Play.Wait(1); buff = Object.FindObjectsOfType<Buff>().FirstOrDefault(); }
-        Assert.NotNull(buff);
+        Assert.True(Play.WaitFor(() => (buff = Play.Find<Buff>()) != null, 40));
         Play.Wait(4); // it has landed
         var type = buff.SpellType;
         TapWorld(buff.transform.position);
@@ -46,7 +45,7 @@ public class SpellsTests {
         var grey = Camera.main.GetComponent<UberPostProcess>();
         var portal = Object.FindObjectsOfType<PortalBehaviour>()[0].transform;
         float width = portal.localScale.x;
-        while (GameManager.EnemyManager.EnemiesCount < 2) Play.Frames(10);
+        Assert.True(Play.WaitFor(() => GameManager.EnemyManager.EnemiesCount >= 2, 20));
         Quiet();
         int swept = 0;
         EventRelay.OnEnemyPreparedForPooling += (e, reason) => { if ((reason & EnemyPoolingReason.WithTimeCollapse) != 0) swept++; };
@@ -72,7 +71,7 @@ public class SpellsTests {
         Play.Click("BtnPlay");
         Play.Wait(1);
         Assert.True(Play.Open<PagePreGameHandlers>());
-        ClickIn(Row(0), "BtnSelectSkill");                 // tap: into the active (first) slot
+        Play.ClickIn(Row(0), "BtnSelectSkill");             // tap: into the active (first) slot
         DragRowTo(1, "Slot2");                              // drag: into the second slot
         Assert.Equal(new[] { "Slow Motion", "Time Collapse" }, SlotNames());
         Play.Click("BtnPreGamePlay");
@@ -103,9 +102,9 @@ public class SpellsTests {
         Play.Click("BtnPlay");
         Play.Wait(1);
         Assert.Equal(new[] { "Slow Motion", "Time Collapse" }, SlotNames()); // the saved choice
-        ClickIn(Row(3), "BtnSelectSkill");
+        Play.ClickIn(Row(3), "BtnSelectSkill");
         Play.Click("Slot2");
-        ClickIn(Row(4), "BtnSelectSkill");
+        Play.ClickIn(Row(4), "BtnSelectSkill");
         Assert.Equal(new[] { "Smart Portals", "Golden Portals" }, SlotNames());
         Play.Click("BtnPreGamePlay");
         Play.Wait(3);
@@ -123,9 +122,9 @@ public class SpellsTests {
         StoreFront.Instance.GetSkillItemByType(SpellType.SlowMotion).Grant(1);
         Play.Click("BtnPlay");
         Play.Wait(1);
-        ClickIn(Row(2), "BtnSelectSkill");
+        Play.ClickIn(Row(2), "BtnSelectSkill");
         Play.Click("Slot2");
-        ClickIn(Row(0), "BtnSelectSkill");
+        Play.ClickIn(Row(0), "BtnSelectSkill");
         Play.Click("BtnPreGamePlay");
         Play.Wait(3);
         Quiet();
@@ -151,15 +150,15 @@ public class SpellsTests {
         StoreFront.Instance.GetSkillItemByType(SpellType.TimeCollapse).Grant(1);
         Play.Click("BtnPlay");
         Play.Wait(1);
-        ClickIn(Row(0), "BtnSelectSkill");                  // no charges: described, not slotted
+        Play.ClickIn(Row(0), "BtnSelectSkill");             // no charges: described, not slotted
         Assert.Equal(new[] { "Empty", "Empty" }, SlotNames());
         Assert.Equal(Object.FindObjectsOfType<Skill>().First(k => k.SpellType == SpellType.SlowMotion).Description, Play.Text("TextDescription"));
         DragRowTo(0, "Slot1");
         Assert.Equal(new[] { "Empty", "Empty" }, SlotNames());
-        ClickIn(Row(1), "BtnSelectSkill");
+        Play.ClickIn(Row(1), "BtnSelectSkill");
         DragRowTo(1, "Slot2");                              // the same skill moves, the first slot empties
         Assert.Equal(new[] { "Empty", "Time Collapse" }, SlotNames());
-        ClickIn(Slot("Slot2"), "BtnClearSlot2");
+        Play.ClickIn(Slot("Slot2"), "BtnClearSlot2");
         Assert.Equal(new[] { "Empty", "Empty" }, SlotNames());
         Play.Click("BtnPreGamePlay");
         Play.Wait(3);
@@ -174,19 +173,28 @@ public class SpellsTests {
         Play.Start();
         Play.ToLevel();
         GameManager.UniversalPortals = true; // every portal takes every alien: the round lasts through the event
-        var probabilities = Field(GameManager.SpecialEventManager, "eventProbabilities").GetValue(GameManager.SpecialEventManager);
+        var probabilities = SceneKit.Get<object>(GameManager.SpecialEventManager, "eventProbabilities");
         var probs = new float[3];
         probs[(int)type] = 100;
-        Field(probabilities, "probs").SetValue(probabilities, probs); // the scene's chances: this event only
-        Field(probabilities, "distribution").SetValue(probabilities, null);
-        var states = new System.Collections.Generic.List<SpecialEventState>();
+        SceneKit.Set(probabilities, "probs", probs); // the scene's chances: this event only
+        SceneKit.Set(probabilities, "distribution", null);
+        var states = new List<SpecialEventState>();
         EventRelay.OnSpecialEventStateChange += (t, state, time, max) => { if (t == type) states.Add(state); };
         int most = 0;
-        bool announced = false;
+        bool announced = false, strayed = false;
+        var marks = new List<Vector3>();                    // where resurrection markers stood
+        var idleAt = new Dictionary<EnemyBehaviour, Vector3>(); // the idling units, at the spot where each came back
         for (int i = 0; i < 1200 && !states.Contains(SpecialEventState.Finished); i++) {
             Play.Frames(6);
             announced |= Object.FindObjectsOfType<Text>().Any(t => t.text.Contains("will start soon"));
-            int n = type == SpecialEventType.AngelRush ? Object.FindObjectsOfType<ResurrectionTargetEffect>().Length
+            marks.AddRange(Object.FindObjectsOfType<ResurrectionTargetEffect>().Select(r => r.transform.position));
+            var idle = Object.FindObjectsOfType<EnemyBehaviour>().Where(e => e.State == EnemyState.Idle).ToList();
+            foreach (var e in idleAt.Keys.Except(idle).ToList()) idleAt.Remove(e);
+            foreach (var e in idle) {
+                if (!idleAt.ContainsKey(e)) idleAt[e] = e.transform.position;
+                strayed |= Vector3.Distance(e.transform.position, idleAt[e]) > 0.01f || !marks.Any(m => Vector3.Distance(m, idleAt[e]) < 0.01f);
+            }
+            int n = type == SpecialEventType.AngelRush ? idleAt.Count
                 : type == SpecialEventType.WildHunt ? Object.FindObjectsOfType<DemonBehaviour>().Count(d => d.State == EnemyState.PerformingSpecialAction)
                 : GameManager.EnemyManager.ActiveHouses;
             most = Math.Max(most, n);
@@ -194,6 +202,7 @@ public class SpellsTests {
         Assert.Equal(new[] { SpecialEventState.Preparing, SpecialEventState.Started, SpecialEventState.Finished }, states.Take(3));
         Assert.True(announced);
         Assert.True(most > 0);
+        Assert.False(strayed, "a unit idled away from a resurrection marker or walked while idling");
     }
 
     [Fact]
@@ -205,7 +214,7 @@ public class SpellsTests {
         for (int i = 0; i < 6; i++) { Play.Run("drag 400 300 1360 300 240"); Play.Wait(1); } // host/example.txt
         Continue();                                         // after the missed alien's ghost
         Buff star = null;
-        for (int i = 0; i < 160 && star == null; i++) { Play.Wait(0.25f); star = Play.Find<Buff>(); }
+        Assert.True(Play.WaitFor(() => (star = Play.Find<Buff>()) != null, 40));
         Play.Wait(5);                                       // it has landed
         TapWorld(star.transform.position);
         Continue();
@@ -237,32 +246,22 @@ public class SpellsTests {
 
     static void Continue() {
         var button = Object.FindObjectsOfType<Button>().First(b => b.name == "BtnContinue");
-        for (int i = 0; i < 160 && !button.interactable; i++) Play.Wait(0.25f);
+        Play.WaitFor(() => button.interactable, 40);
         Play.Click("BtnContinue");
     }
 
-    static FieldInfo Field(object o, string name) { return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic); }
-
-    static GameObject Row(int idx) {
-        return Object.FindObjectsOfType<SkillInfo>().First(r => r.Idx == idx).gameObject;
-    }
-
-    static void ClickIn(GameObject root, string name) {
-        var target = root.GetComponentsInChildren<Selectable>().First(b => b.name == name);
-        Assert.True(EngineHost.Click(target.gameObject), "nothing handled " + name);
-        Play.Frames(1);
-    }
+    static SkillInfo Row(int idx) { return Object.FindObjectsOfType<SkillInfo>().First(r => r.Idx == idx); }
 
     static void DragRowTo(int idx, string slot) {
         var icon = Row(idx).GetComponentInChildren<UIItemDragger>(true).gameObject;
         EngineHost.BeginDrag(icon, new Vector2(300, 500));
-        EngineHost.Drag(icon, new Vector2(900, 800), new Vector2(600, 300));
+        EngineHost.Drag(new Vector2(900, 800), new Vector2(600, 300));
         Play.Frames(1);
-        EngineHost.EndDrag(icon, new Vector2(900, 800), Slot(slot));
+        EngineHost.EndDrag(icon, new Vector2(900, 800), Slot(slot).gameObject);
         Play.Frames(1);
     }
 
-    static GameObject Slot(string name) { return Object.FindObjectsOfType<SkillSlot>().First(s => s.name == name).gameObject; }
+    static SkillSlot Slot(string name) { return Object.FindObjectsOfType<SkillSlot>().First(s => s.name == name); }
 
     static string[] SlotNames() {
         return Object.FindObjectsOfType<SkillSlot>().OrderBy(s => s.Idx).Select(s => s.GetComponentInChildren<Text>().text).ToArray();
@@ -293,7 +292,7 @@ public class SpellsTests {
     static void Pick(SpellType type, bool expectPopup) {
         var target = new Vector2(-6, 4);
         var buff = GameManager.SpellManager.SpawnBuffAtFixedPosition(type, new Vector2(-14, 4), target, 0.5f);
-        for (int i = 0; i < 20 && Vector2.Distance(buff.transform.position, target) > 0.1f; i++) Play.Wait(0.25f);
+        Play.WaitFor(() => Vector2.Distance(buff.transform.position, target) <= 0.1f, 5);
         TapWorld(target);
         Assert.False(buff.gameObject.activeSelf, "not picked up");
         Assert.Equal(expectPopup, Play.Open<PopupInfoHandlers>());

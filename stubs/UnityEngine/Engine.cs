@@ -13,7 +13,6 @@ namespace UnityEngine
 		internal static readonly List<Object> s_PendingDestroy = new List<Object>();
 		internal static readonly Dictionary<int, Action> s_Scenes = new Dictionary<int, Action>();
 		internal static int s_PendingScene = -1;
-		internal static int s_ActiveScene = -1;
 		internal static int s_AssetDepth;  // > 0 while EngineHost.Prefab builds: objects made are assets
 		internal static bool s_Deferred;   // true while a scene builder runs: Awake/OnEnable wait for its end
 
@@ -323,7 +322,6 @@ namespace UnityEngine
 				if (!root.m_GameObject.m_DontDestroyOnLoad) DestroyNow(root.m_GameObject);
 			FlushDestroys();
 			Time.s_TimeSinceLevelLoad = 0.0;
-			s_ActiveScene = buildIndex;
 			s_Deferred = true;
 			try { s_Scenes[buildIndex](); }
 			finally { s_Deferred = false; }
@@ -420,7 +418,6 @@ namespace UnityEngine
 			s_PendingDestroy.Clear();
 			s_Scenes.Clear();
 			s_PendingScene = -1;
-			s_ActiveScene = -1;
 			s_AssetDepth = 0;
 			s_Deferred = false;
 		}

@@ -29,11 +29,7 @@ namespace UnityEngine
 		{
 			if (!CanSend(target))
 				return;
-			var ped = s_Pointer = new PointerEventData(EventSystem.current)
-			{
-				position = screenPos, delta = Vector2.zero, eligibleForClick = true,
-				button = PointerEventData.InputButton.Left,
-			};
+			var ped = s_Pointer = new PointerEventData(EventSystem.current) { position = screenPos, delta = Vector2.zero, eligibleForClick = true };
 			SetHovered(ped, target);
 			GameObject pressed = ExecuteEvents.ExecuteHierarchy<IPointerDownHandler>(target, ped, (h, d) => h.OnPointerDown(d));
 			ped.pointerPress = pressed ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
@@ -85,7 +81,7 @@ namespace UnityEngine
 			PointerEventData ped = s_Pointer;
 			if (ped == null)
 			{
-				ped = s_Pointer = new PointerEventData(EventSystem.current) { position = screenPos, button = PointerEventData.InputButton.Left };
+				ped = s_Pointer = new PointerEventData(EventSystem.current) { position = screenPos };
 				SetHovered(ped, target);
 			}
 			if (ped.pointerDrag == null)
@@ -103,7 +99,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>OnDrag to the dragged object with the new position and the delta since the last event.</summary>
-		public static void Drag(GameObject target, Vector2 screenPos, Vector2 delta)
+		public static void Drag(Vector2 screenPos, Vector2 delta)
 		{
 			PointerEventData ped = s_Pointer;
 			if (ped == null || !ped.dragging || EventSystem.current == null)
@@ -198,9 +194,6 @@ namespace UnityEngine
 			foreach (Animation a in Object.FindObjectsOfType<Animation>())
 				if (a.enabled)
 					a.Advance(Time.deltaTime);
-			foreach (AudioSource s in Object.FindObjectsOfType<AudioSource>())
-				if (s.enabled)
-					s.Advance(Time.unscaledDeltaTime);
 			Input.s_Frame++;
 		}
 

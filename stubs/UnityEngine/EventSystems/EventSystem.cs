@@ -31,8 +31,6 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData
 	{
-		public enum InputButton { Left = 0 }
-
 		public PointerEventData(EventSystem eventSystem) { }
 
 		public List<GameObject> hovered = new List<GameObject>();
@@ -42,7 +40,6 @@ namespace UnityEngine.EventSystems
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
 		public bool dragging { get; set; }
-		public InputButton button { get; set; }
 	}
 
 	public interface IEventSystemHandler { }

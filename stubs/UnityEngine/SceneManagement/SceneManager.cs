@@ -5,12 +5,6 @@ namespace UnityEngine.SceneManagement
 {
 	public struct Scene
 	{
-		readonly int m_BuildIndex;
-
-		internal Scene(int buildIndex) { m_BuildIndex = buildIndex; }
-
-		public int buildIndex { get { return m_BuildIndex; } }
-
 		/// <summary>The scene's root objects (inactive ones too), in hierarchy order; DontDestroyOnLoad objects are not in it.</summary>
 		public GameObject[] GetRootGameObjects()
 		{
@@ -23,7 +17,7 @@ namespace UnityEngine.SceneManagement
 
 	public static class SceneManager
 	{
-		public static Scene GetActiveScene() { return new Scene(Engine.s_ActiveScene); }
+		public static Scene GetActiveScene() { return new Scene(); }
 
 		/// <summary>At the end of the current frame every object of the old scene is destroyed (unless DontDestroyOnLoad)
 		/// and the host's builder for that index makes the new one.</summary>

@@ -104,16 +104,12 @@ namespace UnityEngine.UI
 
 		public virtual void OnPointerDown(PointerEventData eventData)
 		{
-			if (eventData.button != PointerEventData.InputButton.Left)
-				return;
 			isPointerDown = true;
 			DoStateTransition(currentSelectionState, false);
 		}
 
 		public virtual void OnPointerUp(PointerEventData eventData)
 		{
-			if (eventData.button != PointerEventData.InputButton.Left)
-				return;
 			isPointerDown = false;
 			DoStateTransition(currentSelectionState, false);
 		}
@@ -130,8 +126,6 @@ namespace UnityEngine.UI
 
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
-			if (eventData.button != PointerEventData.InputButton.Left)
-				return;
 			if (!IsActive() || !IsInteractable())
 				return;
 			m_OnClick.Invoke();
@@ -206,8 +200,6 @@ namespace UnityEngine.UI
 
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
-			if (eventData.button != PointerEventData.InputButton.Left)
-				return;
 			if (!IsActive() || !IsInteractable())
 				return;
 			isOn = !isOn;
