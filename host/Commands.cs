@@ -141,7 +141,7 @@ public static class Commands {
         var last = from;
         for (int i = 1; i <= steps; i++) {
             var p = Vector2.Lerp(from, to, (float)i / steps);
-            EngineHost.Drag(target, p, p - last);
+            EngineHost.Drag(p, p - last);
             last = p;
             EngineHost.Step(1);
         }
