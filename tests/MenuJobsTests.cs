@@ -20,11 +20,12 @@ public class MenuJobsTests {
     }
 
     /// <summary>Clicks the buy button of the i-th item of the open shop tab.</summary>
-    static void Buy(int i) { Play.ClickIn(Item(i), "BtnBuy"); }
+    static void Buy(int i) {
+        Play.Run("click BtnBuy " + (i + 1));
+        Play.Frames(1);
+    }
 
     static int Level(SpellType type) { return StoreFront.Instance.GetSkillItemByType(type).GetUpgradeLevel(); }
-
-    static GameObject Alien(int n) { return Object.FindObjectsOfType<UIAlienHandler>().First(a => a.name == "Alien" + n).gameObject; }
 
     static void Escape() { Play.Run("key escape"); Play.Wait(0.3f); }
 
@@ -386,12 +387,12 @@ public class MenuJobsTests {
     public void TappingTheThreeMenuAliensUnlocksCuriosityAndOneAlienAloneDoesNot() {
         Play.Start();
         var curiosity = "achievement_Curiosity";
-        for (int i = 0; i < 30; i++) Assert.True(EngineHost.Click(Alien(1)));
+        for (int i = 0; i < 30; i++) Play.Run("click Alien1");
         Play.Frames(1);
         Assert.False(GooglePlayGames.PlayGamesPlatform.Instance.GetAchievement(curiosity).IsUnlocked); // one alien's three are not all nine
         for (int i = 0; i < 30; i++) {
-            EngineHost.Click(Alien(2));
-            EngineHost.Click(Alien(3));
+            Play.Run("click Alien2");
+            Play.Run("click Alien3");
         }
         Play.Frames(1);
         Assert.True(GooglePlayGames.PlayGamesPlatform.Instance.GetAchievement(curiosity).IsUnlocked);

@@ -53,6 +53,8 @@ public class RoundTests {
         Assert.Equal(GameState.PortalDestruction, GameManager.GameState);
         Assert.False(Play.Open<PopupPauseHandlers>());
         ToSaveme(false);
+        Assert.Contains("BtnPause is under PopupSaveme", Play.Printed(() => Play.Run("click BtnPause"))); // a tap hits the popup above it
+        Assert.Equal(GameState.Saveme, GameManager.GameState);
         Play.Click("BtnSaveWithPots");
         Assert.True(Play.Open<PopupPurchasePotsHandlers>());
         Play.Wait(7);
@@ -64,7 +66,7 @@ public class RoundTests {
         Play.Wait(5);
         Assert.True(Play.Open<PopupGameoverHandlers>());
         Assert.Equal(GameState.Gameover, GameManager.GameState);
-        Assert.False(Button<PopupGameoverHandlers>("BtnDoubleEnergy").interactable); // no energy this round: nothing to double
+        Assert.Contains("BtnDoubleEnergy is disabled", Play.Printed(() => Play.Run("click BtnDoubleEnergy"))); // no energy this round: nothing to double
         Assert.Equal("NO\nSIGNAL", Play.TextIn<PopupGameoverHandlers>("BtnDoubleEnergy"));
     }
 

@@ -225,6 +225,14 @@ public class SpellsTests {
     }
 
     [Fact]
+    public void ATutorialLeftMidwayReportsDroppedWhenTheAppCloses() {
+        Play.Start(tutorialDone: false);
+        Play.Click("BtnPlay");
+        Play.Wait(3);
+        Assert.Contains("Tutorial {state=Dropped", Play.Printed(() => Play.Run("quit")));
+    }
+
+    [Fact]
     public void TurningThePhoneToPortraitTurnsTheViewAndTheDragAxisAndBack() {
         Play.Start();
         Play.ToLevel();
@@ -253,12 +261,7 @@ public class SpellsTests {
     static SkillInfo Row(int idx) { return Object.FindObjectsOfType<SkillInfo>().First(r => r.Idx == idx); }
 
     static void DragRowTo(int idx, string slot) {
-        var icon = Row(idx).GetComponentInChildren<UIItemDragger>(true).gameObject;
-        EngineHost.BeginDrag(icon, new Vector2(300, 500));
-        EngineHost.Drag(new Vector2(900, 800), new Vector2(600, 300));
-        Play.Frames(1);
-        EngineHost.EndDrag(icon, new Vector2(900, 800), Slot(slot).gameObject);
-        Play.Frames(1);
+        Assert.Contains("dropped", Play.Printed(() => Play.Run("drag Icon " + (idx + 1) + " to " + slot)));
     }
 
     static SkillSlot Slot(string name) { return Object.FindObjectsOfType<SkillSlot>().First(s => s.name == name); }
