@@ -1,4 +1,4 @@
-// The Level scene, built in code from the game's classes: what a scene file would hold (gaps/jobs-scenes.md 2.1, 2.3).
+// The Level scene, built in code from the game's classes: what a scene file would hold.
 using System;
 using System.Collections.Generic;
 using Prime31.GoKitLite;
@@ -13,7 +13,7 @@ using static SceneKit;
 public static class LevelScene {
     static readonly Color Red = new Color(1f, 0.25f, 0.25f), Green = new Color(0.5f, 1f, 0f), Blue = new Color(0f, 0.5f, 1f);
 
-    /// <summary>Objects in the order their Awake must run (2.1): managers first, GUIManager last.</summary>
+    /// <summary>Objects in the order their Awake must run: managers first, GUIManager last.</summary>
     public static void Build() {
         var roots = new List<GameObject>();
 
@@ -129,7 +129,7 @@ public static class LevelScene {
         Set(enemies, "sharedEnemySettings", shared);
         // aliens appear on a circle inside the screen and walk to the ring in a few seconds
         Set(enemies, "spawnRadius", 9f);
-        Set(enemies, "spawnTime", 1.2f);
+        Set(enemies, "spawnTime", 1.6f); // the difficulty's first spawn delay
         Set(enemies, "firstSpawnDelay", 2f);
         return enemies;
     }
@@ -326,6 +326,7 @@ public static class LevelScene {
         gui.FirstUseText = Switcher(Text("TextFirstUse", t), false);
         gui.TutorialText = Switcher(Text("TextTutorial", t), true);
         gui.Continue = Button("BtnContinue", t);
+        Turning(gameplay, gui);
 
         t = pause.transform;
         var slot = Comp<MissionSlot>("MissionSlot", UI("Missions", t).transform, true);
@@ -428,6 +429,52 @@ public static class LevelScene {
         Utility.ScretchToParent((RectTransform)page.transform);
         page.gameObject.SetActive(false);
         return page;
+    }
+
+    /// <summary>What turning the phone changes on the gameplay page: each component holds its landscape and portrait values.</summary>
+    static void Turning(PageGameplayHandlers gameplay, Gui gui) {
+        // the pause button, top right, comes down below the score in portrait
+        var pause = (RectTransform)Get<Button>(gameplay, "btnPause").transform;
+        pause.anchorMin = pause.anchorMax = Vector2.one;
+        pause.anchoredPosition = new Vector2(-100, -100);
+        var position = pause.gameObject.AddComponent<AlternativeOrientationPosition>();
+        Set(position, "landscapePosition", pause.anchoredPosition);
+        Set(position, "portraitPosition", new Vector2(-100, -220));
+
+        // the first-use hint: a smaller font in portrait
+        var hint = gui.FirstUseText.GetComponent<Text>();
+        hint.fontSize = 34;
+        hint.alignment = TextAnchor.MiddleCenter;
+        var text = hint.gameObject.AddComponent<OrientationDependentText>();
+        Values(text, "landscapeSettings", ("Alignment", TextAnchor.MiddleCenter), ("FontSize", 34));
+        Values(text, "portraitSettings", ("Alignment", TextAnchor.MiddleCenter), ("FontSize", 26));
+
+        // the skill buttons' panel: a column at the right edge in landscape, a row of two at the bottom in portrait
+        var panel = (RectTransform)gui.SkillButton.transform.parent;
+        panel.anchorMin = new Vector2(1, 0.25f);
+        panel.anchorMax = new Vector2(1, 0.75f);
+        panel.offsetMin = new Vector2(-220, 0);
+        panel.offsetMax = new Vector2(-20, 0);
+        var size = panel.gameObject.AddComponent<AlternativeOrientationSize>(); // its landscape profile: the rect as set
+        Set(size, "changeAnchor", true);
+        Values(size, "portraitProfile", ("MinAnchor", new Vector2(0.25f, 0)), ("MaxAnchor", new Vector2(0.75f, 0)),
+            ("OffsetMin", new Vector2(0, 20)), ("OffsetMax", new Vector2(0, 220)));
+        var grid = panel.gameObject.AddComponent<GridLayoutGroup>();
+        grid.constraintCount = 1;
+        grid.spacing = new Vector2(0, 20);
+        var columns = grid.gameObject.AddComponent<OrientationDependentGridLayout>();
+        Values(columns, "landscapeSettings", ("ConstraintCount", 1), ("Spacing", grid.spacing));
+        Values(columns, "portraitSettings", ("ConstraintCount", 2), ("Spacing", new Vector2(20, 0)));
+
+        // the field's frame keeps the field's shape: the field is turned in portrait
+        var frame = Image("FieldFrame", gameplay.transform).gameObject.AddComponent<InverseAspectRatioFitter>();
+        frame.GetComponent<AspectRatioFitter>().aspectRatio = 16f / 9f;
+    }
+
+    /// <summary>Sets fields of the [Serializable] value in a component's field, once the serializer's blanks are made.</summary>
+    static void Values(Component c, string field, params (string name, object value)[] values) {
+        FillBlanks(c.gameObject);
+        foreach (var (name, value) in values) Set(Get<object>(c, field), name, value);
     }
 
     static TextSwitcher Switcher(Text text, bool twoTextMode) {

@@ -1,4 +1,4 @@
-// The Menu scene, built in code from the game's classes: what a scene file would hold (gaps/jobs-scenes.md 2.2).
+// The Menu scene, built in code from the game's classes: what a scene file would hold.
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

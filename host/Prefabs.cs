@@ -49,20 +49,20 @@ public static class Prefabs {
             return m;
         }
         var missions = new Mission[] {
-            M<MissionScore>("Score", "Get 500 score during 1 game", 0, 100, ("type", MissionType.During1Gameplay), ("targetScore", 500L)),
-            M<MissionEnergy>("Energized", "Get 100 energy during 1 game", 1, 0, ("type", MissionType.During1Gameplay), ("targetAmount", 100)),
-            M<MissionReleaseGhosts>("Release ghosts", "Release 10 ghosts", 0, 150, ("type", MissionType.During1Session), ("targetGhostsCount", 10)),
-            M<MissionBuffPickup>("Buff pickup", "Pick up 3 buffs", 0, 100, ("type", MissionType.During1Session), ("targetAmount", 3)),
-            M<MissionUseSkills>("Use all skills", "Use all skills during 1 session", 1, 0, ("type", MissionType.During1Session)),
-            M<MissionSpendEnergy>("Spend energy", "Spend 500 energy in shop", 2, 0, ("type", MissionType.Persistent), ("targetAmount", 500)),
-            M<MissionKeepFinger>("Keep Finger", "Keep finger on screen for 30 seconds", 0, 100, ("duration", 30f)),
-            M<MissionWaves>("Waves", "Survive 3 special events during 1 session", 0, 200, ("type", MissionType.During1Session), ("wavesCount", 3)),
-            M<MissionInertia>("Agile portal master", "Avoid ghosts spawning during portal inertia", 1, 0),
-            M<MissionTimeCollapseVsWildHunt>("Time Collapse Vs Wild Hunt", "Destroy Wild Hunt with Time Collapse", 2, 0),
-            M<MissionDestroyCastingAngel>("Just in time", "Collect 1 casting angel with Personal Portal", 0, 150, ("type", MissionType.During1Gameplay), ("targetAmount", 1)),
-            M<MissionDestroyUnitInPortalsCircle>("Destroy units in portals center", "Destroy 1 unit in portals center", 0, 100, ("type", MissionType.During1Gameplay), ("targetAmount", 1)),
-            M<MissionPersonalPortalCollectCount>("Personal Portal master", "Collect 3 units with Personal Portal", 1, 0, ("targetAmount", 3)),
-            M<MissionWatchAllAnimations>("Curiosity", "Watch all animations of the menu aliens", 0, 100),
+            M<MissionScore>("Score", "Get 500 score during 1 game", 1, 100, ("type", MissionType.During1Gameplay), ("targetScore", 500L)),
+            M<MissionEnergy>("Energized", "Get 100 energy during 1 game", 1, 100, ("type", MissionType.During1Gameplay), ("targetAmount", 100)),
+            M<MissionReleaseGhosts>("Release ghosts", "Release 10 ghosts", 1, 150, ("type", MissionType.During1Session), ("targetGhostsCount", 10)),
+            M<MissionBuffPickup>("Buff pickup", "Pick up 3 buffs", 1, 100, ("type", MissionType.During1Session), ("targetAmount", 3)),
+            M<MissionUseSkills>("Use all skills", "Use all skills during 1 session", 1, 100, ("type", MissionType.During1Session)),
+            M<MissionSpendEnergy>("Spend energy", "Spend 500 energy in shop", 2, 200, ("type", MissionType.Persistent), ("targetAmount", 500)),
+            M<MissionKeepFinger>("Keep Finger", "Keep finger on screen for 30 seconds", 1, 100, ("duration", 30f)),
+            M<MissionWaves>("Waves", "Survive 3 special events during 1 session", 2, 200, ("type", MissionType.During1Session), ("wavesCount", 3)),
+            M<MissionInertia>("Agile portal master", "Avoid ghosts spawning during portal inertia", 1, 100),
+            M<MissionTimeCollapseVsWildHunt>("Time Collapse Vs Wild Hunt", "Destroy Wild Hunt with Time Collapse", 2, 200),
+            M<MissionDestroyCastingAngel>("Just in time", "Collect 1 casting angel with Personal Portal", 1, 150, ("type", MissionType.During1Gameplay), ("targetAmount", 1)),
+            M<MissionDestroyUnitInPortalsCircle>("Destroy units in portals center", "Destroy 1 unit in portals center", 1, 100, ("type", MissionType.During1Gameplay), ("targetAmount", 1)),
+            M<MissionPersonalPortalCollectCount>("Personal Portal master", "Collect 3 units with Personal Portal", 1, 100, ("targetAmount", 3)),
+            M<MissionWatchAllAnimations>("Curiosity", "Watch all animations of the menu aliens", 1, 100),
         };
         Set(root.GetComponent<MissionsOrder>(), "missions", missions);
     }

@@ -18,6 +18,7 @@ public class MetaTests {
         Play.Click("BtnPause");
         var slot = Slot("Score");
         Assert.Equal((500 - PlayerProfile.DefaultScoreLong) + " to go", TextIn(slot, "TextProgress"));
+        Assert.Equal("REWARD: 100 ENERGY or 1 POTS", TextIn(slot, "TextReward"));
         Play.Click("BtnResume");
 
         for (float t = 0; t < 150 && !Shows("Mission \"Score\" completed"); t += 0.5f) {
@@ -34,8 +35,8 @@ public class MetaTests {
         var choose = Play.Find<PopupChooseRewardHandlers>();
         Assert.True(choose.IsOpened);
         Assert.Equal("100 ENERGY", TextIn(choose, "TextEnergyAmount"));
-        Assert.False(Child(choose, "BtnRewardPots").activeSelf); // this mission gives no pots
-        Assert.Equal("Get your reward!", TextIn(choose, "TextTitle"));
+        Assert.Equal("1 POTS", TextIn(choose, "TextPotsAmount"));
+        Assert.Equal("Choose your reward!", TextIn(choose, "TextTitle"));
         Play.Click("BtnRewardEnergy");
         Assert.Equal(energy + 100, StoreFront.Instance.EnergyAmount);
         Assert.Equal(runEnergy + 100, GameManager.Energy);
@@ -93,7 +94,7 @@ public class MetaTests {
 
     [Fact]
     public void GameOverReportsTheScoreAndTheAchievementsAndTheButtonsShowThem() {
-        Play.Start(3);
+        Play.Start(12);
         Play.ToLevel();
         int ghosts = 0;
         EventRelay.OnEnemySpawned += type => { if (type == EnemyType.Ghost) ghosts++; };

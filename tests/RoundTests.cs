@@ -21,6 +21,7 @@ public class RoundTests {
         Assert.Equal("10", Play.TextIn<PageGameplayHandlers>("TextEnergy"));
         alien = NextAlien();
         TurnTo(alien, Mathf.PI / 3); // the gap after its portal faces it: it reaches the centre circle
+        GameManager.UniversalPortals = true; // no other alien collapses a portal meanwhile
         Assert.True(WaitFor(() => GameManager.EnemyManager.ActiveGhostsCount > 0, 8), "no ghost: " + GameManager.GameState);
         var frozen = Play.TextIn<PageGameplayHandlers>("TextScore");
         Play.Wait(1);
@@ -119,7 +120,7 @@ public class RoundTests {
 
     [Fact]
     public void GameOverShowsTheBestScoreRestartsTheRoundAndItsShopButtonOpensTheShopInTheMenu() {
-        Play.Start(3); // the second round ends lower than the first
+        Play.Start(12); // the second round ends lower than the first
         ToSaveme();
         Play.Click("BtnSavemeClose");
         Play.Wait(1);
@@ -174,7 +175,7 @@ public class RoundTests {
 
     [Fact]
     public void DifficultyRisesOverTimeAndRollsBackWhenASpecialEventEnds() {
-        Play.Start(3);
+        Play.Start(12);
         Play.ToLevel();
         GameManager.UniversalPortals = true; // every portal takes every alien: the round goes on
         bool finished = false;

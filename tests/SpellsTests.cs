@@ -221,10 +221,19 @@ public class SpellsTests {
         Play.ToLevel();
         Quiet();
         float landscapeSize = Camera.main.orthographicSize;
+        var page = Play.Find<PageGameplayHandlers>();
+        var moved = (RectTransform)page.GetComponentInChildren<AlternativeOrientationPosition>(true).transform;
+        var resized = (RectTransform)page.GetComponentInChildren<AlternativeOrientationSize>(true).transform;
+        var text = page.GetComponentInChildren<OrientationDependentText>(true).GetComponent<Text>();
+        var grid = page.GetComponentInChildren<GridLayoutGroup>(true);
+        var fitter = page.GetComponentInChildren<AspectRatioFitter>(true);
+        Func<(Vector2, Vector2, int, int, float)> layout = () => (moved.anchoredPosition, resized.offsetMax, text.fontSize, grid.constraintCount, fitter.aspectRatio);
+        var landscape = layout();
         EngineHost.SetScreen(1080, 1920);
         Play.Frames(2);
         Assert.Equal(-90f, GameManager.MapManager.Rotation);
         Assert.Equal(15f, Camera.main.orthographicSize);
+        Assert.Equal((new Vector2(-100, -220), new Vector2(0, 220), 26, 2, 1f / landscape.Item5), layout());
         float angle = GameManager.PortalManager.transform.eulerAngles.z;
         Play.Run("drag 540 300 540 1300 60");               // in portrait a drag along the screen height turns the ring
         Assert.NotEqual(angle, GameManager.PortalManager.transform.eulerAngles.z);
@@ -233,6 +242,7 @@ public class SpellsTests {
         Assert.Equal(0f, GameManager.MapManager.Rotation);
         Assert.Equal(landscapeSize, Camera.main.orthographicSize);
         Assert.Equal(0f, Camera.main.transform.eulerAngles.z);
+        Assert.Equal(landscape, layout());
     }
 
     static void Continue() {
