@@ -16,6 +16,7 @@ public class MetaTests {
         Play.Click("BtnPause");
         var slot = Slot("Score");
         Assert.Equal((500 - PlayerProfile.DefaultScoreLong) + " to go", Play.TextIn(slot, "TextProgress"));
+        Assert.Equal("REWARD: 100 ENERGY or 1 POTS", Play.TextIn(slot, "TextReward"));
         Play.Click("BtnResume");
 
         Assert.True(Play.WaitFor(() => {
@@ -31,8 +32,8 @@ public class MetaTests {
         var choose = Play.Find<PopupChooseRewardHandlers>();
         Assert.True(choose.IsOpened);
         Assert.Equal("100 ENERGY", Play.TextIn(choose, "TextEnergyAmount"));
-        Assert.False(Play.Child(choose, "BtnRewardPots").activeSelf); // this mission gives no pots
-        Assert.Equal("Get your reward!", Play.TextIn(choose, "TextTitle"));
+        Assert.Equal("1 POTS", Play.TextIn(choose, "TextPotsAmount"));
+        Assert.Equal("Choose your reward!", Play.TextIn(choose, "TextTitle"));
         Play.Click("BtnRewardEnergy");
         Assert.Equal(energy + 100, StoreFront.Instance.EnergyAmount);
         Assert.Equal(runEnergy + 100, GameManager.Energy);
@@ -90,7 +91,7 @@ public class MetaTests {
 
     [Fact]
     public void GameOverReportsTheScoreAndTheAchievementsAndTheButtonsShowThem() {
-        Play.Start(3);
+        Play.Start(12);
         Play.ToLevel();
         int ghosts = 0;
         EventRelay.OnEnemySpawned += type => { if (type == EnemyType.Ghost) ghosts++; };
