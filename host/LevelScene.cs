@@ -43,7 +43,7 @@ public static class LevelScene {
         Set(Get<ProbabilitiesDistribution>(events, "eventProbabilities"), "probs", new[] { 1f, 1f, 1f }); // % a second each
         var circles = Get<Array>(Get<object>(events, "wildHuntParams"), "CircleParams");
         for (int i = 0; i < circles.Length; i++) {
-            Set(circles.GetValue(i), "DemonsInCircle", 5);
+            Set(circles.GetValue(i), "DemonsInCircle", 5 - 2 * i); // 2, 2 and the last 1 break through
             Set(circles.GetValue(i), "CircleDiameterFraction", 1f - 0.25f * i);
         }
         Set(Get<object>(events, "babyBoomParams"), "TotalCouples", 3);

@@ -199,20 +199,24 @@ public static class Utility
     }
 
     /// <summary>
-    /// Writes m distinct elements of source, picked at random and kept in source order, into
-    /// destination[0..m-1]; source is left unchanged. With m above source.Count only source.Count
-    /// are written.
+    /// Moves m distinct elements of source, picked at random, into destination[0..m-1]: they are
+    /// taken out of source, which keeps the others in their order. With m above source.Count only
+    /// source.Count are moved.
     /// </summary>
     public static void SelectRandomMfromN<T>(IList<T> source, T[] destination, int m)
     {
-        int n = source.Count;
         int selected = 0;
-        for (int i = 0; i < n && selected < m; i++)
+        for (int i = 0; i < source.Count && selected < m; )
         {
             // Each element is taken with probability (still needed) / (still left).
-            if (Random.Range(0, n - i) < m - selected)
+            if (Random.Range(0, source.Count - i) < m - selected)
             {
                 destination[selected++] = source[i];
+                source.RemoveAt(i);
+            }
+            else
+            {
+                i++;
             }
         }
     }

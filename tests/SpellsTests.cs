@@ -184,6 +184,7 @@ public class SpellsTests {
         bool announced = false, strayed = false;
         var marks = new List<Vector3>();                    // where resurrection markers stood
         var idleAt = new Dictionary<EnemyBehaviour, Vector3>(); // the idling units, at the spot where each came back
+        var counts = new HashSet<int>();
         for (int i = 0; i < 1200 && !states.Contains(SpecialEventState.Finished); i++) {
             Play.Frames(6);
             announced |= Object.FindObjectsOfType<Text>().Any(t => t.text.Contains("will start soon"));
@@ -198,11 +199,13 @@ public class SpellsTests {
                 : type == SpecialEventType.WildHunt ? Object.FindObjectsOfType<DemonBehaviour>().Count(d => d.State == EnemyState.PerformingSpecialAction)
                 : GameManager.EnemyManager.ActiveHouses;
             most = Math.Max(most, n);
+            counts.Add(n);
         }
         Assert.Equal(new[] { SpecialEventState.Preparing, SpecialEventState.Started, SpecialEventState.Finished }, states.Take(3));
         Assert.True(announced);
         Assert.True(most > 0);
         Assert.False(strayed, "a unit idled away from a resurrection marker or walked while idling");
+        if (type == SpecialEventType.WildHunt) Assert.Superset(new HashSet<int> { 5, 3, 1 }, counts); // demons break out at each shrink
     }
 
     [Fact]
