@@ -72,13 +72,11 @@ public static class Commands {
 
     /// <summary>"NAME" or "NAME N": the N-th (from 1) active object of that name that takes a pointer.</summary>
     static GameObject Find(string spec, out string label) {
-        var words = spec.Split(' ');
         label = spec;
-        int n = 1;
-        if (words.Length > 1 && int.TryParse(words[words.Length - 1], out n)) spec = spec.Substring(0, spec.LastIndexOf(' '));
+        int n = 1, last = spec.LastIndexOf(' ');
+        if (last > 0 && int.TryParse(spec.Substring(last + 1), out n)) spec = spec.Substring(0, last);
         else n = 1;
-        var name = spec;
-        return Objects().Where(o => o.name == name && Takes(o)).Skip(n - 1).FirstOrDefault();
+        return Objects().Where(o => o.name == spec && Takes(o)).Skip(n - 1).FirstOrDefault();
     }
 
     /// <summary>As show prints it: the name, with its number when other active objects share it.</summary>
