@@ -178,7 +178,7 @@ public static class Commands {
     }
 
     /// <summary>Prints every open page with what its active elements show (not those of pages inside it): texts,
-    /// [Name N] for what takes a pointer (disabled, on/off, a slider's value); then the field of a round.</summary>
+    /// [Name N] for what takes a pointer (disabled, on/off, a slider's value); then the field of a round, its portals first.</summary>
     static void Show() {
         foreach (var page in UnityEngine.Object.FindObjectsOfType<UIPage>().Where(p => p.IsOpened)) {
             Console.WriteLine("page " + page.name);
@@ -186,11 +186,12 @@ public static class Commands {
                 if (t.GetComponentInParent<UIPage>() == page) Element(t.gameObject);
         }
         var field = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()
-            .Where(c => c is EnemyBehaviour || c is Buff || c is HouseBehaviour || c is ResurrectionTargetEffect).ToList();
+            .Where(c => c is PortalBehaviour || c is EnemyBehaviour || c is Buff || c is HouseBehaviour || c is ResurrectionTargetEffect).ToList();
         if (UnityEngine.Object.FindObjectOfType<InputManager>() != null) Console.WriteLine("field: " + field.Count);
         foreach (var c in field) {
             var v = Camera.main.WorldToViewportPoint(c.transform.position);
-            var what = c is EnemyBehaviour e ? e.GetType().Name.Replace("Behaviour", "") + " " + e.State
+            var what = c is PortalBehaviour p ? FormattableString.Invariant($"Portal {p.EnemyType} width {p.GetCurrentWidth():0.00}")
+                : c is EnemyBehaviour e ? e.GetType().Name.Replace("Behaviour", "") + " " + e.State
                 : c is Buff b ? "Buff " + b.SpellType : c is HouseBehaviour h ? (h.IsBuilt ? "House built" : "House") : "ResurrectionTarget";
             Console.WriteLine(FormattableString.Invariant($"  {what} at {v.x * Screen.width:0} {v.y * Screen.height:0}"));
         }

@@ -21,8 +21,7 @@ public class MenuJobsTests {
 
     /// <summary>Clicks the buy button of the i-th item of the open shop tab.</summary>
     static void Buy(int i) {
-        Play.Run("click BtnBuy " + (i + 1));
-        Play.Frames(1);
+        Play.ClickIn(Item(i), "BtnBuy");
     }
 
     static int Level(SpellType type) { return StoreFront.Instance.GetSkillItemByType(type).GetUpgradeLevel(); }

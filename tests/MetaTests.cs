@@ -136,6 +136,7 @@ public class MetaTests {
         Assert.True(NPBinding.Answer("Ok"));
 
         Play.Run("offer POTS=1 reward_title=Gift");
+        Assert.Equal(pots + 4, StoreFront.Instance.PotsAmount);
         Assert.False(NPBinding.Answer("Ok"));
     }
 

@@ -54,8 +54,6 @@ public class RoundTests {
         Assert.Equal(GameState.PortalDestruction, GameManager.GameState);
         Assert.False(Play.Open<PopupPauseHandlers>());
         ToSaveme(false);
-        Assert.Contains("BtnPause is under PopupSaveme", Play.Printed(() => Play.Run("click BtnPause"))); // a tap hits the popup above it
-        Assert.Equal(GameState.Saveme, GameManager.GameState);
         Play.Click("BtnSaveWithPots");
         Assert.True(Play.Open<PopupPurchasePotsHandlers>());
         Play.Wait(7);

@@ -1,4 +1,4 @@
-// Stand-in for Batch's Unity plugin: prints the push setup and start; an offer arrives only when the host (or a test) delivers one.
+// Stand-in for Batch's Unity plugin: prints the push setup and start; an offer arrives only when the host delivers one.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
