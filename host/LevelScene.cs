@@ -144,7 +144,7 @@ public static class LevelScene {
             go.AddComponent<CircleCollider2D>().radius = 0.4f;
             Set(go.AddComponent<SteeringAgent>(), "maxVelocity", 1.5f);
             if (typeof(T) == typeof(GhostBehaviour))
-                go.AddComponent<Wander>();
+                go.AddComponent<Wander>().OffsetType = WanderAreaShape.Circle;
             else {
                 go.AddComponent<Seek>();
                 Set(go.AddComponent<Avoid>(), "collisionMask", (LayerMask)LayerMask.GetMask("Enemy", "Ghost"));

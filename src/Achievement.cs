@@ -121,6 +121,9 @@ public class Achievement {
         else if(GetCanPostToGameCenter())
         {
             var progress = mission.Progress;
+            // Large maxima count in steps of a thousandth, as ReportExternal sends them.
+            if (mission.ProgressMax > 10000L)
+                progress /= mission.ProgressMax / 1000L;
             var a = PlayGamesPlatform.Instance.GetAchievement(Id);
 
             // Example: 40 current steps plus 60 local progress against 100 total triggers a

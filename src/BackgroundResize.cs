@@ -58,9 +58,7 @@ public class BackgroundResize : MonoBehaviour {
         if (InUI) {
             float height = Camera.main.orthographicSize * 2;
             float width = height * Camera.main.aspect;
-            // Width and height are applied crosswise here, height to x and width to y, unlike the
-            // map branch.
-            transform.localScale = new Vector3(height / spriteSize.x, width / spriteSize.y, 1);
+            transform.localScale = new Vector3(width / spriteSize.x, height / spriteSize.y, 1);
         } else {
             float width, height;
             MapManager.GetWidthHeight(out width, out height);

@@ -334,6 +334,9 @@ public abstract class EnemyBehaviour : MonoBehaviour
         if (targetState == EnemyState.Pooled)
         {
             Utility.CheckStopTween(ref collectTweenId);
+            // A spell fade cut short would leave the vanish material and faded colour behind.
+            sr.sharedMaterial = defaultMat;
+            sr.color = defaultSrColor;
 
             TryStopSuckInEffect();
         }
@@ -407,8 +410,8 @@ public abstract class EnemyBehaviour : MonoBehaviour
 
         SharedEnemySettings settings = GameManager.EnemyManager.SharedEnemySettings;
 
-        // Swaps to the vanish material; OnFinishCollection restores the material and colour
-        // captured in Awake.
+        // Swaps to the vanish material; OnFinishCollection (or pooling) restores the material and
+        // colour captured in Awake.
         sr.sharedMaterial = settings.VanishMaterial;
 
         collectTweenId = GoKitLite.instance.customAction(tr, settings.CollectWithSpellFadeTime, dOnSpellCollectionUpdate)

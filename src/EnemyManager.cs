@@ -275,8 +275,8 @@ public class EnemyManager : MonoBehaviour
 
 	public EnemyBehaviour SpawnEnemyOnAngleRange(EnemyType enemyType, Vector2 angleRange, EnemySpawnPurpose spawnPurpose, EnemyState state = EnemyState.Moving) {
 		float angle = Utility.RandomFromRange(angleRange);
-		// Rotation is the raw angle in radians, while GetRandomSpawnPoint passes degrees.
-		float rotation = angle;
+		// As in GetRandomSpawnPoint: the angle in degrees plus 90, facing along the tangent.
+		float rotation = 90.0f + angle * Mathf.Rad2Deg;
 		var position = new Vector2(spawnRadius * Mathf.Cos(angle), spawnRadius * Mathf.Sin(angle));
 		return SpawnEnemy(enemyType, position, rotation, spawnPurpose, state);
 	}

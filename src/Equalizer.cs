@@ -16,7 +16,7 @@ public class Equalizer : MonoBehaviour {
 	float[] spectrumCache = new float[64];
 	AudioSource source;
 	void Update(){
-		if(source == null || onSample == null) return;
+		if(source == null || source.clip == null || onSample == null) return;
 		
         source.GetSpectrumData(spectrumCache, 0, FFTWindow.BlackmanHarris);
         // Progress is time over clip length, 0..1, e.g. 30 s into a 120 s clip gives 0.25.

@@ -164,6 +164,9 @@ public class GameManager : MonoBehaviour
     }
     void OnDestroy()
     {
+        // A duplicate destroyed in Awake leaves the live manager and its listeners alone.
+        if (_instance != this)
+            return;
         // Listeners are cleared before this manager unsubscribes and announces the unload, so
         // handlers from the gameplay scene never outlive it.
         EventRelay.ResetEvents();

@@ -47,7 +47,7 @@ public class HangAroundBehaviour : MonoBehaviour {
 		tr.Rotate(0, 0, rotationSpeed * dt, Space.World);
 
 		Vector2 movingDelta = currentDirection * (dt * movementSpeed);
-		tr.Translate(movingDelta.x, movingDelta.y, 0, Space.Self);
+		tr.Translate(movingDelta.x, movingDelta.y, 0, Space.World);
 
 		Vector2 currentPostion = tr.localPosition;
 		bool isInBounds = Utility.CheckInBounds(currentPostion, horizontalBounds, verticalBounds);

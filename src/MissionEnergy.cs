@@ -112,7 +112,8 @@ public class MissionEnergy : Mission
 			persistentProgress = 0L;
 		}
 
-		Progress = amount;
+		// The base call takes the amount off Progress again, leaving the reduced running total.
+		Progress = persistentProgress + amount;
 		base.ClearProgressPersistent(amount);
 	}
 

@@ -76,7 +76,8 @@ public class MissionScore : Mission
 				scoreProgress = 0.0;
 		}
 
-		Progress = amount;
+		// The base call takes the amount off Progress again, leaving the reduced running total.
+		Progress = (long)scoreProgress + amount;
 		base.ClearProgressPersistent(amount);
 	}
 

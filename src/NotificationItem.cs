@@ -60,8 +60,8 @@ public class NotificationItem : MonoBehaviour {
 		textSwitcher.SetTextColor(color, false);
 		textSwitcher.SetPopupSFX(notificationClip);
 
+		this.blink = blink;
 		if(blink) {
-			this.blink = blink;
 			textSwitcher.SetBlinkColor(blinkColor);
 			this.blinkTime = blinkTime;
 		}
@@ -80,8 +80,9 @@ public class NotificationItem : MonoBehaviour {
 		if (blink) {
 			textSwitcher.SetTextSmoothAndBlink(text, delay);
 		}
-
-		textSwitcher.SetTextSmoothAndFadeOut(text, delay);
+		else {
+			textSwitcher.SetTextSmoothAndFadeOut(text, delay);
+		}
 		gameObject.SetActive(true);
 
 		return this;

@@ -155,10 +155,10 @@ public class PageMainHandlers : UIPage
                                                         {
                                                             try
                                                             {
-                                                                AndroidJavaClass cls = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+                                                                using (AndroidJavaClass cls = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
                                                                 if (cls != null)
                                                                 {
-                                                                    AndroidJavaObject act = cls.GetStatic<AndroidJavaObject>("currentActivity");
+                                                                    using (AndroidJavaObject act = cls.GetStatic<AndroidJavaObject>("currentActivity"))
                                                                     if (act != null) act.Call<bool>("moveTaskToBack", new object[] { true });
                                                                 }
                                                             }

@@ -297,14 +297,14 @@ public class PortalBehaviour : MonoBehaviour
 		Vector4 pos = ((Vector2)transform.position).Rotate(-mm.Rotation * Mathf.Deg2Rad);
 
 		// Centre disc is drawn first, then the ring around it, both sampling the source image.
-		collapseCenterMat.SetPass(0);
 		collapseCenterMat.mainTexture = source;
 		collapseCenterMat.SetVector(propCenterOffset, pos);
+		collapseCenterMat.SetPass(0);
 		Graphics.DrawMeshNow(circleMesh, Matrix4x4.identity);
 
-		collapseMat.SetPass(0);
 		collapseMat.mainTexture = source;
 		collapseMat.SetVector(propCenterOffset, pos);
+		collapseMat.SetPass(0);
 		Graphics.DrawMeshNow(donutMesh, Matrix4x4.identity);
 	}
 

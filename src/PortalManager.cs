@@ -342,12 +342,10 @@ public class PortalManager : MonoBehaviour {
 		// width; every portal is assumed to have the same width.
 		float radiusCorrected = Utility.DistanceToChord(radius, portals[0].GetCurrentWidth()) + portalCorrectionDistance;
 		for(int i=0;i<PORTALS_COUNT;++i) {
-			// The last portal is pushed 0.05 further out.
-			float r = radiusCorrected + ((i == PORTALS_COUNT - 1) ? 0.05f : 0);
 			// Now place the portals:
 			portals[i].transform.localPosition = new Vector3(
-				Mathf.Cos(currentAngle) * r,
-				Mathf.Sin(currentAngle) * r
+				Mathf.Cos(currentAngle) * radiusCorrected,
+				Mathf.Sin(currentAngle) * radiusCorrected
 			);
 
 			currentAngle += angle;

@@ -50,7 +50,9 @@ public class PortalsRadialInputModule : PortalsInputModuleBase
         // drag events.
         Vector2 prevPos = Camera.main.ScreenToWorldPoint(eventData.position - eventData.delta);
 
-        float deltaAngle = Utility.AngleSigned(prevPos, currentPos) * Mathf.Rad2Deg * speed;
+        // Both are taken around the ring's centre, as in the band test.
+        Vector2 center = transform.localPosition;
+        float deltaAngle = Utility.AngleSigned(prevPos - center, currentPos - center) * Mathf.Rad2Deg * speed;
 
         ApplyRotation(deltaAngle);
     }

@@ -185,7 +185,7 @@ public class SharedManager : Singleton<SharedManager>
     {
         SharedManager s = Singleton<SharedManager>.Instance;
 
-        if (s.lastBackgroundMusicClip == null || !PlayerProfile.BackgroundMusicOn)
+        if (s.lastBackgroundMusicClip == null || !PlayerProfile.BackgroundMusicOn || SoundKit.instance.backgroundSound == null)
             return;
 
         // Eases in when raising pitch and out when lowering, matching the volume fades.

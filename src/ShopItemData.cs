@@ -159,6 +159,8 @@ public class ShopItemData {
     /// Plays purchase or error sound for virtual currency items.
     /// </summary>
     public void TryPurchase() {
+        // Taken before the purchase, which moves a skill upgrade on to the next level's price.
+        IItemPrice price = Price;
         bool purchased = false;
         if(Type == ShopItemType.SkillUpgrade) {
             // Success for an upgrade is judged by the level going up, because PurchaseUpgrade
@@ -169,9 +171,9 @@ public class ShopItemData {
             purchased = item.TryPurchase() == PurchaseStatus.Purchased;
         }
         // Sounds and the purchase event apply only to virtual-currency items; a real-money
-        // purchase finishes later in the IAP callbacks. This checks the item's own price, so for a
-        // skill upgrade it reflects the price of the base skill.
-        if(item.Price is VirtualCurrencyPrice) {
+        // purchase finishes later in the IAP callbacks. For a skill upgrade this is the upgrade's
+        // price.
+        if(price is VirtualCurrencyPrice) {
             if(purchased) {
                 purchaseSFX.Play();
                 EventRelay.FireOnVCShopItemPurchase(this);

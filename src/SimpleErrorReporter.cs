@@ -34,6 +34,7 @@ public class SimpleErrorReporter : MonoBehaviour {
         dWF = this.WindowFunction;
         tex = new Texture2D(1, 1);
         tex.SetPixel(0, 0, Color.white);
+        tex.Apply();
     }
 
     private GUI.WindowFunction dWF;

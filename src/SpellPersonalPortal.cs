@@ -165,10 +165,11 @@ public class SpellPersonalPortal : Spell, ITargetedSpell
         GameManager.SpellManager.SharedPersonalPortalProfile.GetEffect().Reset(this, SkillButton != null, pos, duration, radius, mask, addEnergy);
 
         // Unsubscribes and resets the level before the base cast, so a second click cannot place
-        // another zone.
+        // another zone; the level is kept for the base cast.
+        int skillLevel = lastSkillLevel;
         FinishCast(false);
         // The skill flag comes from whether a button is attached, not from the flag given to Cast.
-        base.Cast(SkillButton != null, lastSkillLevel);
+        base.Cast(SkillButton != null, skillLevel);
     }
 
     private void OnPointerTopLevelClicked(GameObject clickedObject)

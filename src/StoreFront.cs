@@ -447,6 +447,7 @@ public class StoreFront : Singleton<StoreFront>, IStoreListener, IStoreProvider 
     public void OnInitialized(IStoreController controller, IExtensionProvider extensions) {
         this.controller = controller;
         this.extensions = extensions;
+        extensions.GetExtension<IAppleExtensions>().RegisterPurchaseDeferredListener(OnPurchaseDeferred);
         Logger.LogImportant(false, "Finished Initializing IAPs. Expected products count:" + controller.products.all.Length, null);
 
         // Try to load products and their price. If a product is not loaded, its default price is shown

@@ -355,6 +355,11 @@ public class TextSwitcher : MonoBehaviour
 
         //apply text
         firstText.text = text;
+        // A finished fade-out or a switch cut short leaves the texts' alpha behind.
+        SetTextAlpha(firstText, 1f);
+        if (twoTextMode) {
+            SetTextAlpha(secondText, 0f);
+        }
 
         //play sound
         if (popupSFX != null) {
@@ -387,7 +392,7 @@ public class TextSwitcher : MonoBehaviour
         }
 
         //setup effect
-        tweenId = GoKitLite.instance.customAction(base.transform, timeSettings.FadeInTime, dOnFadeUpdate).setDelay(delay).setDelayCompletionHandler(dOnDelayComplete).setCompletionHandler(dOnFadeComplete).getId();
+        tweenId = GoKitLite.instance.customAction(base.transform, timeSettings.FadeInTime, dOnFadeUpdate).setEaseFunction(GoKitHelpers.EaseFunctionForType(fadeEasing)).setDelay(delay).setDelayCompletionHandler(dOnDelayComplete).setCompletionHandler(dOnFadeComplete).getId();
 
         FireTextSwitcherStateChangeEvent(TextSwitcherState.StartedFadingIn);
     }

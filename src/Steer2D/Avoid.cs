@@ -115,10 +115,13 @@ namespace Steer2D
                     }
                 }
 
-                // Rotates the away direction 90° clockwise, e.g. away (1,0) gives (0,-1), so the
-                // agent slides past rather than backing off.
-                awaySideDirection.x = awayDirection.y;
-                awaySideDirection.y = -awayDirection.x;
+                // Without a moving agent to pass, rotates the away direction 90° clockwise, e.g.
+                // away (1,0) gives (0,-1), so the agent slides past rather than backing off.
+                if (awaySideDirection == Vector2.zero)
+                {
+                    awaySideDirection.x = awayDirection.y;
+                    awaySideDirection.y = -awayDirection.x;
+                }
             }
             else
             {

@@ -26,8 +26,8 @@ namespace Steer2D
         {
             float a = oldTargetPosition.y - targetPosition.y;
             float b = targetPosition.x - oldTargetPosition.x;
-            float c = (targetPosition.y - b) * (oldTargetPosition.x - targetPosition.x) + (a - targetPosition.x) * (oldTargetPosition.y - targetPosition.y);
-            float v1 = (targetPosition.y - b) * (currentPosition.x - targetPosition.x) + (a - targetPosition.x) * (currentPosition.y - targetPosition.y);
+            float c = -b * (oldTargetPosition.x - targetPosition.x) + a * (oldTargetPosition.y - targetPosition.y);
+            float v1 = -b * (currentPosition.x - targetPosition.x) + a * (currentPosition.y - targetPosition.y);
 
             return c * v1 < 0;
         }
@@ -52,7 +52,7 @@ namespace Steer2D
             {
                 //Get curve position at time t
                 pos = getPoint(t += scale);
-                length += (pos.x - oldPos.x) * (pos.x - oldPos.x) + (pos.y - oldPos.y) * (pos.y - oldPos.y);
+                length += Mathf.Sqrt((pos.x - oldPos.x) * (pos.x - oldPos.x) + (pos.y - oldPos.y) * (pos.y - oldPos.y));
                 oldPos = pos;
             }
             return length;

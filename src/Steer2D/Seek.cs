@@ -27,8 +27,9 @@ namespace Steer2D
             // give 0.25 of full strength.
             float multiplier = dist > ArrivalRadius ? 1 : dist / ArrivalRadius;
 
-            // Dividing by dist gives a unit direction before the multiplier.
-            return desiredVelocity / dist * multiplier;
+            // Dividing by dist gives a unit direction before the multiplier; on the target itself
+            // there is no direction to go.
+            return dist > 0 ? desiredVelocity / dist * multiplier : Vector2.zero;
         }
 
         public void SetTargetPoint(Vector2 position, bool inScreenCoordinates)

@@ -145,7 +145,7 @@ namespace Steer2D
 
                 // Subtracting π/2 makes motion along +y face angle 0, so the sprite's up axis
                 // points along the motion.
-                float angle = currentVelocityAbsX < 0.0001f ? 0 : Mathf.Atan2(currentVelocity.y, currentVelocity.x) - Mathf.PI * 0.5f;
+                float angle = Mathf.Atan2(currentVelocity.y, currentVelocity.x) - Mathf.PI * 0.5f;
                 // Turns a fraction of the remaining angle each step, e.g. 0.02 × 1 × 1 = 2%.
                 body.MoveRotation(Mathf.LerpAngle(body.rotation, angle * Mathf.Rad2Deg, Time.fixedDeltaTime * globalScale * rotationSpeedScale));
             }

@@ -81,7 +81,7 @@ namespace Steer2D
         private void GenerateNextOffset(Vector2 previousOffset)
         {
             MapManager map = GameManager.MapManager;
-            if (OffsetType == WanderAreaShape.Box)
+            if (OffsetType == WanderAreaShape.Circle)
             {
                 // x is the inner radius and y the outer radius, each optionally scaled by map
                 // width. For example, 0.4 × width 20 = 8.

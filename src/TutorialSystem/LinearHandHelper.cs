@@ -39,7 +39,9 @@ namespace TutorialSystem
 
         protected override void OnAnimationUpdate(Transform transf, float t)
         {
-            transf.localPosition = Vector2.LerpUnclamped(startPosition, endPosition, t);
+            Vector3 position = Vector2.LerpUnclamped(startPosition, endPosition, t);
+            position.z = transf.localPosition.z;
+            transf.localPosition = position;
             SetStandardAlpha(t);
         }
 

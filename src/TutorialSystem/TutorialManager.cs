@@ -368,9 +368,9 @@ namespace TutorialSystem
 
 			tapHandHelper.gameObject.SetActive(true);
 			
-			float targetX = buffTargetPosition.y;
-			buffTargetPosition.y = targetX - tapHandHelper.GetSize().x*0.5f;
-			buffTargetPosition.x--;
+			float targetX = buffTargetPosition.x;
+			buffTargetPosition.x = targetX - tapHandHelper.GetSize().x*0.5f;
+			buffTargetPosition.y--;
 
 			tapHandHelper.Reset(buffTargetPosition, GoKitLite.LoopType.PingPong);
 			// The tap hint fades once the TimeCollapse buff is used; the handler is removed after

@@ -41,12 +41,11 @@ namespace Velvofen {
             }
 
             if (endTime <= this.currentEndTime) {
-                // A shortened effect, for example 8 s left with a new end 2 s away, drops the bar
-                // to 0.25.
-                float oldDuration = Mathf.Max(0.0f, this.currentEndTime - currentTime);
+                // A shortened effect scales the bar's current level by the new share of the time
+                // left, for example a full bar with 8 s left and a new end 2 s away drops to 0.25.
                 float newDuration = Mathf.Max(0.0f, endTime - currentTime);
 
-                this.currentStartPercent = Mathf.Clamp01 (newDuration / oldDuration);
+                this.currentStartPercent = Mathf.Clamp01 (this.currentStartPercent * newDuration / this.currentDuration);
                 this.slider.normalizedValue = this.currentStartPercent;
             }
             else {

@@ -22,6 +22,7 @@ namespace UnityEngine
 
 		/// <summary>Nothing reads pixels here.</summary>
 		public void SetPixel(int x, int y, Color color) { }
+		public void Apply() { }
 	}
 
 	public sealed class RenderTexture : Texture

@@ -18,17 +18,17 @@ namespace UnityStandardAssets.ImageEffects {
             }
             
             material = new Material(shader);
-            // Hidden and not saved, so it must be destroyed by hand, as OnDisable does.
+            // Hidden and not saved, so it must be destroyed by hand, as OnDestroy does.
             material.hideFlags = HideFlags.HideAndDontSave;
 
             Init();
         }
 
         /// <summary>
-        /// The material is created only in Awake, so after a disable and re-enable it is gone and
-        /// not rebuilt.
+        /// The material is created only in Awake, so it lives until the component is destroyed and
+        /// a disabled effect finds it again when enabled.
         /// </summary>
-        protected virtual void OnDisable() {
+        protected virtual void OnDestroy() {
             if (material) {
                 DestroyImmediate(material);
             }

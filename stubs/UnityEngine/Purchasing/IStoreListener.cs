@@ -1,4 +1,4 @@
-// Stand-in for Unity IAP's listener, controller and extension-provider interfaces, and PurchaseEventArgs.
+// Stand-in for Unity IAP's listener, controller, extension-provider and App Store extension interfaces, and PurchaseEventArgs.
 namespace UnityEngine.Purchasing
 {
 	public interface IStoreListener
@@ -17,6 +17,17 @@ namespace UnityEngine.Purchasing
 
 	public interface IExtensionProvider
 	{
+		T GetExtension<T>() where T : IStoreExtension;
+	}
+
+	public interface IStoreExtension
+	{
+	}
+
+	/// <summary>The App Store's extension: a deferred purchase (awaiting approval) goes to the listener.</summary>
+	public interface IAppleExtensions : IStoreExtension
+	{
+		void RegisterPurchaseDeferredListener(System.Action<Product> callback);
 	}
 
 	public class PurchaseEventArgs

@@ -26,7 +26,7 @@ namespace UnityEngine.Purchasing
 	/// The store behind UnityPurchasing: lives on a DontDestroyOnLoad object and answers its
 	/// listener at the next frame, on the main thread.
 	/// </summary>
-	internal class LocalStore : MonoBehaviour, IStoreController, IExtensionProvider
+	internal class LocalStore : MonoBehaviour, IStoreController, IExtensionProvider, IAppleExtensions
 	{
 		static LocalStore s_Current;
 
@@ -35,6 +35,11 @@ namespace UnityEngine.Purchasing
 		List<Action> m_Queue = new List<Action>();
 
 		public ProductCollection products { get { return m_Products; } }
+
+		public T GetExtension<T>() where T : IStoreExtension { return (T)(object)this; }
+
+		/// <summary>No purchase is ever deferred here, so the listener is never called.</summary>
+		public void RegisterPurchaseDeferredListener(Action<Product> callback) { }
 
 		internal static void Open(IStoreListener listener, List<ProductDefinition> definitions)
 		{
