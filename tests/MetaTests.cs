@@ -92,7 +92,14 @@ public class MetaTests {
     [Fact]
     public void GameOverReportsTheScoreAndTheAchievementsAndTheButtonsShowThem() {
         Play.Start(12);
-        Play.ToLevel();
+        EngineHost.Quit();
+        PlayerProfile.SaveLong("mission_prog_1073741823", 1050); // Iron Man's score and Storehouse's energy from earlier games
+        PlayerProfile.SaveLong("mission_prog_1073741824", 120);
+        Play.Start(12, Play.Data);
+        Play.ToLevel();                                     // reports the whole steps, keeps the rest
+        Assert.Equal(5, GooglePlayGames.PlayGamesPlatform.Instance.GetAchievement("achievement_IronMan").CurrentSteps);
+        Assert.Equal(50, PlayerProfile.GetLong("mission_prog_1073741823"));
+        Assert.Equal(20, Object.FindObjectsOfType<MissionEnergy>().First(m => m.ProgressMax == 50000).Progress);
         int ghosts = 0;
         EventRelay.OnEnemySpawned += type => { if (type == EnemyType.Ghost) ghosts++; };
         ToGameover();

@@ -13,6 +13,7 @@ public class RoundTests {
     public void ARoundScoresCollectsInTheMatchingPortalAndAGhostFreezesTheScore() {
         Play.Start();
         Play.ToLevel();
+        Assert.Single(Object.FindObjectsOfType<PortalBehaviour>().Select(p => Math.Round(p.transform.localPosition.magnitude, 4)).Distinct()); // one ring
         var alien = NextAlien();
         Assert.True(long.Parse(Play.TextIn<PageGameplayHandlers>("TextScore")) > 0);
         TurnTo(alien, 0f);
@@ -26,6 +27,19 @@ public class RoundTests {
         Play.Wait(1);
         Assert.Equal(frozen, Play.TextIn<PageGameplayHandlers>("TextScore"));
         Assert.Equal(GameState.Gameplay, GameManager.GameState);
+    }
+
+    [Fact]
+    public void ASecondGameManagerIsDestroyedAndLeavesTheRoundRunning() {
+        Play.Start();
+        Play.ToLevel();
+        new GameObject("GameManager").AddComponent<GameManager>();
+        Play.Frames(1);
+        Assert.Single(Object.FindObjectsOfType<GameManager>());
+        Assert.Equal(GameState.Gameplay, GameManager.GameState);
+        var score = Play.TextIn<PageGameplayHandlers>("TextScore");
+        Play.Wait(1);
+        Assert.NotEqual(score, Play.TextIn<PageGameplayHandlers>("TextScore"));
     }
 
     [Fact]

@@ -238,6 +238,47 @@ public class RulesTests {
         Assert.Null(skill.GetNextUpgradeInfo());
     }
 
+    [Fact]
+    public void AWildHuntCurveMeasuresItsLengthAndTellsWhenItsTargetIsPassed() {
+        var line = new ParametricCurve(t => new Vector2(10 + 6 * t, 10 + 8 * t), 6);
+        Assert.Equal(10f, line.Length, 3);                  // five pieces of 2, not of 4 squared
+        Vector2 old = new Vector2(10, 10), target = new Vector2(13, 14);
+        Assert.True(line.CheckHalfSpaceReach(new Vector2(14, 13.5f), target, old));  // beyond the target, off to a side
+        Assert.False(line.CheckHalfSpaceReach(new Vector2(12, 14.5f), target, old)); // short of it
+    }
+
+    [Fact]
+    public void AliensSpawnFacingAlongTheEdgeAndTurnToFaceStraightDown() {
+        Play.Start();
+        Play.ToLevel();
+        GameManager.EnemyManager.enabled = false;
+        GameManager.SpecialEventManager.gameObject.SetActive(false);
+        GameManager.EnemyManager.ReturnAllEnemiesToPool();
+        var couple = GameManager.EnemyManager.SpawnEnemyOnAngleRange(EnemyType.Human, new Vector2(0.5f, 0.5f), EnemySpawnPurpose.SpecialEvent);
+        Assert.Equal(90 + 0.5f * Mathf.Rad2Deg, couple.transform.localEulerAngles.z, 2); // as a regular spawn: along the tangent
+        var body = GameManager.EnemyManager.SpawnEnemy(EnemyType.Human, new Vector2(0, 14), 0, EnemySpawnPurpose.RegularSpawn).GetComponent<Rigidbody2D>();
+        Play.Wait(4);
+        Assert.InRange(Mathf.Abs(Mathf.DeltaAngle(0, body.rotation)), 170, 180);
+    }
+
+    [Fact]
+    public void AnAlienDodgesAwayFromTheWayAnotherAlienWalksAndStopsOnItsTarget() {
+        Play.Start();
+        Play.ToLevel();
+        GameManager.EnemyManager.enabled = false;
+        GameManager.SpecialEventManager.gameObject.SetActive(false);
+        GameManager.EnemyManager.ReturnAllEnemiesToPool();
+        var alien = GameManager.EnemyManager.SpawnEnemy(EnemyType.Human, new Vector2(0, 10), 0, EnemySpawnPurpose.RegularSpawn);
+        var other = GameManager.EnemyManager.SpawnEnemy(EnemyType.Human, new Vector2(0.3f, 9), 0, EnemySpawnPurpose.RegularSpawn);
+        other.GetComponent<SteeringAgent>().Seek.SetTargetPoint(new Vector2(-20, 9), false); // walks left, below the alien
+        Play.Frames(2);
+        Vector2 dodge = alien.GetComponent<Avoid>().GetVelocity();
+        Assert.True(dodge.y > 0.99f, "dodge " + dodge);     // up, off the other's path, not right into it
+        var seek = other.GetComponent<Seek>();
+        seek.SetTargetPoint(other.GetComponent<SteeringAgent>().Position, false);
+        Assert.Equal(Vector2.zero, seek.GetVelocity());     // on its target: nowhere to go
+    }
+
     #region Helpers
     static float Speed() { return SteeringAgent.GlobalVelocityScaleSlot2; }
 

@@ -64,6 +64,21 @@ public class SpellsTests {
     }
 
     [Fact]
+    public void AnAlienPooledMidwayThroughTheWavesFadeComesBackWithItsOwnLook() {
+        Play.Start();
+        Play.ToLevel();
+        Assert.True(Play.WaitFor(() => GameManager.EnemyManager.EnemiesCount >= 1, 20));
+        Quiet();
+        var sr = Object.FindObjectsOfType<EnemyBehaviour>().First(e => e.State == EnemyState.Moving).GetComponent<SpriteRenderer>();
+        var (material, color) = (sr.sharedMaterial, sr.color);
+        Pick(SpellType.TimeCollapse, expectPopup: true);
+        Assert.True(Play.WaitFor(() => sr.color.a < 1f, 5), "no fade");
+        GameManager.EnemyManager.ReturnAllEnemiesToPool(); // as a save-me does
+        Assert.Same(material, sr.sharedMaterial);
+        Assert.Equal(color, sr.color);
+    }
+
+    [Fact]
     public void SkillsPickedByTapAndDragAreCastInARoundSpendingChargesWithACooldown() {
         Play.Start();
         foreach (SpellType t in new[] { SpellType.SlowMotion, SpellType.TimeCollapse, SpellType.SmartPortals, SpellType.GoldenPortals })
