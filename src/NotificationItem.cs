@@ -80,9 +80,8 @@ public class NotificationItem : MonoBehaviour {
 		if (blink) {
 			textSwitcher.SetTextSmoothAndBlink(text, delay);
 		}
-		else {
-			textSwitcher.SetTextSmoothAndFadeOut(text, delay);
-		}
+
+		textSwitcher.SetTextSmoothAndFadeOut(text, delay);
 		gameObject.SetActive(true);
 
 		return this;

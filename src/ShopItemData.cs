@@ -159,8 +159,9 @@ public class ShopItemData {
     /// Plays purchase or error sound for virtual currency items.
     /// </summary>
     public void TryPurchase() {
-        // Taken before the purchase, which moves a skill upgrade on to the next level's price.
-        IItemPrice price = Price;
+        // Taken before the purchase, which moves a skill upgrade on to the next level's price; with
+        // every upgrade bought there is none, and the item's own stands in.
+        IItemPrice price = Price ?? item.Price;
         bool purchased = false;
         if(Type == ShopItemType.SkillUpgrade) {
             // Success for an upgrade is judged by the level going up, because PurchaseUpgrade
