@@ -249,11 +249,7 @@ public class RulesTests {
 
     [Fact]
     public void AliensSpawnFacingAlongTheEdgeAndTurnToFaceStraightDown() {
-        Play.Start();
-        Play.ToLevel();
-        GameManager.EnemyManager.enabled = false;
-        GameManager.SpecialEventManager.gameObject.SetActive(false);
-        GameManager.EnemyManager.ReturnAllEnemiesToPool();
+        EmptyField();
         var couple = GameManager.EnemyManager.SpawnEnemyOnAngleRange(EnemyType.Human, new Vector2(0.5f, 0.5f), EnemySpawnPurpose.SpecialEvent);
         Assert.Equal(90 + 0.5f * Mathf.Rad2Deg, couple.transform.localEulerAngles.z, 2); // as a regular spawn: along the tangent
         var body = GameManager.EnemyManager.SpawnEnemy(EnemyType.Human, new Vector2(0, 14), 0, EnemySpawnPurpose.RegularSpawn).GetComponent<Rigidbody2D>();
@@ -263,11 +259,7 @@ public class RulesTests {
 
     [Fact]
     public void AnAlienDodgesAwayFromTheWayAnotherAlienWalksAndStopsOnItsTarget() {
-        Play.Start();
-        Play.ToLevel();
-        GameManager.EnemyManager.enabled = false;
-        GameManager.SpecialEventManager.gameObject.SetActive(false);
-        GameManager.EnemyManager.ReturnAllEnemiesToPool();
+        EmptyField();
         var alien = GameManager.EnemyManager.SpawnEnemy(EnemyType.Human, new Vector2(0, 10), 0, EnemySpawnPurpose.RegularSpawn);
         var other = GameManager.EnemyManager.SpawnEnemy(EnemyType.Human, new Vector2(0.3f, 9), 0, EnemySpawnPurpose.RegularSpawn);
         other.GetComponent<SteeringAgent>().Seek.SetTargetPoint(new Vector2(-20, 9), false); // walks left, below the alien
@@ -281,6 +273,15 @@ public class RulesTests {
 
     #region Helpers
     static float Speed() { return SteeringAgent.GlobalVelocityScaleSlot2; }
+
+    /// <summary>A round with no aliens on the field and none to come.</summary>
+    static void EmptyField() {
+        Play.Start();
+        Play.ToLevel();
+        GameManager.EnemyManager.enabled = false;
+        GameManager.SpecialEventManager.gameObject.SetActive(false);
+        GameManager.EnemyManager.ReturnAllEnemiesToPool();
+    }
 
     /// <summary>A distribution with those chances in percent, as a scene sets them.</summary>
     static ProbabilitiesDistribution Dice(params float[] percents) {
