@@ -17,15 +17,11 @@ namespace UnityEngine.Purchasing
 
 	public interface IExtensionProvider
 	{
-		T GetExtension<T>() where T : IStoreExtension;
-	}
-
-	public interface IStoreExtension
-	{
+		T GetExtension<T>();
 	}
 
 	/// <summary>The App Store's extension: a deferred purchase (awaiting approval) goes to the listener.</summary>
-	public interface IAppleExtensions : IStoreExtension
+	public interface IAppleExtensions
 	{
 		void RegisterPurchaseDeferredListener(System.Action<Product> callback);
 	}

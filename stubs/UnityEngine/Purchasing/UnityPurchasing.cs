@@ -36,7 +36,7 @@ namespace UnityEngine.Purchasing
 
 		public ProductCollection products { get { return m_Products; } }
 
-		public T GetExtension<T>() where T : IStoreExtension { return (T)(object)this; }
+		public T GetExtension<T>() { return (T)(object)this; }
 
 		/// <summary>No purchase is ever deferred here, so the listener is never called.</summary>
 		public void RegisterPurchaseDeferredListener(Action<Product> callback) { }
