@@ -1,4 +1,4 @@
-// Spells group: buffs and debuffs, skills, special events, tutorial, orientation change.
+// Spells: buffs and debuffs, skills, special events, tutorial, orientation change.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Stand-in-only (part 2): pointer and key input from the host, animator controllers and persistent listeners, and the physics and animation steps.
+// Stand-in-only: pointer and key input from the host, animator controllers and persistent listeners, and the physics and animation steps.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;

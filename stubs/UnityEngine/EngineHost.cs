@@ -11,7 +11,7 @@ namespace UnityEngine
 		/// <summary>Called each frame after Update, coroutines and invokes, before LateUpdate (animators, in EngineHost.Input.cs).</summary>
 		static partial void FrameHook();
 
-		/// <summary>Called by Reset, for part 2's own state.</summary>
+		/// <summary>Called by Reset, for the pointer, input, contacts and event systems (in EngineHost.Input.cs).</summary>
 		static partial void ResetHook();
 
 		/// <summary>Fresh engine state: every object forgotten (no messages), scenes, prefabs and data files dropped,

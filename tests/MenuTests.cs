@@ -8,7 +8,7 @@ using Velvofen;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class MenuJobsTests {
+public class MenuTests {
     /// <summary>The i-th item of the open shop tab.</summary>
     static ShopItem Item(int i) {
         return Object.FindObjectsOfType<ShopItem>().OrderBy(s => s.transform.GetSiblingIndex()).ElementAt(i);
