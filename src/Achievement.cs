@@ -175,17 +175,17 @@ public class Achievement {
 
         // Large maxima are scaled down to thousandths. Example: ProgressMax 200000 gives a step of
         // 200, so progress 450 sends 2 steps and caches 400 as posted, leaving 50 locally.
-        var hasMaxProgress = mission.ProgressMax > 10000L;
-        var maxProgress = mission.ProgressMax / 1000L;
+        var isScaled = mission.ProgressMax > 10000L;
+        var progressPerStep = mission.ProgressMax / 1000L;
         // Below one step of the scaled range nothing is sent.
-        if (hasMaxProgress && progress < maxProgress)
+        if (isScaled && progress < progressPerStep)
             return false;
 
         BeingPosted = true;
         reportCacheProgress = progress;
-        if (hasMaxProgress) {
-            progress /= maxProgress;
-            reportCacheProgress = progress * maxProgress;
+        if (isScaled) {
+            progress /= progressPerStep;
+            reportCacheProgress = progress * progressPerStep;
         }
         
         // Absolute achievements set the step count to at least the progress; others add it as an

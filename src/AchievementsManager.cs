@@ -5,7 +5,6 @@ using System;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using UnityEngine.SocialPlatforms;
-using Is = UnityEngine.SocialPlatforms.IScore;
 
 
 public class AchievementsManager : Singleton<AchievementsManager> {
@@ -45,11 +44,11 @@ public class AchievementsManager : Singleton<AchievementsManager> {
             foreach(string entry in entries) {
                 string[] parts = entry.Split(new char[]{','});
                 if(parts[0].StartsWith("achievement")) {
-                    string answ = parts[1].Substring(1, parts[1].Length - 2);
-                    achievementsIds.Add(parts[0].Substring(11), answ);
+                    string platformId = parts[1].Substring(1, parts[1].Length - 2);
+                    achievementsIds.Add(parts[0].Substring(11), platformId);
                 } else if(parts[0].StartsWith("leaderboard")) {
-                    string answ = parts[1].Substring(1, parts[1].Length - 2);
-                    leaderboardsIds.Add(parts[0].Substring(11), answ);
+                    string platformId = parts[1].Substring(1, parts[1].Length - 2);
+                    leaderboardsIds.Add(parts[0].Substring(11), platformId);
                 }
             }
         }
@@ -253,9 +252,9 @@ public class AchievementsManager : Singleton<AchievementsManager> {
     #endregion
 
     private void ShowConnectionFailedDialog() {
-        string AppStore = Application.platform == RuntimePlatform.Android ? "Google Play" : Application.platform == RuntimePlatform.IPhonePlayer ? "Game Center" : "";
+        string serviceName = Application.platform == RuntimePlatform.Android ? "Google Play" : Application.platform == RuntimePlatform.IPhonePlayer ? "Game Center" : "";
         NPBinding.UI.ShowAlertDialogWithSingleButton("Not Signed In",
-                                                    string.Format("Please sign in through {0} and try again", AppStore),
+                                                    string.Format("Please sign in through {0} and try again", serviceName),
                                                     "Ok", null);
     }
 

@@ -85,17 +85,17 @@ public class AlternativeOrientationSize : AlternativeOrientationComponent
 
     private void OnScreenOrientationChange(SimpleScreenOrientation orientation)
     {
-        AlternativeOrientationSizeProfile rp = (orientation == SimpleScreenOrientation.Landscape) ? landscapeProfile : portraitProfile;
+        AlternativeOrientationSizeProfile profile = (orientation == SimpleScreenOrientation.Landscape) ? landscapeProfile : portraitProfile;
 
         if (changeAnchor)
         {
-            tr.anchorMin = rp.MinAnchor;
-            tr.anchorMax = rp.MaxAnchor;
+            tr.anchorMin = profile.MinAnchor;
+            tr.anchorMax = profile.MaxAnchor;
         }
 
         // Offsets are applied after anchors, since offsets are measured relative to the anchors.
-        tr.offsetMin = rp.OffsetMin;
-        tr.offsetMax = rp.OffsetMax;
+        tr.offsetMin = profile.OffsetMin;
+        tr.offsetMax = profile.OffsetMax;
     }
 
     public void Scale(Vector2 scale, SimpleScreenOrientation targetOrientation)

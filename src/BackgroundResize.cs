@@ -136,10 +136,10 @@ public class BackgroundResize : MonoBehaviour {
     }
 
     private void Update() {
-        float fRotationSpeed = rotationSpeed * Time.deltaTime;
+        float rotationStep = rotationSpeed * Time.deltaTime;
 
         for (int i = 0, n = alphaSmokes.Length; i < n; i++) {
-            alphaSmokes[i].transform.Rotate(0, 0, fRotationSpeed);
+            alphaSmokes[i].transform.Rotate(0, 0, rotationStep);
         }
     }
 }

@@ -52,11 +52,11 @@ public class EasingInstance {
         // The id is cleared even when stopping fails, so a stale id is never stopped twice.
         if (tweenId != -1) {
             // Make sure we properly terminate animation in background so it won't be updated anymore
-            bool r = GoKitLite.instance.stopTween(tweenId, bringToCompletion);
+            bool stopped = GoKitLite.instance.stopTween(tweenId, bringToCompletion);
             tweenId = -1;
             
             // The cancel callback fires only when the tween was actually stopped.
-            if (r) {
+            if (stopped) {
                 if (dOnCancelCallback != null) {
                     dOnCancelCallback(tr);
                 }

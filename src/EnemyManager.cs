@@ -299,7 +299,7 @@ public class EnemyManager : MonoBehaviour
 		return house.Reset(position, rotation);
 	}
 
-	public void SpawnDemonsInCircle(EnemyType enemyType, float radius, int count, List<DemonBehaviour> pool
+	public void SpawnDemonsInCircle(EnemyType enemyType, float radius, int count, List<DemonBehaviour> spawnedDemons
 		, EnemySpawnPurpose spawnPurpose, EnemyState state = EnemyState.Moving) {
 
 		float twoPi = 2 * Mathf.PI;
@@ -315,7 +315,7 @@ public class EnemyManager : MonoBehaviour
 			position.x = Mathf.Cos(radians) * radius;
 			position.y = Mathf.Sin(radians) * radius;
 
-			pool.Add((DemonBehaviour)SpawnEnemy(enemyType, position, -90, spawnPurpose, state));
+			spawnedDemons.Add((DemonBehaviour)SpawnEnemy(enemyType, position, -90, spawnPurpose, state));
 		}
 	}
 

@@ -193,16 +193,16 @@ public class GUIManager : MonoBehaviour {
     /// 0.75*800-400 = 200.
     /// </summary>
     public Vector2 WorldPositionToCanvas(Vector3 worldPosition, Vector2 offsets, Canvas canvas) {
-        Vector2 size = Camera.main.WorldToViewportPoint(worldPosition);
+        Vector2 position = Camera.main.WorldToViewportPoint(worldPosition);
         Vector2 sizeOfCanvas = canvas.transform.GetComponent<RectTransform>().sizeDelta;
 
         // Offsets are viewport fractions (0..1) kept from each side.
-        size.x = Mathf.Clamp(size.x, offsets.x, 1f - offsets.x);
-        size.y = Mathf.Clamp(size.y, offsets.y, 1f - offsets.y);
+        position.x = Mathf.Clamp(position.x, offsets.x, 1f - offsets.x);
+        position.y = Mathf.Clamp(position.y, offsets.y, 1f - offsets.y);
 
-        size.x = size.x * sizeOfCanvas.x - sizeOfCanvas.x * 0.5f;
-        size.y = size.y * sizeOfCanvas.y - sizeOfCanvas.y * 0.5f;
-        return size;
+        position.x = position.x * sizeOfCanvas.x - sizeOfCanvas.x * 0.5f;
+        position.y = position.y * sizeOfCanvas.y - sizeOfCanvas.y * 0.5f;
+        return position;
     }
     #endregion
 }

@@ -32,9 +32,9 @@ public class HangAroundBehaviour : MonoBehaviour {
 
 		// Bounds are centered on the start position plus the offset. For example, bounds (4,2) at
 		// (1,1) with no offset give x from -1 to 3 and y from 0 to 2.
-		Vector2 o = (Vector2)transform.position + initialBoundsOffset;
-		horizontalBounds = new Vector2(o.x - bounds.x * 0.5f, o.x + bounds.x * 0.5f);
-		verticalBounds = new Vector2(o.y - bounds.y * 0.5f, o.y + bounds.y * 0.5f);
+		Vector2 boundsCenter = (Vector2)transform.position + initialBoundsOffset;
+		horizontalBounds = new Vector2(boundsCenter.x - bounds.x * 0.5f, boundsCenter.x + bounds.x * 0.5f);
+		verticalBounds = new Vector2(boundsCenter.y - bounds.y * 0.5f, boundsCenter.y + bounds.y * 0.5f);
 	}
 
 	#endregion

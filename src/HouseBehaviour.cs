@@ -86,9 +86,9 @@ public class HouseBehaviour : MonoBehaviour
         Vector3 localRotation = tr.localRotation.eulerAngles;
         localRotation.z = EnemyBehaviour.DEFAULT_ROTATION;
 
-        float rw = localRotation.x;
+        float oldX = localRotation.x;
         localRotation.x = localRotation.y;
-        localRotation.y = rw;
+        localRotation.y = oldX;
 
         tr.localRotation = Quaternion.Euler(localRotation);
     }

@@ -77,15 +77,15 @@ public class InputManager : MonoBehaviour, IPointerDownHandler, IPointerClickHan
     /// </summary>
     public static void SetGlobalInputEnabled(bool on)
     {
-        EventSystem sobj = FindObjectOfType<EventSystem>();
-        if (sobj != null)
-            sobj.enabled = on;
+        EventSystem eventSystem = FindObjectOfType<EventSystem>();
+        if (eventSystem != null)
+            eventSystem.enabled = on;
     }
 
     public static bool GetGlobalInputEnabled()
     {
-        EventSystem sobj = FindObjectOfType<EventSystem>();
-        return sobj != null && sobj.enabled;
+        EventSystem eventSystem = FindObjectOfType<EventSystem>();
+        return eventSystem != null && eventSystem.enabled;
     }
 
     public static void SetMultitouchEnabled(bool on)

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
-using Is = UnityEngine.SocialPlatforms.IScore;
 
 public class Leaderboard {
     private string name;

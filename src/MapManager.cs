@@ -107,14 +107,14 @@ public class MapManager : MonoBehaviour
     {
         // Orthographic size is half the visible height; in portrait the camera is turned, so the
         // 30 unit width becomes vertical.
-        var halfHeight = Height;
+        var visibleHeight = Height;
 
         if (newScreenOrientation == SimpleScreenOrientation.Portrait)
         {
             ScreenWorldWidth = Height;
             ScreenWorldHeight = WIDTH;
 
-            halfHeight = WIDTH;
+            visibleHeight = WIDTH;
 
             Rotation = -90;
         }
@@ -126,7 +126,7 @@ public class MapManager : MonoBehaviour
             Rotation = 0;
         }
 
-        Camera.main.orthographicSize = halfHeight * 0.5f;
+        Camera.main.orthographicSize = visibleHeight * 0.5f;
         Camera.main.transform.localRotation = Quaternion.Euler(0, 0, Rotation);
     }
 

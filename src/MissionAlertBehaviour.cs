@@ -54,13 +54,13 @@ public class MissionAlertBehaviour : MonoBehaviour
 
     private void RefreshCounter()
     {
-        int activeCount = Singleton<MissionManager>.Instance.GetCompletedActiveMissionsCount();
+        int completedCount = Singleton<MissionManager>.Instance.GetCompletedActiveMissionsCount();
 
-        this.textCounter.text = activeCount.ToString();
-        this.anim.SetBool(boolHasCompletedId, activeCount > 0);
+        this.textCounter.text = completedCount.ToString();
+        this.anim.SetBool(boolHasCompletedId, completedCount > 0);
 
         // Zero waiting missions ends the shake loop.
-        if (activeCount < 1)
+        if (completedCount < 1)
         {
             this.CancelInvoke();
         }

@@ -201,13 +201,13 @@ public class MissionManager : Singleton<MissionManager> {
 	/// </summary>
 	/// <returns>Number of current completed but unhandled missions.</returns>
 	public int GetCompletedActiveMissionsCount() {
-		int activeCount = 0;
+		int completedCount = 0;
 		for(int i = 0, missionsLength = currentMissions.Length; i < missionsLength; i++) {
 			if(currentMissions[i] != null && currentMissions[i].IsCompleted)
-				activeCount++;
+				completedCount++;
 		}
 
-		return activeCount;
+		return completedCount;
 	}
 
 	/// <summary>

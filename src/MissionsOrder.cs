@@ -75,8 +75,8 @@ public class MissionsOrder : MonoBehaviour
 	public int GetMissionPersistentId(int idx)
 	{ return currentOrder[idx]; }
 
-	public bool CanShuffleMission(int idx, int positionsCount)
-	{ return GetShufflePosition(idx, positionsCount) > -1; }
+	public bool CanShuffleMission(int idx, int positionsOffset)
+	{ return GetShufflePosition(idx, positionsOffset) > -1; }
 
 	/// <summary>
 	/// Moves the mission at idx to newIdx and pulls the found mission into idx. E.g. A,B,C,D,E with

@@ -142,10 +142,10 @@ public class PopupGameoverHandlers : UIPage
 
         // Doubling needs both some energy earned this round and a rewarded video ready; with zero
         // energy the button stays disabled even if an ad is loaded.
-        bool canDoubleCointsWithVideo = GameManager.Energy > 0 && Singleton<AdsProvider>.Instance.IsAdLoaded(AdType.REWARDED_VIDEO);
+        bool canDoubleEnergyWithVideo = GameManager.Energy > 0 && Singleton<AdsProvider>.Instance.IsAdLoaded(AdType.REWARDED_VIDEO);
         textEnergy.text = SharedManager.FormatScoreOrEnergy(GameManager.Energy, zeroDigitsColor, minDigitsCount);
-        btnDoubleEnergy.interactable = canDoubleCointsWithVideo;
-        btnDoubleEnergyText.text = canDoubleCointsWithVideo ? doubleEnergyNormalText : doubleEnergyDisabledText;
+        btnDoubleEnergy.interactable = canDoubleEnergyWithVideo;
+        btnDoubleEnergyText.text = canDoubleEnergyWithVideo ? doubleEnergyNormalText : doubleEnergyDisabledText;
 
         // With ads turned off the double button and its caption are hidden entirely rather than
         // shown disabled; nothing here re-activates them on a later Open.

@@ -266,9 +266,9 @@ public class PortalBehaviour : MonoBehaviour
 			// a radius of 0.4 of the map diagonal.
 			t = Mathf.InverseLerp(p.ExplosionActivationTime, 1, t);
 
-			float circleDia = GameManager.MapManager.Diagonal * 0.8f * t;
-			collapseMat.SetFloat(propRadius, circleDia);
-			collapseCenterMat.SetFloat(propRadius, circleDia);
+			float circleRadius = GameManager.MapManager.Diagonal * 0.8f * t;
+			collapseMat.SetFloat(propRadius, circleRadius);
+			collapseCenterMat.SetFloat(propRadius, circleRadius);
 
 		}
 	}

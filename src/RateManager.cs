@@ -83,8 +83,7 @@ public class RateManager : MonoBehaviour
 	private bool CheckIsConnectedToNetwork() {
 		// Needs both a recent successful ping and OS reachability; until the first ping completes
 		// this is false.
-		bool result = lastConnectionStatusOk && Application.internetReachability != NetworkReachability.NotReachable;
-		return result;
+		return lastConnectionStatusOk && Application.internetReachability != NetworkReachability.NotReachable;
 	}
 	#endregion
 
@@ -210,18 +209,17 @@ public class RateManager : MonoBehaviour
 	{
 		// True only while no rated version is stored, so after rating once the prompt never
 		// appears again from this check, even in later versions.
-		bool gotRewardForThisVersion = lastRatedBundleVersion == "null";
-		bool result = CheckIsConnectedToNetwork () && !dontRemind && gotRewardForThisVersion;
-		return result;
+		bool neverRated = lastRatedBundleVersion == "null";
+		return CheckIsConnectedToNetwork () && !dontRemind && neverRated;
 	}
 
 	private bool CheckSoftConditions()
 	{
 		long ticksNow = DateTime.Now.Ticks;
-		bool result = ticksNow >= nextRemindTicks && (DEBUG_ALWAYS_SHOW || IsLatestVersion ());
+		bool remindDue = ticksNow >= nextRemindTicks && (DEBUG_ALWAYS_SHOW || IsLatestVersion ());
 		// Either two days since first launch or 15 gameplays is enough; both are not required.
-		bool result2 = ticksNow >= new DateTime (firstLaunchTicks).AddDays (MIN_DAYS_AFTER_FIRST_LAUNCH).Ticks || gameplaysCount >= MIN_GAMEPLAYS;
-		return result && result2;
+		bool usedEnough = ticksNow >= new DateTime (firstLaunchTicks).AddDays (MIN_DAYS_AFTER_FIRST_LAUNCH).Ticks || gameplaysCount >= MIN_GAMEPLAYS;
+		return remindDue && usedEnough;
 	}
 	#endregion
 

@@ -31,20 +31,20 @@ public class SimpleErrorReporter : MonoBehaviour {
 
     private void Awake() {
         // The window delegate is cached so OnGUI does not allocate a new one every call.
-        dWF = this.WindowFunction;
+        dWindowFunction = this.WindowFunction;
         tex = new Texture2D(1, 1);
         tex.SetPixel(0, 0, Color.white);
         tex.Apply();
     }
 
-    private GUI.WindowFunction dWF;
+    private GUI.WindowFunction dWindowFunction;
     private Texture2D tex;
 
     void OnGUI() {
         if (displayingDialog) {
             Rect r = GetRect(50, 50, 500, 600);
             GUI.DrawTexture(r, tex);
-            r = GUI.Window(0, r, dWF, "Report Error");
+            r = GUI.Window(0, r, dWindowFunction, "Report Error");
         } else {
             if (GUI.Button(GetRect(0, 0, 100, 40), "Report")) {
                 errorText = string.Empty;

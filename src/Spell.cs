@@ -4,10 +4,10 @@ using UnityEngine;
 public abstract class Spell : MonoBehaviour
 {
     /// <summary>
-    /// Number of upgrade levels; upgrade arrays hold SKILLS_COUNT entries per level and
-    /// SKILLS_COUNT + 1 per-level totals.
+    /// Number of upgrade levels; upgrade arrays hold MAX_UPGRADES entries per level and
+    /// MAX_UPGRADES + 1 per-level totals.
     /// </summary>
-    public const int SKILLS_COUNT = 5;
+    public const int MAX_UPGRADES = 5;
 
     [Serializable]
     public class SharedSpellProfile
@@ -48,20 +48,20 @@ public abstract class Spell : MonoBehaviour
     }
 
     /// <summary>
-    /// durationOnLevel must hold SKILLS_COUNT + 1 values with the base at index 0;
-    /// durationIncPerLevel must hold SKILLS_COUNT.
+    /// durationOnLevel must hold MAX_UPGRADES + 1 values with the base at index 0;
+    /// durationIncPerLevel must hold MAX_UPGRADES.
     /// </summary>
     protected static void GetSkillUpgradeDurationDescriptions(out string[] descriptions, out string[] upgradedDescriptions, out string baseUpgradeDescription, string blockSeparator, float[] durationIncPerLevel, float[] durationOnLevel,
         string descriptionTemplate = "+{0:0.#} second{1}",
         string upgradedDescriptionTemplate = "{0:0.#} second{1}")
     {
-        descriptions = new string[SKILLS_COUNT];
-        upgradedDescriptions = new string[SKILLS_COUNT];
+        descriptions = new string[MAX_UPGRADES];
+        upgradedDescriptions = new string[MAX_UPGRADES];
 
         baseUpgradeDescription = string.Format(upgradedDescriptionTemplate,
             durationOnLevel[0], SEnding(durationOnLevel[0]));
 
-        for (int i = 0; i < SKILLS_COUNT; i++)
+        for (int i = 0; i < MAX_UPGRADES; i++)
         {
             descriptions[i] = string.Format(descriptionTemplate,
                 durationIncPerLevel[i], SEnding(durationIncPerLevel[i]));

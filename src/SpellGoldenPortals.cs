@@ -71,19 +71,19 @@ public class SpellGoldenPortals : Spell
     private void OnValidate()
     {
         // Runs in the editor only; shorter arrays would make upgrade indexing go out of range.
-        if (durationIncPerLevel.Length != SKILLS_COUNT)
+        if (durationIncPerLevel.Length != MAX_UPGRADES)
         {
-            Logger.LogErrorFormat(this, "Incorrect duration upgrades count. Expected: {0}, got: {1}", SKILLS_COUNT, durationIncPerLevel.Length);
+            Logger.LogErrorFormat(this, "Incorrect duration upgrades count. Expected: {0}, got: {1}", MAX_UPGRADES, durationIncPerLevel.Length);
         }
-        if (pointsPercentIncPerLevel.Length != SKILLS_COUNT)
+        if (pointsPercentIncPerLevel.Length != MAX_UPGRADES)
         {
-            Logger.LogErrorFormat(this, "Incorrect points upgrades count. Expected: {0}, got: {1}", SKILLS_COUNT, pointsPercentIncPerLevel.Length);
+            Logger.LogErrorFormat(this, "Incorrect points upgrades count. Expected: {0}, got: {1}", MAX_UPGRADES, pointsPercentIncPerLevel.Length);
         }
     }
 
     public override void Cast(bool isSkill, int skillLevel = 0)
     {
-		// skillLevel ranges 0 to SKILLS_COUNT; a percent of 100 gives a points scale of 2.
+		// skillLevel ranges 0 to MAX_UPGRADES; a percent of 100 gives a points scale of 2.
 		GameManager.SpellManager.SpellGoldenPortalsEffectCollection.AddEffect(durationOnLevel[skillLevel], 1 + percentOnLevel[skillLevel] * 0.01f, this, isSkill);
 		
 		base.Cast(isSkill, skillLevel);
@@ -94,21 +94,21 @@ public class SpellGoldenPortals : Spell
         GameManager.SpellManager.SharedGoldenPortalsProfile.CastSFX.Play();
     }
 
-    // Array's length is SKILLS_COUNT
+    // Array's length is MAX_UPGRADES
     public override void GetSkillUpgradeDescriptions(out string[] descriptions, out string[] upgradedDescriptions, out string baseUpgradeDescription, string blockSeparator)
     {
         // May run before Awake, for example from store UI, so the tables are built here if needed.
         GenerateUpgradeInfos();
 
-        descriptions = new string[SKILLS_COUNT];
-        upgradedDescriptions = new string[SKILLS_COUNT];
+        descriptions = new string[MAX_UPGRADES];
+        upgradedDescriptions = new string[MAX_UPGRADES];
 
         // Base example: 5 and 100% with separator " | " gives "5 sec. | Energy: 2x".
         const string DESC_TEMPLATE_CONCAT = "{0:0.#} sec.{1}Energy: {2:0.#}x";
         baseUpgradeDescription = string.Format(DESC_TEMPLATE_CONCAT,
                 durationOnLevel[0], blockSeparator, (100 + percentOnLevel[0]) * 0.01f);
 
-        for (int i = 0; i < SKILLS_COUNT; i++)
+        for (int i = 0; i < MAX_UPGRADES; i++)
         {
             bool durationIncrement = durationIncPerLevel[i] > 0.01f;
             // Separate thresholds decide whether a step is shown as a duration increase, an energy

@@ -267,11 +267,11 @@ public class SpellManager : MonoBehaviour {
 
         // skip first item
         for (int i = 1; i < availableSkillsCount; i++) {
-            SkillButton g = Instantiate(skillsFirstButton);
-            g.transform.SetParent(skillsFirstButton.transform.parent, false); // skip stretched fix - do it in editor
-            g.Init();
+            SkillButton button = Instantiate(skillsFirstButton);
+            button.transform.SetParent(skillsFirstButton.transform.parent, false); // skip stretched fix - do it in editor
+            button.Init();
 
-            availableSkills[i].BindToButton(g);
+            availableSkills[i].BindToButton(button);
         }
         skillsFirstButton.Init();
         // The first button is bound last, after all clones were copied from it.
@@ -378,12 +378,12 @@ public class SpellManager : MonoBehaviour {
             return;
         }
 
-        Collider2D test = Physics2D.OverlapPoint(Camera.main.ScreenToWorldPoint(ped.position), GameManager.MaskBuffs);
-        if (test != null) {
-            Buff b = test.GetComponent<Buff>();
+        Collider2D hitCollider = Physics2D.OverlapPoint(Camera.main.ScreenToWorldPoint(ped.position), GameManager.MaskBuffs);
+        if (hitCollider != null) {
+            Buff buff = hitCollider.GetComponent<Buff>();
             // Sound plays only when PickUp reports a successful pickup.
-            if (b.PickUp()) { // tutorial check is inside
-                if (b.IsDebuff) {
+            if (buff.PickUp()) { // tutorial check is inside
+                if (buff.IsDebuff) {
                     debuffPickUpSound.Play();
                 }
                 else {

@@ -51,8 +51,8 @@ public class SpellTimeCollapseWave : MonoBehaviour
         float radius = GameManager.SpellManager.SharedTimeCollapseProfile.MaxEfectRadius * t;
         // Squared inner bound, shrunk by the enemy radius, for skipping enemies the previous
         // frame's ring already passed.
-        float prevRadiusEnem = previousRadius - EnemyBehaviour.EnemyRadius;
-        prevRadiusEnem *= prevRadiusEnem;
+        float passedRadiusSqr = previousRadius - EnemyBehaviour.EnemyRadius;
+        passedRadiusSqr *= passedRadiusSqr;
         effect.SetEffectTime(t);
         CurrentRadius = radius;
         
@@ -66,7 +66,7 @@ public class SpellTimeCollapseWave : MonoBehaviour
             // An enemy is skipped only if both its current and previous positions lie inside the
             // old radius, so enemies that moved in from outside are still caught.
             if (enemy.State == EnemyState.Teleporting ||
-                (enemy.DistanceToCentreSqr < prevRadiusEnem && enemy.OldDistanceSqr < prevRadiusEnem))
+                (enemy.DistanceToCentreSqr < passedRadiusSqr && enemy.OldDistanceSqr < passedRadiusSqr))
             {
                 continue;
             }

@@ -97,10 +97,10 @@ namespace Steer2D
             {
                 if (otherAgentPredictionTime > 0)
                 {
-                    SteeringAgent otherAgent = obstacle.GetComponent<SteeringAgent>(), otherAgentgg = otherAgent;
-                    if (otherAgent != null && otherAgentgg.VelocityMag > 0.01f)
+                    SteeringAgent otherAgent = obstacle.GetComponent<SteeringAgent>();
+                    if (otherAgent != null && otherAgent.VelocityMag > 0.01f)
                     {
-                        Vector2 otherAgentTargetPos = otherAgentgg.PredictPosition(otherAgentPredictionTime);
+                        Vector2 otherAgentTargetPos = otherAgent.PredictPosition(otherAgentPredictionTime);
                         Vector2 to = otherAgentTargetPos - obstaclePos;
                         if (to.y * awayDirection.x - to.x * awayDirection.y > 0)
                         {

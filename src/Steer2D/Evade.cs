@@ -16,17 +16,16 @@ namespace Steer2D
         public override Vector2 GetVelocity()
         {
             // TargetAgent must be assigned and have a non-zero MaxVelo.
-            Vector2 targetAgent = TargetAgent.Position;
+            Vector2 targetPosition = TargetAgent.Position;
             Vector2 thisPosition = agent.Position;
-            float dist = Vector2.Distance(thisPosition, targetAgent);
+            float dist = Vector2.Distance(thisPosition, targetPosition);
             if (dist < FleeRadius)
             {
                 // Looks ahead by the time the target needs to cover the gap. For example, dist 1
                 // at MaxVelo 2 gives 0.5 s.
                 float time = dist / TargetAgent.MaxVelo;
-                Vector2 demand2 = targetAgent + TargetAgent.Velocity * time;
-                Vector2 away2 = (thisPosition - demand2).normalized;
-                return away2;
+                Vector2 prediction = targetPosition + TargetAgent.Velocity * time;
+                return (thisPosition - prediction).normalized;
             }
             return Vector2.zero;
         }

@@ -21,32 +21,30 @@ namespace Steer2D
 
         public override Vector2 GetVelocity()
         {
-            Vector2 opponentPosition = Vector2.zero;
-
             Vector3 thisPosition = agent.Position;
 
-            Vector3 demand = GetTarget();
+            Vector3 target = GetTarget();
 
-            float dist = Vector3.Distance(thisPosition, demand);
+            float dist = Vector3.Distance(thisPosition, target);
             if (dist < FleeRadius)
             {
                 if (SideFlee)
                 {
                     // The away vector is turned 90° clockwise, e.g. (1,0) becomes (0,-1). This
                     // makes the agent circle round the target instead of backing straight off.
-                    Vector3 v1 = thisPosition - demand;
-                    float awayX = v1.x;
-                    v1.x = v1.y;
-                    v1.y = -awayX;
+                    Vector3 away = thisPosition - target;
+                    float awayX = away.x;
+                    away.x = away.y;
+                    away.y = -awayX;
 
-                    v1.Normalize();
-                    return v1;
+                    away.Normalize();
+                    return away;
                 }
                 else
-                    return (thisPosition - demand).normalized;
+                    return (thisPosition - target).normalized;
 
             }
-            return opponentPosition;
+            return Vector2.zero;
         }
 
         public void SetTargetPoint(Vector2 position, bool inScreenCoordinates)

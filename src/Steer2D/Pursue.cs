@@ -17,18 +17,17 @@ namespace Steer2D
 
         public override Vector2 GetVelocity()
         {
-            Vector2 targetAgent = TargetAgent.Position;
+            Vector2 targetPosition = TargetAgent.Position;
 
             Vector2 thisPosition = agent.Position;
 
-            float dist = Vector2.Distance(thisPosition, targetAgent);
+            float dist = Vector2.Distance(thisPosition, targetPosition);
             // The target's MaxVelo must be non-zero. Example: dist 4 at MaxVelo 2 looks 2 s ahead.
             float time = dist / TargetAgent.MaxVelo;
 
-            Vector2 prediction = targetAgent + TargetAgent.Velocity * time;
+            Vector2 prediction = targetPosition + TargetAgent.Velocity * time;
 
-            Vector2 demand = (prediction - thisPosition).normalized;
-            return demand;
+            return (prediction - thisPosition).normalized;
         }
     }
 }

@@ -65,9 +65,9 @@ namespace TutorialSystem
 
 		protected override void OnAnimationUpdate(Transform transf, float t)
 		{
-			float startAngle = this.startAngle + deltaAngle * t;
+			float angle = startAngle + deltaAngle * t;
 			transf.localPosition = new Vector3(
-				radius * Mathf.Cos(startAngle) + center.x, radius*Mathf.Sin(startAngle) + center.y, zPosition);
+				radius * Mathf.Cos(angle) + center.x, radius*Mathf.Sin(angle) + center.y, zPosition);
 			SetStandardAlpha(t);
 		}
 

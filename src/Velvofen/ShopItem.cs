@@ -79,10 +79,10 @@ namespace Velvofen {
                 Image img = this.upgradeLevelImages[i];
                 // For example, level 3 marks the first three images as upgraded and the last two
                 // as not.
-                bool shouldBeLevel = i < currentLevel;
+                bool isUpgraded = i < currentLevel;
 
-                img.sprite = shouldBeLevel ? upgradedIcon : nonUpgradedIcon;
-                img.color = shouldBeLevel ? upgradedIconTint : nonUpgradedIconTint;
+                img.sprite = isUpgraded ? upgradedIcon : nonUpgradedIcon;
+                img.color = isUpgraded ? upgradedIconTint : nonUpgradedIconTint;
             }
         }
 
