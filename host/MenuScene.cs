@@ -55,8 +55,7 @@ public static class MenuScene {
         Button("BtnGetEnergyClose", t, getEnergy.OnButtonClosePressed);
 
         t = settings.transform;
-        var toggleMusic = MusicToggle("ToggleMusicSettings", t, settings);
-        Set(settings, "toggleMusic", toggleMusic);
+        Set(settings, "toggleMusic", MusicToggle("ToggleMusicSettings", t, settings));
         Button("BtnSettingsClose", t, settings.OnButtonClosePressed);
         Button("BtnAbout", t, settings.OnButtonAboutPressed);
         Button("BtnRate", t, settings.OnButtonRatePressed);
@@ -99,8 +98,7 @@ public static class MenuScene {
         var t = main.transform;
         Set(main, "textEnergyValue", Text("TextEnergy", t, "0"));
         Set(main, "btnGetEnergy", Button("BtnGetEnergy", t, main.OnButtonGetEnergyPressed));
-        var play = Button("BtnPlay", t, main.OnButtonPlayPressed);
-        Set(main, "btnPlay", play);
+        Set(main, "btnPlay", Button("BtnPlay", t, main.OnButtonPlayPressed));
         var playTutorial = Button("BtnPlayTutorial", t, main.OnButtonPlayTutorialPressed);
         Set(main, "btnPlayTutorial", playTutorial);
         var shopButton = Button("BtnShop", t, main.OnButtonShopPressed);

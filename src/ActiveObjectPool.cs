@@ -72,8 +72,7 @@ public class ActiveObjectPool<T> : ObjectPool<T> where T : Component
             return;
         }
 
-        T item = activeItems[index];
-        PushReparent(item); // Push removes it from the active items
+        PushReparent(activeItems[index]); // Push removes it from the active items
     }
 
     /// <summary>

@@ -69,8 +69,7 @@ public class AdsProvider : Singleton<AdsProvider>, IPermissionGrantedListener, I
 
     public bool ShowVideo(string placement) {
         if (Appodeal.isLoaded(Appodeal.REWARDED_VIDEO)) {
-            bool result = Appodeal.show(Appodeal.REWARDED_VIDEO, placement);
-            return result;
+            return Appodeal.show(Appodeal.REWARDED_VIDEO, placement);
         }
 
         return false;

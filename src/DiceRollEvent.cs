@@ -51,9 +51,7 @@ public class DiceRollEvent {
 
         // While the active countdown is running nothing changes, so Active stays true for the
         // whole duration.
-        bool r = !eventActiveCountdown.Finished;
-
-        if (r) {
+        if (!eventActiveCountdown.Finished) {
             return false;
         }
 

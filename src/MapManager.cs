@@ -132,8 +132,7 @@ public class MapManager : MonoBehaviour
 
     private void SetCameraXYPosition(float x, float y)
     {
-        var transform = Camera.main.transform;
-        var position = transform.localPosition;
+        var position = Camera.main.transform.localPosition;
 
         position.x = x;
         position.y = y;

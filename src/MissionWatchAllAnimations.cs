@@ -79,7 +79,7 @@ public class MissionWatchAllAnimations : Mission
 
 	public override void SavePersistent()
 	{
-		PlayerProfile.SaveLong(PersistentIdStr, (long)watchedAnimationsMask);
+		PlayerProfile.SaveLong(PersistentIdStr, watchedAnimationsMask);
 	}
 
 	private void OnCharacterAnimationPlayed(int characterIdx, int animationIdx)

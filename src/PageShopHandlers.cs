@@ -141,8 +141,7 @@ public class PageShopHandlers : UIPage
         // currentTab, so the tab opened above is not reopened.
         useImmidiateToggleTransition = true;
         tabTogglesGroup.SetAllTogglesOff();
-        var toggle = tabToggles[(int)currentTab];
-        toggle.isOn = true;
+        tabToggles[(int)currentTab].isOn = true;
         useImmidiateToggleTransition = false;
     }
 

@@ -299,7 +299,6 @@ public class PortalManager : MonoBehaviour {
 				}
 			}
 		} else if(spell == GameManager.SpellManager.SpellGoldenPortalsEffectCollection) {
-			PortalBehaviour.PortalSpellEffectsParams info = spellEffectsParams;
 			if(allFinished) {
 				isGoldenPortalsEffectActive = false;
 				SetPortalsGoldenLayerActive(false);

@@ -368,8 +368,7 @@ namespace TutorialSystem
 
 			tapHandHelper.gameObject.SetActive(true);
 			
-			float targetX = buffTargetPosition.x;
-			buffTargetPosition.x = targetX - tapHandHelper.GetSize().x*0.5f;
+			buffTargetPosition.x -= tapHandHelper.GetSize().x*0.5f;
 			buffTargetPosition.y--;
 
 			tapHandHelper.Reset(buffTargetPosition, GoKitLite.LoopType.PingPong);
