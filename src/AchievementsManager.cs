@@ -104,7 +104,7 @@ public class AchievementsManager : Singleton<AchievementsManager> {
         achievements.Add(new Achievement(achievementsObject.AddComponent<MissionTimeCollapseVsWildHunt>(), ++i + IDX_OFFSET, ids["JustInTime"], achievements.Count));
         achievements.Add(new Achievement(achievementsObject.AddComponent<MissionDestroyCastingAngel>().InitForAchievement(1, MissionType.During1Gameplay), ++i + IDX_OFFSET, ids["GreenSignalInterrupt"], achievements.Count));
         achievements.Add(new Achievement(achievementsObject.AddComponent<MissionPersonalPortalCollectCount>().InitForAchievement(3), ++i + IDX_OFFSET, ids["TriplePersonalBodyguard"], achievements.Count));
-        achievements.Add(new Achievement(achievementsObject.AddComponent<MissionDestroyUnitInPortalsCircle>().InitForAchievement(1, MissionType.During1Gameplay, (EnemyTypeFlags)(~0), 0.4f), ++i + IDX_OFFSET, ids["EmergencyEvacuation"], achievements.Count));
+        achievements.Add(new Achievement(achievementsObject.AddComponent<MissionDestroyUnitInPortalsCircle>().InitForAchievement(1, MissionType.During1Gameplay, EnemyTypeFlags.Any, 0.4f), ++i + IDX_OFFSET, ids["EmergencyEvacuation"], achievements.Count));
         achievements.Add(new Achievement(achievementsObject.AddComponent<MissionInertia>(), ++i + IDX_OFFSET, ids["Goldfinger"], achievements.Count));
         achievements.Add(new Achievement(achievementsObject.AddComponent<MissionBuffPickup>().InitForAchievement(1, MissionType.During1Gameplay, true), ++i + IDX_OFFSET, ids["Scout"], achievements.Count));
         achievements.Add(new Achievement(achievementsObject.AddComponent<MissionBuffPickup>().InitForAchievement(2, MissionType.During1Gameplay, true), ++i + IDX_OFFSET, ids["Survivalist"], achievements.Count));

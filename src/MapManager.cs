@@ -51,16 +51,16 @@ public class MapManager : MonoBehaviour
         var cam = Camera.main;
 
         if (cam.aspect > 1)
-            Height = 30 / cam.aspect;
+            Height = WIDTH / cam.aspect;
         else
-            Height = 30 * cam.aspect;
+            Height = WIDTH * cam.aspect;
 
         // Height must be set first, because the orientation handler sizes the camera from it.
         OnScreenOrientationChanged(ScreenOrientationChecker.CurrentScreenOrientation);
         EventRelay.OnScreenOrientationChanged += OnScreenOrientationChanged;
 
         // Diagonal of the world rectangle: with height 16.875 it is about 34.4.
-        Diagonal = Mathf.Sqrt(30 * 30 + Height * Height);
+        Diagonal = Mathf.Sqrt(WIDTH * WIDTH + Height * Height);
         worldRect = new Rect();
         worldRect.size = new Vector2(WIDTH, Height);
         worldRect.center = Vector2.zero;

@@ -121,7 +121,7 @@ public class PopupGameoverHandlers : UIPage
         openSFX.Play();
         // Slot 2 is scaled to the popup volume while this popup is up; pause sets the same slot
         // back to 1 on resume.
-        SharedManager.SetVolumeScaleSlot(2, GameManager.GUIManager.PopupsVolumeScale, true);
+        SharedManager.SetVolumeScaleSlot(GUIManager.POPUPS_VOLUME_SCALE_SLOT, GameManager.GUIManager.PopupsVolumeScale, true);
         SharedManager.ResetPitchScaleSlots(true);
         bool isNewRecord = GameManager.IsLastScoreRecord;
         textScore.text = SharedManager.FormatScoreOrEnergy(PlayerProfile.DefaultScoreLatestLong, zeroDigitsColor, minDigitsCount);

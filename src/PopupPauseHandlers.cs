@@ -15,7 +15,7 @@ public class PopupPauseHandlers : UIPage
     [SerializeField][NonNull]
     private Text textNoMissions;
 
-    private MissionSlot[] missionSlots = new MissionSlot[3];
+    private MissionSlot[] missionSlots = new MissionSlot[MissionManager.CURRENT_MISSIONS_COUNT];
 
     public override void Init(PageType pageType, params UIPage[] pageChildPopupPages)
     {
@@ -98,7 +98,7 @@ public class PopupPauseHandlers : UIPage
 
     void RefreshNoMissionsText()
     {
-        const int SLOT_COUNT = 3;
+        const int SLOT_COUNT = MissionManager.CURRENT_MISSIONS_COUNT;
         bool noMissions = true;
 
         // Counts down from 2 to 0; the text is shown only when all three mission indices are
@@ -116,7 +116,7 @@ public class PopupPauseHandlers : UIPage
 
     public override void Open(UIPage previousPage, bool immidiate = false)
     {
-        SharedManager.SetVolumeScaleSlot(2, GameManager.GUIManager.PopupsVolumeScale, true);
+        SharedManager.SetVolumeScaleSlot(GUIManager.POPUPS_VOLUME_SCALE_SLOT, GameManager.GUIManager.PopupsVolumeScale, true);
         toggleVolume.Set(PlayerProfile.BackgroundMusicOn, false);
         RefreshAllSlots();
         // Energy is persisted on pause so it is not lost if the app is killed while paused.
@@ -140,7 +140,7 @@ public class PopupPauseHandlers : UIPage
         }
 
         // Returns the popup volume slot to full before gameplay resumes.
-        SharedManager.SetVolumeScaleSlot(2, 1f, true);
+        SharedManager.SetVolumeScaleSlot(GUIManager.POPUPS_VOLUME_SCALE_SLOT, 1f, true);
         Close();
         GameManager.ChangeGameState(GameState.Gameplay);
     }

@@ -251,15 +251,15 @@ public class PortalManager : MonoBehaviour {
 	private void ShiftSmartPortalsColors(int direction) {
 		// Adding 3 keeps the value non-negative before the modulo, so shifting by -1 from 0 gives
 		// 2.
-		spColorShift = (spColorShift + 3 + direction) % 3;
+		spColorShift = (spColorShift + PortalBehaviour.PortalSpellEffectsParams.SP_COLORS_COUNT + direction) % PortalBehaviour.PortalSpellEffectsParams.SP_COLORS_COUNT;
 	}
 
 	private void UpdateSmartPortalsColors() {
 		PortalBehaviour.PortalSpellEffectsParams info = spellEffectsParams;
 		Material mat = info.spMat;
 		mat.SetColor(PortalBehaviour.PortalSpellEffectsParams.spFirstColorProp, info.spColors[spColorShift]);
-		mat.SetColor(PortalBehaviour.PortalSpellEffectsParams.spSecondColorProp, info.spColors[(spColorShift + 1) % 3]);
-		mat.SetColor(PortalBehaviour.PortalSpellEffectsParams.spThirdColorProp, info.spColors[(spColorShift + 2) % 3]);
+		mat.SetColor(PortalBehaviour.PortalSpellEffectsParams.spSecondColorProp, info.spColors[(spColorShift + 1) % PortalBehaviour.PortalSpellEffectsParams.SP_COLORS_COUNT]);
+		mat.SetColor(PortalBehaviour.PortalSpellEffectsParams.spThirdColorProp, info.spColors[(spColorShift + 2) % PortalBehaviour.PortalSpellEffectsParams.SP_COLORS_COUNT]);
 	}
 
 	private void UpdateSmartPortalsUniforms() {

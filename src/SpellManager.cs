@@ -183,7 +183,7 @@ public class SpellManager : MonoBehaviour {
     private void Awake() {
         firstUseMessageTextSwitcher.SetPopupSFX(Singleton<SharedManager>.Instance.DefaultNotificationSFX);
         // Indexed by (int)SpellType of a skill, so skill types must map below 5.
-        SkillsUsageStats = new Vector3[5];
+        SkillsUsageStats = new Vector3[StoreAssets.SKILLS_COUNT];
 
         Skill[] skillsTotal = Skill.GetSkillsSorted(skillsParent);
         int[] selectedSkills = PlayerProfile.SelectedSkills; // null when there were no progress
@@ -192,7 +192,7 @@ public class SpellManager : MonoBehaviour {
         if (selectedSkills == null || PlayerProfile.LevelStartedInTutorialMode) {
             Init(new Skill[0]);
         } else {
-            List<Skill> availableSkills = new List<Skill>(2);
+            List<Skill> availableSkills = new List<Skill>(Skill.MAX_SKILLS);
             // modify selection list (portal, negative)
             for (int i = 0; i < selectedSkills.Length; i++) {
                 // A negative entry marks an empty selection slot and is skipped; other values

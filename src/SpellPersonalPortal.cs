@@ -109,13 +109,13 @@ public class SpellPersonalPortal : Spell, ITargetedSpell
     {
         // Descriptions loop over exactly 5 entries and index level i + 1, so any other length
         // breaks or leaves upgrades unshown.
-        if(radiusPercentAddPerLevel.Length != 5)
+        if(radiusPercentAddPerLevel.Length != MAX_UPGRADES)
         {
-            Logger.LogErrorFormat(this, "Incorrect radius upgrades count. Expected: {0}, got: {1}", 5, radiusPercentAddPerLevel.Length);
+            Logger.LogErrorFormat(this, "Incorrect radius upgrades count. Expected: {0}, got: {1}", MAX_UPGRADES, radiusPercentAddPerLevel.Length);
         }
-        if(durationIncPerLevel.Length != 5)
+        if(durationIncPerLevel.Length != MAX_UPGRADES)
         {           
-            Logger.LogErrorFormat(this, "Incorrect duration upgrades count. Expected: {0}, got: {1}", 5, durationIncPerLevel.Length);
+            Logger.LogErrorFormat(this, "Incorrect duration upgrades count. Expected: {0}, got: {1}", MAX_UPGRADES, durationIncPerLevel.Length);
         }
     }
 
@@ -213,10 +213,10 @@ public class SpellPersonalPortal : Spell, ITargetedSpell
         GenerateUpgradeInfos();
 
         string baseFormat = "{0:0.#} sec.{1}Radius: {2:0.#}x";
-        descriptions = new string[5];
-        upgradedDescriptions = new string[5];
+        descriptions = new string[MAX_UPGRADES];
+        upgradedDescriptions = new string[MAX_UPGRADES];
         baseUpgradeDescription = string.Format(baseFormat, durationOnLevel[0], blockSeparator, radiusPercentOnLevel[0] * 0.01f);
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < MAX_UPGRADES; i++)
         {
             // Thresholds keep float noise from counting as an upgrade; a level with neither change
             // falls into the radius text.

@@ -37,9 +37,9 @@ public class SpellSmartPortals : Spell
 
     private void OnValidate()
     {
-        if (durationIncPerLevel.Length != 5)
+        if (durationIncPerLevel.Length != MAX_UPGRADES)
         {
-            Logger.LogErrorFormat(this, "Incorrect duration upgrades count. Expected: {0}, got: {1}", 5, durationIncPerLevel.Length);
+            Logger.LogErrorFormat(this, "Incorrect duration upgrades count. Expected: {0}, got: {1}", MAX_UPGRADES, durationIncPerLevel.Length);
         }
     }
 

@@ -128,9 +128,9 @@ public class SpellTimeCollapse : Spell
 
     private void OnValidate()
     {
-        if(expansionTimeIncreasePerLevel.Length != 5)
+        if(expansionTimeIncreasePerLevel.Length != MAX_UPGRADES)
         {
-            Logger.LogErrorFormat(this, "Incorrect duration upgrades count. Expected: {0}, got: {1}", 5, expansionTimeIncreasePerLevel.Length);
+            Logger.LogErrorFormat(this, "Incorrect duration upgrades count. Expected: {0}, got: {1}", MAX_UPGRADES, expansionTimeIncreasePerLevel.Length);
         }
     }
 

@@ -336,7 +336,7 @@ public class MenuTests {
         Assert.False(NPBinding.Answer("Don't ask again"));
     }
 
-    static string[] Missions() { return Enumerable.Range(0, 3).Select(i => MissionManager.Instance[i].Title).ToArray(); }
+    static string[] Missions() { return Enumerable.Range(0, MissionManager.CURRENT_MISSIONS_COUNT).Select(i => MissionManager.Instance[i].Title).ToArray(); }
 
     [Fact]
     public void ProgressIsKeptAcrossARestart() {

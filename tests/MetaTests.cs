@@ -73,7 +73,7 @@ public class MetaTests {
         Play.Start();
         // a profile that has drawn every mission: the last three, the one giving pots completed
         PlayerProfile.SaveInt("nextMissionIdx", 14);
-        for (int i = 0; i < 3; i++) PlayerProfile.SaveInt("currentMissionIdx" + i, 13 - i);
+        for (int i = 0; i < MissionManager.CURRENT_MISSIONS_COUNT; i++) PlayerProfile.SaveInt("currentMissionIdx" + i, 13 - i);
         PlayerProfile.SaveBool("missionState1", true);
         Play.ToLevel();
         Play.Click("BtnPause");

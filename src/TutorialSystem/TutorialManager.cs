@@ -273,7 +273,7 @@ namespace TutorialSystem
 			EnemyType spawnType = EnemyType.Angel;
 			// Picks a portal other than the Angel one, e.g. Angel = 1 gives portal 2, assuming the
 			// enum values are 0 to 2.
-			int portalId = ((int) spawnType + 1)%3;
+			int portalId = ((int) spawnType + 1)%PortalManager.PORTALS_COUNT;
 			// A spawn 60 degrees past that portal, wrapped into 0 to 2π, so the visitor arrives
 			// off its matching portal.
 			float spawnAngle = Mathf.Repeat(portMan.GetPortalAngle((EnemyType) portalId) + Mathf.PI/3, Mathf.PI*2);

@@ -55,10 +55,10 @@ namespace Velvofen {
 
         private void InitUpgradeLevelImages () {
             // upgradeLevels needs at least five children with an Image each.
-            this.upgradeLevelImages = new Image[5];
+            this.upgradeLevelImages = new Image[StoreAssets.MAX_UPGRADES];
 
             Transform groupTr = this.upgradeLevels.transform;
-            for (int i = 0; i < 5; i++) {
+            for (int i = 0; i < StoreAssets.MAX_UPGRADES; i++) {
                 this.upgradeLevelImages[i] = groupTr.GetChild (i).GetComponent<Image>();
             }
 
@@ -75,7 +75,7 @@ namespace Velvofen {
         private void SetUpgradeLevelImages () {
             int currentLevel = this.itemData.Level;
 
-            for (int i = 0; i < 5; i++) {
+            for (int i = 0; i < StoreAssets.MAX_UPGRADES; i++) {
                 Image img = this.upgradeLevelImages[i];
                 // For example, level 3 marks the first three images as upgraded and the last two
                 // as not.
