@@ -271,7 +271,7 @@ namespace TutorialSystem
 			var portMan = GameManager.PortalManager;
 			
 			EnemyType spawnType = EnemyType.Angel;
-			// Picks a portal other than the Angel one, e.g. Angel = 1 gives portal 2, assuming the
+			// Picks a portal other than the Angel one, e.g. Angel = 2 gives portal 0, assuming the
 			// enum values are 0 to 2.
 			int portalId = ((int) spawnType + 1)%PortalManager.PORTALS_COUNT;
 			// A spawn 60 degrees past that portal, wrapped into 0 to 2π, so the visitor arrives
@@ -314,7 +314,7 @@ namespace TutorialSystem
 			float portalsRad = GameManager.PortalManager.CircleRadius;
 			Vector2 spawnRadiusRange = new Vector2(portalsRad*2.1f, portalsRad*4.3f);
 			float stopOffset = 1.8f*portalsRad;
-			// 15 sectors of 0.4π/15 cover 72 degrees in total; the shuffled order spreads the
+			// 15 sectors of 0.4π/3 (24 degrees) cover the whole circle; the shuffled order spreads the
 			// spawns around without repeats.
 			float sectorAngle = Mathf.PI * 0.4f / 3;
 			Vector2 pos = Vector2.zero;
